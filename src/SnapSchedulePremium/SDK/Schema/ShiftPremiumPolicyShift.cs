@@ -1,0 +1,25 @@
+using System;
+using System.Data;
+
+using TORSATRA.Framework.SDK;
+using TORSATRA.Framework.SDK.Schema;
+using TORSATRA.Framework.SDK.Schema.Rule;
+
+namespace TORSATRA.SnapSchedulePremium.SDK.Schema
+{
+    /// <summary>
+    /// Link table joining a shift premium policy to a shift; both columns are required foreign
+    /// keys.
+    /// </summary>
+    internal static class ShiftPremiumPolicyShift
+    {
+        internal const string DatabaseTableName = "ShiftPremiumPolicyShift";
+		
+        public static readonly Field ID = new Field(DatabaseTableName, "ID", SqlDbType.Int, typeof(int), false, false, true);
+        public static readonly Field ShiftPremiumPolicyID = new Field(DatabaseTableName, "ShiftPremiumPolicyID", SqlDbType.Int, typeof(int), false, true, false);
+        public static readonly Field ShiftID = new Field(DatabaseTableName, "ShiftID", SqlDbType.Int, typeof(int), false, true, false);
+        public static readonly Field DateCreated = new Field(DatabaseTableName, "DateCreated", SqlDbType.DateTime, typeof(DateTime), false, false, false);
+        public static readonly Field LastUpdated = new Field(DatabaseTableName, "LastUpdated", SqlDbType.DateTime, typeof(DateTime), true, false, false);
+        public static readonly Field DBRowVersion = new Field(DatabaseTableName, "DBRowVersion", SqlDbType.Timestamp, typeof(byte[]), false, false, false);
+    }
+}
