@@ -156,4 +156,18 @@ namespace TORSATRA.Framework.SDK
 
 		#endregion
 	}
+
+	namespace FileSystem.SpecialFolders
+	{
+		internal enum CSIDL
+		{
+			CSIDL_COMMON_DOCUMENTS = 0x2E
+		}
+	}
+
+	internal static class User32
+	{
+		[DllImport("User32.dll")]
+		internal static extern bool DestroyIcon(IntPtr hIcon);
+	}
 }

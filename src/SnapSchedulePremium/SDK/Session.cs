@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 
 using TORSATRA;
 using TORSATRA.Framework.SDK;
-using TORSATRA.Framework.SDK.Exceptions;
 
 using TORSATRA.SqlDriver.SDK;
 

@@ -12,9 +12,9 @@ namespace TORSATRA.SqlDriver.SDK {
 
         internal AdapterWrapper(DataTable dataTable) {
             adapter = new SqlDataAdapter();
-            // Sends up to 500 changed rows per round trip when the adapter updates the table
-            // instead of one statement per row.
-            adapter.UpdateBatchSize = 500;
+            // Sends one statement per changed row: Mono's SqlClient cannot batch an insert
+            // command whose output parameter returns the new ID.
+            adapter.UpdateBatchSize = 1;
             this.dataTable = dataTable;
         }
 

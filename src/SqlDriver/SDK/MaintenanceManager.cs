@@ -1,8 +1,6 @@
 namespace TORSATRA.SqlDriver.SDK {
     using TORSATRA.Framework.SDK;
     using TORSATRA.Framework.SDK.Localization;
-    using TORSATRA.Framework.SDK.Upgrade;
-    using TORSATRA.Framework.SDK.Upgrade.File;
 
     using Microsoft.Win32;
 

@@ -6,7 +6,6 @@ using TORSATRA.Framework.SDK;
 using TORSATRA.Framework.SDK.Schema;
 using System.Drawing;
 using System.IO;
-using TORSATRA.Framework.SDK.Deployment;
 using System.Windows.Forms;
 
 namespace TORSATRA.SqlDriver.SDK

@@ -51,6 +51,12 @@ namespace TORSATRA.Framework.SDK.Schema
         internal Field(string tableName, string name, SqlDbType sqlDbType, Type type) :
             this(tableName, name, sqlDbType, type, 0, true, false, false) { }
 
+        internal Field(string tableName, string name, SqlDbType sqlDbType, Type type, bool allowDBNull) :
+            this(tableName, name, sqlDbType, type, 0, allowDBNull, false, false) { }
+
+        internal Field(string tableName, string name, SqlDbType sqlDbType, Type type, int length, bool allowDBNull) :
+            this(tableName, name, sqlDbType, type, length, allowDBNull, false, false) { }
+
         internal Field(string tableName, string name, SqlDbType sqlDbType, Type type, bool allowDBNull, bool isForeignKeyMember, bool isPrimaryKeyMember) :
             this(tableName, name, sqlDbType, type, 0, allowDBNull, isForeignKeyMember, isPrimaryKeyMember) { }       
 

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-using TORSATRA.SnapSchedulePremium.SDK.DataAccessLayer;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
 {

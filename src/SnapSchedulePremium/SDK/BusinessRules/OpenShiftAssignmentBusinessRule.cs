@@ -2,9 +2,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
 {
     using System.Collections.Generic;
     using TORSATRA.Framework.SDK;
-    using TORSATRA.Framework.SDK.Logger;
     using TORSATRA.Framework.SDK.Localization;
-    using TORSATRA.SnapSchedulePremium.SDK.EditingControllers;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 

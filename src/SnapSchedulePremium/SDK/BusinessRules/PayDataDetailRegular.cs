@@ -1,5 +1,3 @@
-using TORSATRA.Framework.SDK.DateTimeUtilities;
-using TORSATRA.Framework.SDK.Mathematics;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
 {

@@ -5,7 +5,6 @@ using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
-using TORSATRA.SnapSchedulePremium.SDK.DataManager;
 using TORSATRA.Framework.SDK;
 using TORSATRA.Framework.SDK.Localization;
 using BusinessInformationScheduleValidationOptions = TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo.ScheduleValidationOptions;

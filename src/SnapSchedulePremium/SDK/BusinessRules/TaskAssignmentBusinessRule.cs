@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using TORSATRA.Framework.SDK;
-using TORSATRA.Framework.SDK.Expressions;
 using TORSATRA.Framework.SDK.Localization;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo.FollowUpInfo;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
 {

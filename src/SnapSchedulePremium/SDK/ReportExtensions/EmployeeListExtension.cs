@@ -6,7 +6,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.ReportExtensions
     using System.Drawing;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
     using TORSATRA.Framework.SDK;
-    using TORSATRA.Framework.SDK.Logger;
     using TORSATRA.Framework.SDK.Localization;
 
     /// <summary>

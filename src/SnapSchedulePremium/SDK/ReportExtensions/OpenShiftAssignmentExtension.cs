@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using TORSATRA.Framework.SDK;
-using TORSATRA.Framework.SDK.Collections;
 using TORSATRA.Framework.SDK.Localization;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessRules;
-using TORSATRA.SnapSchedulePremium.SDK.DataManagers.Base;
-using TORSATRA.SnapSchedulePremium.SDK.DataManagers.Read.ShiftManagement;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.ReportExtensions
 {

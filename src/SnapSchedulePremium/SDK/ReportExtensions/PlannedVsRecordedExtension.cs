@@ -9,8 +9,6 @@ using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftPatternInfo;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ProjectInfo;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessRules;
 

@@ -179,7 +179,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.ReportExtensions
             Dictionary<int, Shift> shiftDictionary = session.ShiftDataManager.ReadShiftDictionary();
             PayData data = new PayData(session, new DateRange(startDate, endDate));
             
-            if (payDataType == PayData.PayDataType.Assigned)
+            if (payDataType == PayData.PayDataType.Planned)
             {
                 foreach (ShiftAssignment assignment in data.GetShiftAssignments(new DateRange(startDate, endDate)))
                 {

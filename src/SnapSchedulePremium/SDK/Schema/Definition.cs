@@ -3,7 +3,6 @@ using System.Data;
 
 using TORSATRA.Framework.SDK;
 using TORSATRA.Framework.SDK.Schema;
-using TORSATRA.Framework.SDK.Schema.Rule;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.Schema
 {

@@ -6,7 +6,6 @@ using TORSATRA.SqlDriver.SDK;
 using TORSATRA.Framework.SDK;
 using System.Data;
 
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using ActivityLogEntrySchema = TORSATRA.SnapSchedulePremium.SDK.Schema.ActivityLogEntry;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;

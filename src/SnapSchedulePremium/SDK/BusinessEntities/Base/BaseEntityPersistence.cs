@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using TORSATRA.Framework.SDK.BusinessEntities.Events;
 using TORSATRA.Framework.SDK.Schema;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Misc;

@@ -8,7 +8,6 @@ using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using ContactInfoTableSchema = TORSATRA.SnapSchedulePremium.SDK.Schema.ContactInfo;
 using TORSATRA.Framework.SDK;
-using FrameworkGlobals = TORSATRA.Framework.SDK.Globals;
 
 /// <summary>
 /// A class that manages the persistence of ContactInfo against the database.

@@ -1,5 +1,4 @@
 using System;
-using TORSATRA.Framework.SDK.BusinessEntities.Base;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base
 {

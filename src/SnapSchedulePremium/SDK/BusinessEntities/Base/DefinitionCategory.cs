@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-using TORSATRA.Framework.Collections;
 using TORSATRA.Framework.SDK;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using TORSATRA.Framework.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Facade;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
-using TORSATRA.SnapSchedulePremium.SDK.Serialization;
 using TORSATRA.SqlDriver.SDK;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base

@@ -66,7 +66,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
             if (!this.UseDictionary)
                 ArgumentValidation.Fail("Flag this.UseDictionary is set to false yet the GetDictionary method was called.");
 
-            if (this.CheckIfDictionaryNeedsRefreshing(AppUserLocation.LastUpdated) || this.dictionary == null)
+            if (this.CheckIfDictionaryNeedsRefreshing(Schema.AppUserLocation.LastUpdated) || this.dictionary == null)
                 this.dictionary = this.ReadDictionary(connection);
             return this.dictionary;
         }
@@ -138,12 +138,12 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
                 {
                     AppUserLocation entity = new AppUserLocation();
 
-                    entity.ID = Sql.ReadInt(row, AppUserLocation.ID);
-                    entity.AppUserID = Sql.ReadInt(row, AppUserLocation.AppUserID);
-					entity.Location = new Location(Sql.ReadInt(row, AppUserLocation.LocationID));
-                    entity.DateCreated = Sql.ReadDateTime(row, AppUserLocation.DateCreated);
-                    entity.LastUpdated = Sql.ReadDateTime(row, AppUserLocation.LastUpdated);
-                    entity.DBRowVersion = Sql.ReadBinary(row, AppUserLocation.DBRowVersion);
+                    entity.ID = Sql.ReadInt(row, Schema.AppUserLocation.ID);
+                    entity.AppUserID = Sql.ReadInt(row, Schema.AppUserLocation.AppUserID);
+					entity.Location = new Location(Sql.ReadInt(row, Schema.AppUserLocation.LocationID));
+                    entity.DateCreated = Sql.ReadDateTime(row, Schema.AppUserLocation.DateCreated);
+                    entity.LastUpdated = Sql.ReadDateTime(row, Schema.AppUserLocation.LastUpdated);
+                    entity.DBRowVersion = Sql.ReadBinary(row, Schema.AppUserLocation.DBRowVersion);
                     // Cleared last, so the freshly read entity starts clean.
                     entity.IsDirty = false;
 
@@ -247,12 +247,12 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 		{
 			ArgumentValidation.CheckNull(row, "row");
 
-            entity.ID = Sql.ReadInt(row, AppUserLocation.ID);
-            entity.AppUserID = Sql.ReadInt(row, AppUserLocation.AppUserID);
-			entity.Location = new Location(Sql.ReadInt(row, AppUserLocation.LocationID));
-            entity.DateCreated = Sql.ReadDateTime(row, AppUserLocation.DateCreated);
-            entity.LastUpdated = Sql.ReadDateTime(row, AppUserLocation.LastUpdated);
-            entity.DBRowVersion = Sql.ReadBinary(row, AppUserLocation.DBRowVersion);
+            entity.ID = Sql.ReadInt(row, Schema.AppUserLocation.ID);
+            entity.AppUserID = Sql.ReadInt(row, Schema.AppUserLocation.AppUserID);
+			entity.Location = new Location(Sql.ReadInt(row, Schema.AppUserLocation.LocationID));
+            entity.DateCreated = Sql.ReadDateTime(row, Schema.AppUserLocation.DateCreated);
+            entity.LastUpdated = Sql.ReadDateTime(row, Schema.AppUserLocation.LastUpdated);
+            entity.DBRowVersion = Sql.ReadBinary(row, Schema.AppUserLocation.DBRowVersion);
             entity.IsDirty = false;
         }
 
@@ -263,11 +263,11 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
         {
             ArgumentValidation.CheckNull(row, "row");
 
-            entity.ID = Sql.ReadInt(row, AppUserLocation.ID);
-            entity.AppUserID = Sql.ReadInt(row, AppUserLocation.AppUserID);
-            entity.DateCreated = Sql.ReadDateTime(row, AppUserLocation.DateCreated);
-            entity.LastUpdated = Sql.ReadDateTime(row, AppUserLocation.LastUpdated);
-            entity.DBRowVersion = Sql.ReadBinary(row, AppUserLocation.DBRowVersion);
+            entity.ID = Sql.ReadInt(row, Schema.AppUserLocation.ID);
+            entity.AppUserID = Sql.ReadInt(row, Schema.AppUserLocation.AppUserID);
+            entity.DateCreated = Sql.ReadDateTime(row, Schema.AppUserLocation.DateCreated);
+            entity.LastUpdated = Sql.ReadDateTime(row, Schema.AppUserLocation.LastUpdated);
+            entity.DBRowVersion = Sql.ReadBinary(row, Schema.AppUserLocation.DBRowVersion);
             entity.IsDirty = false;
         }
 
@@ -362,8 +362,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
                                         // Must run before the ID is overwritten, because it logs
                                         // the old and new ID.
                                         if(this.RecordActivity)
-                                            this.AddActivityLogEntry(updateDictionary[rowIndex], "AppUserLocation", updateDictionary[rowIndex].ID, Sql.ReadInt(row, AppUserLocation.ID));
-                                        updateDictionary[rowIndex].ID = Sql.ReadInt(row, AppUserLocation.ID);
+                                            this.AddActivityLogEntry(updateDictionary[rowIndex], "AppUserLocation", updateDictionary[rowIndex].ID, Sql.ReadInt(row, Schema.AppUserLocation.ID));
+                                        updateDictionary[rowIndex].ID = Sql.ReadInt(row, Schema.AppUserLocation.ID);
                                         updateDictionary[rowIndex].IsDirty = false;
                                     }
                                     else
@@ -378,7 +378,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
                                     // A deleted row only exposes its Original version, so reading
                                     // the current ID would throw. The ID is dropped so that no
                                     // deleted-record log is written for a failed delete.
-                                    int id = Sql.ReadInt(row, AppUserLocation.ID, DataRowVersion.Original);
+                                    int id = Sql.ReadInt(row, Schema.AppUserLocation.ID, DataRowVersion.Original);
                                     if(deletedRowRecordIDList.Contains(id))
                                         deletedRowRecordIDList.Remove(id);
                                 }
@@ -437,9 +437,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
                     // In seconds.
                     bulkCopy.BulkCopyTimeout = 180;
                     bulkCopy.DestinationTableName = "AppUserLocation";
-                    bulkCopy.ColumnMappings.Add(AppUserLocation.ID.Name, AppUserLocation.ID.Name);
-                    bulkCopy.ColumnMappings.Add(AppUserLocation.AppUserID.Name, AppUserLocation.AppUserID.Name);
-                    bulkCopy.ColumnMappings.Add(AppUserLocation.LocationID.Name, AppUserLocation.LocationID.Name);
+                    bulkCopy.ColumnMappings.Add(Schema.AppUserLocation.ID.Name, Schema.AppUserLocation.ID.Name);
+                    bulkCopy.ColumnMappings.Add(Schema.AppUserLocation.AppUserID.Name, Schema.AppUserLocation.AppUserID.Name);
+                    bulkCopy.ColumnMappings.Add(Schema.AppUserLocation.LocationID.Name, Schema.AppUserLocation.LocationID.Name);
                     bulkCopy.WriteToServer(batchDataTable);
                     bulkCopy.Close();
                 }
@@ -522,9 +522,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 
 			CommandWrapper command = Sql.CreateCommand(sqlText, connection);
 
-			Sql.SetParameterSourceColumn(command, "@appUserID", AppUserLocation.AppUserID);
-			Sql.SetParameterSourceColumn(command, "@locationID", AppUserLocation.LocationID);
-			Sql.SetParameterSourceColumn(command, "@id", AppUserLocation.ID);
+			Sql.SetParameterSourceColumn(command, "@appUserID", Schema.AppUserLocation.AppUserID);
+			Sql.SetParameterSourceColumn(command, "@locationID", Schema.AppUserLocation.LocationID);
+			Sql.SetParameterSourceColumn(command, "@id", Schema.AppUserLocation.ID);
 
 			// notice that we are not setting the updated row source to UpdateRowSource.OutputParameters...
 
@@ -552,14 +552,14 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 
 			CommandWrapper command = Sql.CreateCommand(sqlText, connection);
 
-			Sql.SetParameterSourceColumn(command, "@appUserID", AppUserLocation.AppUserID);
-			Sql.SetParameterSourceColumn(command, "@locationID", AppUserLocation.LocationID);
+			Sql.SetParameterSourceColumn(command, "@appUserID", Schema.AppUserLocation.AppUserID);
+			Sql.SetParameterSourceColumn(command, "@locationID", Schema.AppUserLocation.LocationID);
 
 			// notice that we are setting the updated row source to UpdateRowSource.OutputParameters...
 			// this is done so that you can do a single "insert transaction" and the RowUpdated event
 			// will automatically come back with updated output paraemters...
 
-			Sql.SetParameterSourceColumn(command, "@id", AppUserLocation.ID, ParameterDirection.Output);
+			Sql.SetParameterSourceColumn(command, "@id", Schema.AppUserLocation.ID, ParameterDirection.Output);
 
 			command.Command.UpdatedRowSource = UpdateRowSource.OutputParameters;
 
@@ -572,7 +572,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 
 			CommandWrapper command = Sql.CreateCommand(sqlText, connection);
 
-			Sql.SetParameterSourceColumn(command, "@id", AppUserLocation.ID);
+			Sql.SetParameterSourceColumn(command, "@id", Schema.AppUserLocation.ID);
 
 			// notice that we are not setting the updated row source to UpdateRowSource.OutputParameters...
 
@@ -586,9 +586,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 			DataTable batchDataTable = new DataTable();
 
 			Sql.AddColumn(batchDataTable, BatchTableSchema.RowIndex);
-            Sql.AddColumn(batchDataTable, AppUserLocation.ID);
-            Sql.AddColumn(batchDataTable, AppUserLocation.AppUserID);
-            Sql.AddColumn(batchDataTable, AppUserLocation.LocationID);
+            Sql.AddColumn(batchDataTable, Schema.AppUserLocation.ID);
+            Sql.AddColumn(batchDataTable, Schema.AppUserLocation.AppUserID);
+            Sql.AddColumn(batchDataTable, Schema.AppUserLocation.LocationID);
 
 			return batchDataTable;
 		}
@@ -605,9 +605,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 			DataRow row = batchDataTable.NewRow();
 
 			Sql.Write(row, BatchTableSchema.RowIndex, rowIndex);
-			Sql.Write(row, AppUserLocation.ID, entity.ID);
-			Sql.Write(row, AppUserLocation.AppUserID, entity.AppUserID);
-			Sql.Write(row, AppUserLocation.LocationID, entity.Location.ID);
+			Sql.Write(row, Schema.AppUserLocation.ID, entity.ID);
+			Sql.Write(row, Schema.AppUserLocation.AppUserID, entity.AppUserID);
+			Sql.Write(row, Schema.AppUserLocation.LocationID, entity.Location.ID);
 			
 			batchDataTable.Rows.Add(row);
 			row.AcceptChanges();

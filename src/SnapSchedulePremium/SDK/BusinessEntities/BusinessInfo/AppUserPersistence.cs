@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo

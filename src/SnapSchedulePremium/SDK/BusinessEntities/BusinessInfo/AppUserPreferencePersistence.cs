@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
 using TORSATRA.Framework.SDK;
-using TORSATRA.Framework.SDK.Collections;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;

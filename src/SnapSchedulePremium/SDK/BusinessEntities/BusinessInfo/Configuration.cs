@@ -2,7 +2,6 @@ using System;
 
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo

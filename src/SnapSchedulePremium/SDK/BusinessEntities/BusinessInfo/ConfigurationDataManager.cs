@@ -5,12 +5,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 
 	using TORSATRA.Framework;
 	using TORSATRA.Framework.SDK;
-	using TORSATRA.Framework.SDK.Formatter;
 	using TORSATRA.SqlDriver.SDK;
-	using TORSATRA.SnapSchedulePremium.SDK.Base;
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-	using TORSATRA.SnapSchedulePremium.SDK.Configuration;
-	using TORSATRA.SnapSchedulePremium.SDK.DataFramework;
 	using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 	/// <summary>

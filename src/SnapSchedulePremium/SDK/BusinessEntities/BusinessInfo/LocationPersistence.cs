@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.Library;
-using TORSATRA.SnapSchedulePremium.SDK.Query;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.DataTier;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 {

@@ -8,7 +8,6 @@ using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Constants;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using PortalInformationSchema = TORSATRA.SnapSchedulePremium.SDK.Schema.PortalInformation;
 

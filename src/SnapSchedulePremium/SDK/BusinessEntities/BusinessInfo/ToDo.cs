@@ -3,7 +3,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
     using System;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-    using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
     /// <summary>
     /// Represents a to-do item related to a business.

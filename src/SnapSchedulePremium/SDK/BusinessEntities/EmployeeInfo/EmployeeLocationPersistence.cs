@@ -4,14 +4,12 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 
-using TORSATRA.Framework.Exceptions;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
 
 using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo
 {

@@ -4,8 +4,6 @@ using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.Transaction;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using System.Collections.Generic;
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo
 {

@@ -3,12 +3,9 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 
-using TORSATRA.Utilities;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
 
-using TORSATRA.SnapSchedulePremium.SDK.Require;
-using TORSATRA.SnapSchedulePremium.SDK.Interfaces;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo

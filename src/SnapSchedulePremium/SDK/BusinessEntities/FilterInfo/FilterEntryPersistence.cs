@@ -7,7 +7,6 @@ using TORSATRA.Framework.SDK;
 
 using TORSATRA.SqlDriver.SDK;
 
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;

@@ -9,8 +9,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Misc
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Misc;
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
-	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.StaffInfo;
-	using TORSATRA.SnapSchedulePremium.SDK.Enumerations;
 
 	
 	/// <summary>

@@ -5,7 +5,6 @@ using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.OrganizationInfo;
 
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Misc

@@ -13,8 +13,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.PatternInfo
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Misc;
 	using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
-	using TORSATRA.SnapSchedulePremium.SDK.Enumerations;
-	using TORSATRA.SnapSchedulePremium.SDK.Schema;
 	
 	
 	internal class ShiftPatternEntryPersistence: BaseEntityPersistence

@@ -4,9 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
-using TORSATRA.SqlDriver.SDK.SchemaDefinition;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.Shared;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.PatternInfo

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.GlobalVars;
-using TORSATRA.SnapSchedulePremium.SDK.Common;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.PatternInfo
 {

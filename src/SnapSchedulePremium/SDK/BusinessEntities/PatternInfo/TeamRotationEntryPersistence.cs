@@ -6,9 +6,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.PatternInfo
     using System.Data.SqlClient;
     using TORSATRA.Framework.SDK;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-    using TORSATRA.SnapSchedulePremium.SDK.Enums;
     using TORSATRA.SnapSchedulePremium.SDK.Schema;
-    using TORSATRA.SnapSchedulePremium.SDK.TableInterfaces;
     using TORSATRA.SqlDriver.SDK;
     using TeamRotationEntrySchema = TORSATRA.SnapSchedulePremium.SDK.Schema.TeamRotationEntry;
 

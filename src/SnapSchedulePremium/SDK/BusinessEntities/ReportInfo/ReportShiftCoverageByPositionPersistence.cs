@@ -3,6 +3,7 @@ using System.Data;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
+using View = TORSATRA.SnapSchedulePremium.SDK.Schema.View;
 using System.Collections.Generic;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ReportInfo

@@ -1,7 +1,6 @@
 using System;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ReportInfo
 {

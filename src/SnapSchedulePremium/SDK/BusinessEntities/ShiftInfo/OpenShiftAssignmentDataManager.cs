@@ -7,7 +7,6 @@ using TORSATRA.Framework.SDK;
 
 using TORSATRA.SqlDriver.SDK;
 
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.CollectorInfo;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 {

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.Base;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
-using TORSATRA.SnapSchedulePremium.SDK.Security;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 
@@ -42,8 +39,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 					"AND PunchEntry.DateOffset <= @endDateOffset " +
 					"ORDER BY PunchEntry.DateOffset";
 				CommandWrapper cmd = Sql.CreateCommand( commandText, connection );
-				Sql.SetParameter( cmd, "@startDateOffset", PunchEntry.DateOffset, DateRange.DateToDaysOffset( startDate ) );
-				Sql.SetParameter( cmd, "@endDateOffset", PunchEntry.DateOffset, DateRange.DateToDaysOffset( endDate ) );
+				Sql.SetParameter( cmd, "@startDateOffset", Schema.PunchEntry.DateOffset, DateRange.DateToDaysOffset( startDate ) );
+				Sql.SetParameter( cmd, "@endDateOffset", Schema.PunchEntry.DateOffset, DateRange.DateToDaysOffset( endDate ) );
 				DataTable table = Sql.GetSingleTable( Sql.ExecuteDataSet( cmd ) );
 				foreach ( DataRow row in table.Rows )
 				{
@@ -134,15 +131,15 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 				}
 				commandText += "ORDER BY Punch.SnapshotAssignmentDate";
 				CommandWrapper cmd = Sql.CreateCommand( commandText, connection );
-				Sql.SetParameter( cmd, "@startDate", Punch.SnapshotAssignmentDate, startDate );
-				Sql.SetParameter( cmd, "@endDate", Punch.SnapshotAssignmentDate, endDate );
+				Sql.SetParameter( cmd, "@startDate", Schema.Punch.SnapshotAssignmentDate, startDate );
+				Sql.SetParameter( cmd, "@endDate", Schema.Punch.SnapshotAssignmentDate, endDate );
 				if ( employeeID > 0 )
 				{
-					Sql.SetParameter( cmd, "@employeeID", Punch.EmployeeID, employeeID );
+					Sql.SetParameter( cmd, "@employeeID", Schema.Punch.EmployeeID, employeeID );
 				}
 				if ( shiftID > 0 )
 				{
-					Sql.SetParameter( cmd, "@shiftID", Punch.ShiftID, shiftID );
+					Sql.SetParameter( cmd, "@shiftID", Schema.Punch.ShiftID, shiftID );
 				}
 				DataTable table = Sql.GetSingleTable( Sql.ExecuteDataSet( cmd ) );
 				foreach ( DataRow row in table.Rows )
@@ -214,7 +211,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 				string commandText = string.Format( "SELECT * FROM PunchEntry WHERE PunchID = @punchID " );
 
 				CommandWrapper cmd = Sql.CreateCommand( commandText, connection );
-				Sql.SetParameter( cmd, "@punchID", PunchEntry.PunchID, punch.ID );
+				Sql.SetParameter( cmd, "@punchID", Schema.PunchEntry.PunchID, punch.ID );
 				DataTable punchEntriesTable = Sql.GetSingleTable( Sql.ExecuteDataSet( cmd ) );
 
 				if ( punchEntriesTable != null )

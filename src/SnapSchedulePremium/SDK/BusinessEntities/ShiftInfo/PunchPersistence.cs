@@ -10,7 +10,6 @@ using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.StaffInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
 using TORSATRA.Framework.SDK;
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo

@@ -6,8 +6,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
     using TORSATRA.Framework.SDK;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
     using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
-    using TORSATRA.SnapSchedulePremium.SDK.Persistence;
-    using TORSATRA.SnapSchedulePremium.SDK.Schema;
     using TORSATRA.SqlDriver.SDK;
 
     /// <summary>
@@ -55,8 +53,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
                 CommandWrapper command = Sql.CreateCommand(sql, connection);
                 // Both bounds are converted with DateToDaysOffset, so they are compared in the
                 // same units as the stored DateOffset column.
-                Sql.SetParameter(command, "@startDateOffset", TaskAssignment.DateOffset, DateRange.DateToDaysOffset(startDate));
-                Sql.SetParameter(command, "@endDateOffset", TaskAssignment.DateOffset, DateRange.DateToDaysOffset(endDate));
+                Sql.SetParameter(command, "@startDateOffset", Schema.TaskAssignment.DateOffset, DateRange.DateToDaysOffset(startDate));
+                Sql.SetParameter(command, "@endDateOffset", Schema.TaskAssignment.DateOffset, DateRange.DateToDaysOffset(endDate));
 
                 DataTable table = Sql.GetSingleTable(Sql.ExecuteDataSet(command));
 
@@ -112,8 +110,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
                 // appended after the date range, so it narrows that result.
                 if (withAssignmentReasonOnly) { sqlString += " AND ShiftAssignment.AssignmentReason_DefID IS NOT NULL "; }
                 CommandWrapper command = Sql.CreateCommand(sqlString, connection);
-                Sql.SetParameter(command, "@startDate", ShiftAssignment.Date, startDate);
-                Sql.SetParameter(command, "@endDate", ShiftAssignment.Date, endDate);
+                Sql.SetParameter(command, "@startDate", Schema.ShiftAssignment.Date, startDate);
+                Sql.SetParameter(command, "@endDate", Schema.ShiftAssignment.Date, endDate);
 
                 DataSet dataSet = Sql.ExecuteDataSet(command);
 
@@ -183,10 +181,10 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
             using (ConnectionWrapper connection = Sql.GetConnection())
             {
                 CommandWrapper command = Sql.CreateCommand(sql, connection);
-                Sql.SetParameter(command, "@startDate", ShiftAssignment.Date, startDate);
-                Sql.SetParameter(command, "@endDate", ShiftAssignment.Date, endDate);
-                if (employeeID > 0) { Sql.SetParameter(command, "@employeeID", ShiftAssignment.EmployeeID, employeeID); }
-                if (shiftID > 0) { Sql.SetParameter(command, "@shiftID", ShiftAssignment.ShiftID, shiftID); }
+                Sql.SetParameter(command, "@startDate", Schema.ShiftAssignment.Date, startDate);
+                Sql.SetParameter(command, "@endDate", Schema.ShiftAssignment.Date, endDate);
+                if (employeeID > 0) { Sql.SetParameter(command, "@employeeID", Schema.ShiftAssignment.EmployeeID, employeeID); }
+                if (shiftID > 0) { Sql.SetParameter(command, "@shiftID", Schema.ShiftAssignment.ShiftID, shiftID); }
 
                 DataTable table = Sql.GetSingleTable(Sql.ExecuteDataSet(command));
 
@@ -265,7 +263,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo
 
                 CommandWrapper command = Sql.CreateCommand(sql, connection);
                 Sql.SetParameter(command, "@shiftAssignmentID",
-                    TaskAssignment.ShiftAssignmentID, shiftAssignment.ID);
+                    Schema.TaskAssignment.ShiftAssignmentID, shiftAssignment.ID);
 
                 DataTable table = Sql.GetSingleTable(Sql.ExecuteDataSet(command));
 

@@ -5,7 +5,6 @@ using TORSATRA.SqlDriver.SDK;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.Schema.View;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
-using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.OrganizationInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 
 

@@ -1,6 +1,5 @@
 using System;
 using TORSATRA.Framework.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.DataAdapter;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
-using TORSATRA.SnapSchedulePremium.SDK.DataAccessInfo;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK;
 using ShiftPremiumPolicySchema = TORSATRA.SnapSchedulePremium.SDK.Schema.ShiftPremiumPolicy;

@@ -7,10 +7,6 @@ using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.PatternInfo;
-using TORSATRA.SnapSchedulePremium.SDK.Common.SqlTransactions;
-using TORSATRA.SnapSchedulePremium.SDK.Common;
-using TORSATRA.SnapSchedulePremium.SDK.GlobalVars;
-using TORSATRA.SnapSchedulePremium.SDK.Persistence;
 using TORSATRA.SnapSchedulePremium.SDK.Schema;
 
 namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 
 using TORSATRA.Framework.SDK;
 using TORSATRA.SqlDriver.SDK;
-using TORSATRA.SnapSchedulePremium.SDK.Schema;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 
 #endregion

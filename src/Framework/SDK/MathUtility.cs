@@ -1,6 +1,6 @@
 using System;
 
-namespace TORSATRA.Framework
+namespace TORSATRA.Framework.SDK
 {
     /// <summary>
     /// Provides methods used to perform some simple mathematical functions.
