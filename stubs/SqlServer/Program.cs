@@ -55,6 +55,9 @@ static class Program {
             if (Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase)) return f;
         return null;
     }
+    /// <summary>SQL Server's default collation is case-insensitive and ignores trailing spaces: text columns use CI.</summary>
+    public static void Collation(SqliteConnection c) =>
+        c.CreateCollation("CI", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), CultureInfo.InvariantCulture, CompareOptions.IgnoreCase));
     public static IEnumerable<string> DbNames() => Directory.GetFiles(DataDir, "*.sqlite").Select(Path.GetFileNameWithoutExtension).OrderBy(x => x);
 }
 
@@ -78,15 +81,19 @@ class Session {
                 var (type, status, data) = m.Value;
                 w = new W(); lastDoneStatus = -1;
                 if ((status & 0x08) != 0) Reset();
-                switch (type) {
-                    case 0x12: PreLogin(); break;
-                    case 0x10: if (!Login(data)) { Flush(); return; } break;
-                    case 0x01: { var r = new R(data); r.SkipAllHeaders(); inProc = false; vars.Clear(); Batch(r.Str((data.Length - r.P) / 2)); break; }
-                    case 0x03: Rpc(data); break;
-                    case 0x0E: Tm(data); break;
-                    case 0x07: BulkLoad(data); break;
-                    case 0x06: Done(0xFD, 0x20, 0); break;
-                    default: Error(0, "Unsupported TDS message type " + type); break;
+                try {
+                    switch (type) {
+                        case 0x12: PreLogin(); continue;
+                        case 0x10: if (!Login(data)) { Flush(); return; } break;
+                        case 0x01: { var r = new R(data); r.SkipAllHeaders(); inProc = false; vars.Clear(); Batch(r.Str((data.Length - r.P) / 2)); break; }
+                        case 0x03: Rpc(data); break;
+                        case 0x0E: Tm(data); break;
+                        case 0x07: BulkLoad(data); break;
+                        case 0x06: Done(0xFD, 0x20, 0); break;
+                        default: throw new SqlError(0, "Unsupported TDS message type " + type);
+                    }
+                } catch (Exception e) when (!(e is IOException) && type != 0x10) {
+                    Program.Log("  message error: " + e); Error(e is SqlError se ? se.Number : 50000, e.Message); Done(0xFD, 0x02, 0);
                 }
                 Flush();
             }
@@ -123,7 +130,6 @@ class Session {
     }
 
     bool Login(byte[] d) {
-        var r = new R(d);
         int packetSize = BitConverter.ToInt32(d, 8);
         string Field(int at) { int off = BitConverter.ToUInt16(d, at), len = BitConverter.ToUInt16(d, at + 2); return Encoding.Unicode.GetString(d, off, len * 2); }
         string user = Field(40), app = Field(48), database = Field(68);
@@ -150,7 +156,7 @@ class Session {
             name = Path.GetFileNameWithoutExtension(f);
             c = new SqliteConnection("Data Source=" + f + ";Mode=ReadWrite;Pooling=False"); c.Open();
         }
-        c.CreateCollation("CI", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), CultureInfo.InvariantCulture, CompareOptions.IgnoreCase));
+        Program.Collation(c);
         c.CreateFunction("__dt", (object v, long dateOnly) => {
             if (v == null || v is DBNull) return null;
             DateTime? d = v is string s ? Values.ParseDate(s) : new DateTime(1900, 1, 1).AddDays(Convert.ToDouble(v, CultureInfo.InvariantCulture));
@@ -165,7 +171,7 @@ class Session {
         c.CreateFunction("DB_NAME", () => db);
         var nh = c.Handle;
         raw.sqlite3_busy_timeout(nh, 30000);
-        if (name == "master") Exec("CREATE TABLE __dbts (v INTEGER); INSERT INTO __dbts VALUES (2000);", nh);
+        if (name == "master") { Exec("CREATE TABLE __dbts (v bigint)", nh); Exec("INSERT INTO __dbts VALUES (2000)", nh); }
         if (tranCount > 0) { try { Exec("ROLLBACK"); } catch { } tranCount = 0; }
         conn?.Dispose(); conn = c; h = nh; db = name;
     }
@@ -177,15 +183,15 @@ class Session {
 
     // ---------- SQLite helpers ----------
     void Exec(string sql, sqlite3 hh = null) {
-        hh ??= h;
-        foreach (var s in sql.Split(';', StringSplitOptions.RemoveEmptyEntries))
-            if (s.Trim().Length > 0) { var st = Prepare(s, hh); try { Step(st, hh); } finally { st.Dispose(); } }
+        hh ??= h; var st = Prepare(sql, hh);
+        try { while (Step(st, hh)) { } } finally { st.Dispose(); }
     }
 
-    sqlite3_stmt Prepare(string sql, sqlite3 hh = null) {
+    sqlite3_stmt Prepare(string sql, sqlite3 hh = null, bool bind = true) {
         hh ??= h;
-        if (raw.sqlite3_prepare_v2(hh, sql, out var st) != 0) throw Fail(hh, sql);
-        for (int i = 1, n = raw.sqlite3_bind_parameter_count(st); i <= n; i++) {
+        if (raw.sqlite3_prepare_v2(hh, sql, out var st, out string tail) != 0) throw Fail(hh, sql);
+        if (!string.IsNullOrWhiteSpace(tail) && tail.Trim() != ";") { st.Dispose(); throw new SqlError(102, "Incorrect syntax near '" + tail.Trim() + "'."); }
+        for (int i = 1, n = bind ? raw.sqlite3_bind_parameter_count(st) : 0; i <= n; i++) {
             string name = raw.sqlite3_bind_parameter_name(st, i).utf8_to_string();
             if (name == null) continue;
             if (!vars.TryGetValue(name, out var v)) { st.Dispose(); throw new SqlError(137, "Must declare the scalar variable \"" + name + "\"."); }
@@ -208,7 +214,7 @@ class Session {
         int rc = raw.sqlite3_step(st);
         if (rc == raw.SQLITE_ROW) return true;
         if (rc == raw.SQLITE_DONE) return false;
-        throw Fail(hh ?? h, null);
+        throw Fail(hh ?? h, raw.sqlite3_sql(st).utf8_to_string());
     }
 
     static object Column(sqlite3_stmt st, int i) => raw.sqlite3_column_type(st, i) switch {
@@ -240,12 +246,17 @@ class Session {
         "@@LANGUAGE" => "'us_english'", _ => "NULL" } };
 
     // ---------- SQL batch ----------
-    void Batch(string sql) {
+    /// <summary>Runs a batch; an error stops it and goes out as an ERROR token (with DONE, outside RPC).</summary>
+    bool Batch(string sql) {
         Program.Log((inProc ? "rpc: " : "batch: ") + sql);
         try {
             foreach (var n in Translator.Parse(Translator.Tokenize(sql))) Run(n);
-        } catch (SqlError e) { Error(e.Number, e.Message); Done(inProc ? 0xFF : 0xFD, 0x02, 0); throw; }
-        catch (Exception e) when (!(e is IOException)) { Error(50000, e.Message); Done(inProc ? 0xFF : 0xFD, 0x02, 0); throw new SqlError(50000, e.Message); }
+            return true;
+        } catch (Exception e) when (!(e is IOException)) {
+            Error(e is SqlError se ? se.Number : 50000, e.Message);
+            if (!inProc) Done(0xFD, 0x02, 0);
+            return false;
+        }
     }
 
     void Run(Node n) {
@@ -273,14 +284,14 @@ class Session {
                 }
                 bulk = (Translator.Unquote(string.Join("", t.Skip(2).Take(o - 2).Select(x => x.S))), cols); DoneStmt(0, false, 0); return;
             }
-            case "INSERT": case "UPDATE": case "MERGE": Dml(X(), a == "INSERT" ? 0xC3 : 0xC5); return;
+            case "INSERT": case "UPDATE": Dml(X(), a == "INSERT" ? 0xC3 : 0xC5); return;
             case "DELETE": {
                 int o = t.FindIndex(x => x.U == "OUTPUT");
                 if (o < 0) { Dml(X(), 0xC4); return; }
                 int into = t.FindIndex(o, x => x.U == "INTO"), wh = t.FindIndex(o, x => x.U == "WHERE");
                 if (wh < 0) wh = t.Count;
                 int from = b == "FROM" ? 2 : 1; string table = X(from, o), where = X(wh);
-                var outToks = t.Skip(o + 1).Take((into < 0 ? wh : into) - o - 1).Where((x, i) => true).ToList();
+                var outToks = t.Skip(o + 1).Take((into < 0 ? wh : into) - o - 1).ToList();
                 for (int i = 0; i + 1 < outToks.Count; i++) if (outToks[i].U == "DELETED" && outToks[i + 1].U == ".") outToks[i] = new Tok(K.Id, table.Trim());
                 string sel = "SELECT " + Translator.Expr(outToks, 0, outToks.Count, c) + " FROM " + table + " " + where;
                 if (into >= 0) { var st = Prepare("INSERT INTO " + X(into + 1, wh) + " " + sel); try { Step(st); } finally { st.Dispose(); } }
@@ -319,7 +330,7 @@ class Session {
                 if (b == "TABLE" && t.Any(x => x.U == "CONSTRAINT" || x.U == "CHECK" || x.U == "NOCHECK")) { DoneStmt(0, false, 0); return; } // constraints not enforced
                 if (b == "TABLE" && W(3) == "ADD") { Exec("ALTER TABLE " + X(2, 3) + " ADD COLUMN " + X(4)); DoneStmt(0, false, 0); return; }
                 break;
-            case "USE": Open(Translator.Unquote(t[1].Name)); EnvStr(1, db, db); return;
+            case "USE": { string old = db; Open(Translator.Unquote(t[1].Name)); EnvStr(1, db, old); return; }
             case "BEGIN": BeginTran(); return;
             case "COMMIT": CommitTran(); return;
             case "ROLLBACK": RollbackTran(b == "TRAN" || b == "TRANSACTION" ? (t.Count > 2 ? t[2].Name : "") : (t.Count > 1 ? t[1].Name : "")); return;
@@ -329,6 +340,7 @@ class Session {
                 double ms = parts.Length >= 3 ? parts[0] * 3600000.0 + parts[1] * 60000.0 + parts[2] * 1000.0 + (parts.Length > 3 ? parts[3] : 0) : 0;
                 Thread.Sleep((int)Math.Min(ms, 10000)); return;
             }
+            case "BACKUP": case "RESTORE": Backup(t); return;
             case "PRINT": case "RETURN": return;
             case "RAISERROR": throw new SqlError(50000, t.Count > 2 ? t[2].S.Trim('\'') : "RAISERROR");
         }
@@ -349,8 +361,8 @@ class Session {
             n = raw.sqlite3_column_count(st);
             if (!fmtOnly) while (Step(st)) { var row = new object[n]; for (int i = 0; i < n; i++) row[i] = Column(st, i); rows.Add(row); }
             for (int i = 0; i < n; i++) {
-                var ty = Translator.FromDecl(raw.sqlite3_column_decltype(st, i).utf8_to_string())
-                      ?? (hints != null && i < hints.Count ? Translator.FromDecl(hints[i]) : null) ?? Infer(rows, i);
+                var ty = (hints != null && i < hints.Count ? Translator.FromDecl(hints[i]) : null)
+                      ?? Translator.FromDecl(raw.sqlite3_column_decltype(st, i).utf8_to_string()) ?? Infer(rows, i);
                 string name = raw.sqlite3_column_name(st, i).utf8_to_string() ?? "";
                 ty.Name = Regex.IsMatch(name, @"^[A-Za-z_@#][\w@#$ ]*$") ? name : "";
                 cols.Add(ty);
@@ -419,8 +431,50 @@ class Session {
         throw new SqlError(2812, "Could not find stored procedure '" + name + "'.");
     }
 
+    /// <summary>BACKUP DATABASE / RESTORE HEADERONLY|FILELISTONLY|DATABASE with DISK = '...': backups are SQLite copies
+    /// (VACUUM INTO) carrying a __backup table with the backup set's header.</summary>
+    void Backup(List<Tok> t) {
+        string Opt(string key) { int i = t.FindIndex(x => x.U == key); return i >= 0 && i + 2 < t.Count && t[i + 1].U == "=" ? t[i + 2].S.Trim('\'').Replace("''", "'") : null; }
+        string file = Opt("DISK") ?? throw new SqlError(102, "Incorrect syntax: DISK = expected.");
+        SqliteConnection Open(string path, string mode) { var c = new SqliteConnection("Data Source=" + path + ";Mode=" + mode + ";Pooling=False"); c.Open(); Program.Collation(c); return c; }
+        void Run(SqliteConnection c, string sql) { using var cmd = c.CreateCommand(); cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
+        string Q(string v) => "'" + (v ?? "").Replace("'", "''") + "'";
+        if (t[0].U == "BACKUP") {
+            string name = Translator.Unquote(t[2].Name), f = Program.DbFile(name) ?? throw new SqlError(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
+            if (File.Exists(file)) File.Delete(file);
+            using (var c = Open(f, "ReadOnly")) Run(c, "VACUUM INTO " + Q(file));
+            using (var c = Open(file, "ReadWrite")) Run(c, "CREATE TABLE __backup AS SELECT " + Q(Opt("NAME")) + " AS BackupName, " + Q(Opt("DESCRIPTION")) + " AS BackupDescription, " + Q(Path.GetFileNameWithoutExtension(f)) + " AS DatabaseName, " + Translator.Now + " AS BackupFinishDate");
+            DoneStmt(0, false, 0); return;
+        }
+        if (!File.Exists(file)) throw new SqlError(3201, "Cannot open backup device '" + file + "'. Operating system error 2(The system cannot find the file specified.).");
+        var row = new object[4];
+        using (var c = Open(file, "ReadOnly")) using (var cmd = c.CreateCommand()) {
+            cmd.CommandText = "SELECT BackupName, BackupDescription, DatabaseName, BackupFinishDate FROM __backup";
+            try { using var rd = cmd.ExecuteReader(); rd.Read(); for (int i = 0; i < 4; i++) row[i] = rd.GetValue(i); }
+            catch (SqliteException) { throw new SqlError(3241, "The media family on device '" + file + "' is incorrectly formed. SQL Server cannot process this media family."); }
+        }
+        switch (t[1].U) {
+            case "HEADERONLY":
+                Rows(new[] { Col("BackupName", "nvarchar(128)"), Col("BackupDescription", "nvarchar(255)"), Col("BackupType", "smallint"), Col("Position", "smallint"), Col("DatabaseName", "nvarchar(128)"), Col("BackupFinishDate", "datetime") },
+                     new[] { new object[] { row[0], row[1], 1L, 1L, row[2], row[3] } });
+                return;
+            case "FILELISTONLY":
+                Rows(new[] { Col("LogicalName", "nvarchar(128)"), Col("PhysicalName", "nvarchar(260)"), Col("Type", "nchar(1)") },
+                     new[] { new object[] { row[2], file, "D" }, new object[] { row[2] + "_log", file, "L" } });
+                return;
+            default: {
+                string name = Translator.Unquote(t[2].Name), f = Program.DbFile(name) ?? Path.Combine(Program.DataDir, name + ".sqlite");
+                if (db.Equals(name, StringComparison.OrdinalIgnoreCase)) throw new SqlError(3101, "Exclusive access could not be obtained because the database is in use.");
+                foreach (var x in new[] { f, f + "-wal", f + "-shm" }) if (File.Exists(x)) File.Delete(x);
+                File.Copy(file, f);
+                using (var c = Open(f, "ReadWrite")) { Run(c, "DROP TABLE __backup"); Run(c, "PRAGMA journal_mode=WAL"); }
+                DoneStmt(0, false, 0); return;
+            }
+        }
+    }
+
     void RefreshDatabases() {
-        Exec("CREATE TEMP TABLE IF NOT EXISTS __databases (name TEXT COLLATE CI, database_id INTEGER); DELETE FROM temp.__databases");
+        Exec("CREATE TEMP TABLE IF NOT EXISTS __databases (name TEXT COLLATE CI, database_id INTEGER)"); Exec("DELETE FROM temp.__databases");
         var names = new[] { "master", "tempdb", "model", "msdb" }.Concat(Program.DbNames()).ToList();
         for (int i = 0; i < names.Count; i++) Exec("INSERT INTO temp.__databases VALUES ('" + names[i].Replace("'", "''") + "', " + (i + 1) + ")");
     }
@@ -432,7 +486,7 @@ class Session {
         using var c = new SqliteConnection("Data Source=" + Path.Combine(Program.DataDir, name + ".sqlite") + ";Mode=ReadWriteCreate;Pooling=False");
         c.Open();
         using var cmd = c.CreateCommand();
-        cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE __dbts (v INTEGER); INSERT INTO __dbts VALUES (2000);";
+        cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE __dbts (v bigint); INSERT INTO __dbts VALUES (2000);";
         cmd.ExecuteNonQuery();
     }
 
@@ -458,7 +512,7 @@ class Session {
         if (!string.IsNullOrEmpty(savepoint)) {
             try { Exec("ROLLBACK TO \"" + savepoint + "\""); return; } catch (SqlError) { }
         }
-        tranCount = 0; if (!raw.sqlite3_get_autocommit(h).Equals(1)) Exec("ROLLBACK");
+        tranCount = 0; if (raw.sqlite3_get_autocommit(h) == 0) Exec("ROLLBACK");
         EnvBin(10, new byte[0], BitConverter.GetBytes(tranId));
     }
 
@@ -489,22 +543,18 @@ class Session {
             }
             if (r.More) r.B(); // batch separator
             inProc = true; vars.Clear();
-            try {
-                if (proc != "#10" && !proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-                    throw new SqlError(2812, "Could not find stored procedure '" + proc + "'.");
-                foreach (var p in ps.Skip(2)) vars[p.name] = Values.ToStore(p.value);
-                Batch((string)ps[0].value);
-                w.B(0x79); w.I32(0);
+            if (proc != "#10" && !proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) {
+                Error(2812, "Could not find stored procedure '" + proc + "'."); Done(0xFE, 0x02, 0); continue;
+            }
+            foreach (var p in ps.Skip(2)) vars[p.name] = Values.ToStore(p.value);
+            if (!Batch((string)ps[0].value)) { Done(0xFE, 0x02, 0); continue; }
+            w.B(0x79); w.I32(0);
                 for (int i = 2; i < ps.Count; i++) {
                     if ((ps[i].status & 1) == 0) continue;
                     var ty = ps[i].type; w.B(0xAC); w.U16(i); w.BVar(ps[i].name); w.B(1); w.I32(ty.UserType); w.U16(0); ty.WriteInfo(w);
                     ty.WriteValue(w, vars.GetValueOrDefault(ps[i].name));
-                }
-                Done(0xFE, 0, 0);
-            } catch (SqlError e) {
-                if (e.Number == 2812) Error(e.Number, e.Message);
-                Done(0xFE, 0x02, 0);
             }
+            Done(0xFE, 0, 0);
         }
         inProc = false;
     }
@@ -529,7 +579,7 @@ class Session {
                 } else if (tok == 0xD1 || tok == 0xD2) {
                     var vals = new object[cols.Count]; byte[] nulls = tok == 0xD2 ? r.Bytes((cols.Count + 7) / 8) : null;
                     for (int i = 0; i < cols.Count; i++) vals[i] = nulls != null && (nulls[i / 8] & (1 << (i % 8))) != 0 ? null : Values.ToStore(cols[i].ReadValue(r, true));
-                    var st = Prepare("INSERT INTO \"" + table + "\" (" + string.Join(", ", cols.Select(c => "\"" + c.Name + "\"")) + ") VALUES (" + string.Join(", ", cols.Select((c, i) => "?" + (i + 1))) + ")");
+                    var st = Prepare(bind: false, sql: "INSERT INTO \"" + table + "\" (" + string.Join(", ", cols.Select(c => "\"" + c.Name + "\"")) + ") VALUES (" + string.Join(", ", cols.Select((c, i) => "?" + (i + 1))) + ")");
                     try { for (int i = 0; i < vals.Length; i++) Bind(st, i + 1, vals[i]); Step(st); } finally { st.Dispose(); }
                     count++;
                 } else break; // DONE

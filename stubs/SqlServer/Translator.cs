@@ -25,7 +25,6 @@ class Node { public List<Tok> T; public Node Then, Else; public List<Node> Block
 /// <summary>Per-statement context for rewrites.</summary>
 class Ctx {
     public Func<string, string> Global = _ => "NULL"; // @@TRANCOUNT etc. as SQL literals
-    public bool NeedDatabases;                         // sys.databases was referenced
 }
 
 static class Translator {
@@ -65,7 +64,7 @@ static class Translator {
 
     // ---------- statement splitting ----------
     static readonly HashSet<string> Starts = new HashSet<string> { "SELECT", "INSERT", "UPDATE", "DELETE", "SET", "IF", "ELSE", "BEGIN", "END",
-        "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "DECLARE", "WAITFOR", "USE", "PRINT", "RETURN", "TRUNCATE", "COMMIT", "ROLLBACK", "SAVE", "GO", "WHILE", "RAISERROR" };
+        "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "DECLARE", "WAITFOR", "USE", "PRINT", "RETURN", "TRUNCATE", "COMMIT", "ROLLBACK", "SAVE", "GO", "WHILE", "RAISERROR", "BACKUP", "RESTORE" };
 
     public static List<Node> Parse(List<Tok> t) {
         int p = 0; var list = new List<Node>();
@@ -104,15 +103,14 @@ static class Translator {
             var k = t[p]; string u = k.U;
             if (u == "(") depth++;
             else if (u == ")") depth--;
-            if (depth == 0 && p > start || (cond && depth == 0)) {
+            if (depth == 0 && (p > start || cond)) {
                 if (u == ";") { p++; break; }
                 if (u == "CASE") cases++;
                 else if (u == "END" && cases > 0) { cases--; r.Add(k); continue; }
-                if (Starts.Contains(u) && (p > start || cond) && IsBoundary(t, p, u, first, cases, seenSet, seenValues)) break;
+                if (Starts.Contains(u) && IsBoundary(t, p, u, first, cases, seenSet, seenValues)) break;
                 if (u == "SET") seenSet = true;
                 if (u == "VALUES" || u == "SELECT") seenValues = true;
             }
-            if (u == "CASE" && depth > 0) { } // counted only at depth 0
             r.Add(k);
         }
         return r;
@@ -139,7 +137,11 @@ static class Translator {
     static readonly HashSet<string> Hints = new HashSet<string> { "NOLOCK", "READUNCOMMITTED", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "NOWAIT", "READPAST",
         "TABLOCK", "TABLOCKX", "XLOCK", "PAGLOCK", "READCOMMITTED", "REPEATABLEREAD", "SERIALIZABLE", "INDEX", "FORCESEEK" };
 
-    public static string Unquote(string name) => name.Trim().Trim('[', ']', '"', '\'').Replace("[dbo].", "").Replace("dbo.", "").Trim('[', ']');
+    /// <summary>The last part of a (possibly quoted, schema-qualified) name: "[dbo].[T]" gives T.</summary>
+    public static string Unquote(string name) {
+        var m = Regex.Match(name.Trim().Trim('\'').Trim(), @"(?:\[([^\]]+)\]|""([^""]+)""|([^.\[\]""\s]+))\s*$");
+        return m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
+    }
 
     static int Match(List<Tok> t, int open, int end) {
         int d = 0;
@@ -153,14 +155,13 @@ static class Translator {
         for (int i = from; i < to; i++) {
             var k = t[i]; string u = k.U;
             string nx = i + 1 < to ? t[i + 1].U : "";
-            if (k.K == K.Id && (u == "DBO" || (k.K == K.QId && k.Name.ToUpperInvariant() == "DBO")) && nx == ".") { i++; continue; }
-            if (k.K == K.QId && k.Name.Equals("dbo", StringComparison.OrdinalIgnoreCase) && nx == ".") { i++; continue; }
+            if ((u == "DBO" || k.K == K.QId && k.Name.Equals("dbo", StringComparison.OrdinalIgnoreCase)) && nx == ".") { i++; continue; }
             if ((u == "SYS" || u == "INFORMATION_SCHEMA") && nx == "." && i + 2 < to) {
                 string obj = t[i + 2].Name.ToUpperInvariant(); i += 2;
                 if (obj == "TABLES" && u == "SYS") sb.Append("(" + UserTables + ")");
                 else if (obj == "TABLES") sb.Append("(SELECT name AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, 'BASE TABLE' AS TABLE_TYPE FROM (" + UserTables + "))");
                 else if (obj == "OBJECTS") sb.Append("(SELECT name AS name, rowid AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' WHEN 'index' THEN 'IX' ELSE 'TR' END AS type FROM sqlite_master WHERE name NOT LIKE 'sqlite\\_%' ESCAPE '\\')");
-                else if (obj == "DATABASES") { c.NeedDatabases = true; sb.Append("(SELECT name, database_id FROM temp.__databases)"); }
+                else if (obj == "DATABASES") { sb.Append("(SELECT name, database_id FROM temp.__databases)"); }
                 else if (obj == "FN_MY_PERMISSIONS") { i = Match(t, i + 1, to); sb.Append("(SELECT 'server' AS entity_name, '' AS subentity_name, 'CREATE ANY DATABASE' AS permission_name)"); }
                 else throw new SqlError(208, "Invalid object name '" + u.ToLowerInvariant() + "." + t[i].Name + "'.");
                 sb.Append(' '); continue;
@@ -182,7 +183,7 @@ static class Translator {
                     case "LEN": sb.Append("LENGTH"); continue;
                     case "SUBSTRING": sb.Append("SUBSTR"); continue;
                     case "IDENT_CURRENT": case "OBJECT_ID": {
-                        int m = Match(t, i + 1, to); string name = Unquote(Unquote(t[i + 2].S.Trim('\'')));
+                        int m = Match(t, i + 1, to); string name = Unquote(t[i + 2].S);
                         sb.Append(u == "OBJECT_ID" ? "(SELECT rowid FROM sqlite_master WHERE name = '" + name.Replace("'", "''") + "' COLLATE NOCASE) "
                             : "(SELECT IFNULL((SELECT seq FROM sqlite_sequence WHERE name = '" + name.Replace("'", "''") + "' COLLATE NOCASE), 1)) ");
                         i = m; continue;
@@ -243,6 +244,7 @@ static class Translator {
             if (i == t.Count || d < 0 || (d == 0 && (u == "," || u == "FROM" || u == "UNION" || u == "WHERE" || u == "ORDER" || u == "GROUP" || u == "INTO" || u == ";"))) {
                 string h = null; string f = W(t, itemStart);
                 if (i - itemStart == 1 && t[itemStart].U == "*" || (i - itemStart >= 3 && t[i - 1].U == "*" && t[i - 2].U == ".")) break; // star: stop
+                if (t[itemStart].S.Equals("@@DBTS", StringComparison.OrdinalIgnoreCase) && i - itemStart <= 3) h = "rowversion";
                 if ((f == "CAST" || f == "CONVERT" || f == "COUNT" || f == "TRY_CAST" || f == "TRY_CONVERT") && W(t, itemStart + 1) == "(") {
                     int m = Match(t, itemStart + 1, i);
                     bool aliasOnly = m + 1 >= i || (W(t, m + 1) == "AS" && m + 3 >= i) || m + 2 >= i;
@@ -339,7 +341,7 @@ static class Translator {
     // ---------- declared type -> TDS type ----------
     public static TdsType FromDecl(string decl) {
         if (string.IsNullOrEmpty(decl)) return null;
-        if (decl == "INTEGER") { var id = TdsType.Of(0x26, 4); id.Flags = 0x10; return id; } // identity column
+        if (decl == "INTEGER") { var id = TdsType.Of(0x26, 4); id.Flags = 0x11; return id; } // identity column
         var m = Regex.Match(decl.ToLowerInvariant().Trim(), @"^([a-z0-9_ ]+?)\s*(?:\(\s*(-?\d+|max)\s*(?:,\s*(\d+))?\s*\))?$");
         if (!m.Success) return null;
         string b = m.Groups[1].Value; int n = m.Groups[2].Success ? (m.Groups[2].Value == "max" ? -1 : int.Parse(m.Groups[2].Value)) : 0;
