@@ -101,6 +101,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK
                 // Sets a process-wide location filter in the SQL driver, which then applies to
                 // every later filtered query, not just this session's.
                 TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(appUser.GenerateFilteredLocationIDs());
+                // Reading the user filled this thread's location cache without the filter; drop it
+                // so later location reads run under the filter.
+                BusinessEntities.BusinessInfo.LocationPersistence.KillInstance();
             }
         }        
 
