@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
 using TORSATRA.SnapSchedulePremium.SDK;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.Exceptions;
 using Xunit;
 
@@ -22,6 +28,226 @@ namespace Scheduling.SDK.Tests
             Assert.Equal(5.903, session.Version);
             session.CloseDatabase();
             Assert.Throws<DatabaseOperationException>(() => session.CloseDatabase());
+        }
+
+        private static Location NewLocation(string code)
+        {
+            Location location = new Location();
+            location.Code = code;
+            location.Description = code + " site";
+            location.IsActive = true;
+            return location;
+        }
+
+        private static Employee NewEmployee(string code, Location location)
+        {
+            Employee employee = new Employee();
+            employee.Code = code;
+            employee.Name = code + " name";
+            employee.IsActive = true;
+            employee.EmployeeLocations.Add(new EmployeeLocation(location));
+            return employee;
+        }
+
+        private static object Scalar(string connectionString, string sql)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                return new SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
+        private static Exception Innermost(Exception exception)
+        {
+            while (exception.InnerException != null)
+                exception = exception.InnerException;
+            return exception;
+        }
+
+        // Job 1: an opened session saves, reads back, changes and deletes through its managers.
+        [Fact]
+        public void OpenDatabase_SavesReadsChangesAndDeletesLocations()
+        {
+            int northID, southID;
+            using (Session session = database.Open())
+            {
+                Location north = NewLocation("OPN-N");
+                Location south = NewLocation("OPN-S");
+                north.GeoFenceRadius = 12.5;
+                Assert.True(session.LocationDataManager.SaveLocation(north));
+                Assert.True(session.LocationDataManager.SaveLocation(south));
+                northID = north.ID;
+                southID = south.ID;
+                Assert.NotEqual(0, northID);
+                Assert.NotEqual(northID, southID);
+
+                Location read = session.LocationDataManager.ReadLocation(northID);
+                Assert.Equal(new object[] { "OPN-N", "OPN-N site", 12.5, true }, new object[] { read.Code, read.Description, read.GeoFenceRadius, read.IsActive });
+
+                read.Description = "changed";
+                Assert.True(session.LocationDataManager.SaveLocation(read));
+                south.MarkedForDeletion = true;
+                Assert.True(session.LocationDataManager.SaveLocation(south));
+
+                Assert.Equal(0, session.LocationDataManager.ReadLocation(987654).ID);
+            }
+
+            using (Session session = database.Open())
+            {
+                List<Location> locations = session.LocationDataManager.ReadLocations().Where(l => l.Code.StartsWith("OPN-")).ToList();
+                Assert.Equal(new[] { "OPN-N:changed" }, locations.Select(l => l.Code + ":" + l.Description).ToArray());
+                Assert.Equal(0, session.LocationDataManager.ReadLocation(southID).ID);
+            }
+
+            // The delete is logged through DatabaseUpdateLogPersistence.
+            Assert.Equal(1, Convert.ToInt32(Scalar(database.ConnectionString,
+                "SELECT COUNT(*) FROM DatabaseUpdateLog WHERE TableName = 'Location' AND IsDeleteAction = 1 AND PrimaryKey = " + southID)));
+        }
+
+        // Job 2: ConnectToDatabase sets the connection without the test open and still reads.
+        [Fact]
+        public void ConnectToDatabase_ReadsWhatAnOpenedSessionSaved()
+        {
+            int id;
+            using (Session session = database.Open())
+            {
+                Location location = NewLocation("CON-1");
+                session.LocationDataManager.SaveLocation(location);
+                id = location.ID;
+            }
+
+            using (Session session = new Session())
+            {
+                session.ConnectToDatabase(database.ConnectionString);
+                Assert.Equal("CON-1", session.LocationDataManager.ReadLocation(id).Code);
+                session.DisconnectFromDatabase();
+                Assert.Throws<DatabaseOperationException>(() => session.DisconnectFromDatabase());
+            }
+        }
+
+        // Jobs 1 and 2: the last SoftwareVersionHistory row decides; anything but 5.903 is refused.
+        [Fact]
+        public void OpenAndConnect_RefuseAnyVersionButTheLast5903()
+        {
+            string connectionString = DatabaseFixture.CreateDatabase("V" + Guid.NewGuid().ToString("N"));
+            DatabaseFixture.Execute(connectionString,
+                "INSERT INTO SoftwareVersionHistory (Version, Description, ReleaseDate) VALUES (N'5.902', N'older', '2020-01-01')");
+
+            Session opened = new Session();
+            DatabaseOperationException open = Assert.Throws<DatabaseOperationException>(() => opened.OpenDatabase(connectionString));
+            Assert.IsType<InvalidDatabaseVersionException>(open.InnerException);
+            Assert.Contains("5.902", open.InnerException.Message);
+            opened.Dispose();
+
+            Session connected = new Session();
+            DatabaseOperationException connect = Assert.Throws<DatabaseOperationException>(() => connected.ConnectToDatabase(connectionString));
+            Assert.IsType<InvalidDatabaseVersionException>(connect.InnerException);
+            connected.Dispose();
+
+            // Compared as numbers: a later "5.9030" row is accepted.
+            DatabaseFixture.Execute(connectionString,
+                "INSERT INTO SoftwareVersionHistory (Version, Description, ReleaseDate) VALUES (N'5.9030', N'same', '2021-01-01')");
+            using (Session session = new Session())
+            {
+                session.OpenDatabase(connectionString);
+                session.CloseDatabase();
+            }
+
+            // A database that does not exist fails the test open.
+            using (Session session = new Session())
+            {
+                DatabaseOperationException missing = Assert.Throws<DatabaseOperationException>(
+                    () => session.OpenDatabase(DatabaseFixture.ConnectionStringFor("Missing" + Guid.NewGuid().ToString("N"))));
+                Assert.IsType<DatabaseOperationException>(missing.InnerException);
+            }
+        }
+
+        // Job 3: [AUID=n] in the Application Name limits reads to that app user's locations.
+        [Fact]
+        public void AppUserInApplicationName_FiltersReadsToTheUsersLocations()
+        {
+            int userID;
+            Location east = NewLocation("AU-E"), west = NewLocation("AU-W");
+            Employee eastEmployee, westEmployee;
+            using (Session session = database.Open())
+            {
+                session.LocationDataManager.SaveLocation(east);
+                session.LocationDataManager.SaveLocation(west);
+                eastEmployee = NewEmployee("AUE1", east);
+                westEmployee = NewEmployee("AUW1", west);
+                Assert.True(session.EmployeeDataManager.SaveEmployee(eastEmployee));
+                Assert.True(session.EmployeeDataManager.SaveEmployee(westEmployee));
+
+                foreach (Location location in new[] { east, west })
+                {
+                    Shift shift = new Shift();
+                    shift.Code = "S" + location.Code;
+                    shift.Location = location;
+                    shift.IsActive = true;
+                    shift.StartTime = new TimeSpan(8, 0, 0);
+                    shift.Duration = 480;
+                    Assert.True(session.ShiftDataManager.SaveShift(shift));
+                }
+                foreach (Employee employee in new[] { eastEmployee, westEmployee })
+                {
+                    ToDo toDo = new ToDo();
+                    toDo.Employee = employee;
+                    toDo.Description = "todo " + employee.Code;
+                    toDo.IsActive = true;
+                    Assert.True(session.ToDoDataManager.SaveToDo(toDo));
+                }
+
+                AppUser user = new AppUser();
+                user.Name = "east manager";
+                user.Password = "pw";
+                user.AppUserLocations.Add(new AppUserLocation(east));
+                Assert.True(session.AppUserDataManager.SaveAppUser(user));
+                userID = user.ID;
+                Assert.NotEqual(0, userID);
+
+                // Unfiltered: both sides are seen.
+                Assert.Contains(session.LocationDataManager.ReadLocations(), l => l.Code == "AU-W");
+            }
+
+            try
+            {
+                SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(database.ConnectionString);
+                builder.ApplicationName = "Example[AUID=" + userID + "]";
+                using (Session session = new Session())
+                {
+                    session.OpenDatabase(builder.ConnectionString);
+                    Assert.Equal(new[] { "AU-E" }, session.LocationDataManager.ReadLocations().Where(l => l.Code.StartsWith("AU-")).Select(l => l.Code).ToArray());
+                    Assert.Equal(new[] { "AUE1" }, session.EmployeeDataManager.ReadEmployees().Where(e => e.Code.StartsWith("AU")).Select(e => e.Code).ToArray());
+                    Assert.Equal(new[] { "SAU-E" }, session.ShiftDataManager.ReadShifts().Where(s => s.Code.StartsWith("SAU-")).Select(s => s.Code).ToArray());
+                    Assert.Equal(new[] { "todo AUE1" }, session.ToDoDataManager.ReadToDos().Where(t => t.Description.StartsWith("todo AU")).Select(t => t.Description).ToArray());
+                    Assert.Equal(0, session.EmployeeDataManager.ReadEmployee(westEmployee.ID, false).ID);
+                }
+            }
+            finally
+            {
+                TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(null);
+            }
+        }
+
+        // Job 4: every close path disposes the session; only Dispose may be repeated.
+        [Fact]
+        public void ClosePaths_DisposeTheSession_AndOnlyDisposeRepeats()
+        {
+            Session session = database.Open();
+            session.Dispose();
+            session.Dispose();
+            Assert.Null(session.LocationDataManager);
+            Assert.Throws<DatabaseOperationException>(() => session.CloseDatabase());
+            Assert.Throws<DatabaseOperationException>(() => session.DisconnectFromDatabase());
+            DatabaseOperationException reopen = Assert.Throws<DatabaseOperationException>(() => session.OpenDatabase(database.ConnectionString));
+            Assert.IsType<SessionDisposedException>(reopen.InnerException);
+            DatabaseOperationException reconnect = Assert.Throws<DatabaseOperationException>(() => session.ConnectToDatabase(database.ConnectionString));
+            Assert.IsType<SessionDisposedException>(reconnect.InnerException);
+
+            // A fresh session still works after the others closed.
+            using (Session again = database.Open())
+                Assert.NotNull(again.LocationDataManager.ReadLocations());
         }
     }
 }
