@@ -163,6 +163,8 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        private static readonly DateTime Day = new DateTime(2026, 3, 2);
+
         // Job 3: [AUID=n] in the Application Name limits reads to that app user's locations.
         [Fact]
         public void AppUserInApplicationName_FiltersReadsToTheUsersLocations()
@@ -170,6 +172,7 @@ namespace Scheduling.SDK.Tests
             int userID;
             Location east = NewLocation("AU-E"), west = NewLocation("AU-W");
             Employee eastEmployee, westEmployee;
+            List<int> shiftIDs = new List<int>();
             using (Session session = database.Open())
             {
                 session.LocationDataManager.SaveLocation(east);
@@ -179,18 +182,35 @@ namespace Scheduling.SDK.Tests
                 Assert.True(session.EmployeeDataManager.SaveEmployee(eastEmployee));
                 Assert.True(session.EmployeeDataManager.SaveEmployee(westEmployee));
 
-                foreach (Location location in new[] { east, west })
+                foreach (Employee employee in new[] { eastEmployee, westEmployee })
                 {
                     Shift shift = new Shift();
-                    shift.Code = "S" + location.Code;
-                    shift.Location = location;
+                    shift.Code = "S" + employee.EmployeeLocations[0].Location.Code;
+                    shift.Location = employee.EmployeeLocations[0].Location;
                     shift.IsActive = true;
                     shift.StartTime = new TimeSpan(8, 0, 0);
                     shift.Duration = 480;
                     Assert.True(session.ShiftDataManager.SaveShift(shift));
-                }
-                foreach (Employee employee in new[] { eastEmployee, westEmployee })
-                {
+                    shiftIDs.Add(shift.ID);
+
+                    ShiftAssignment assignment = new ShiftAssignment();
+                    assignment.Shift = shift;
+                    assignment.Employee = employee;
+                    assignment.Date = Day;
+                    Assert.True(session.ShiftAssignmentDataManager.SaveShiftAssignment(assignment));
+
+                    OpenShiftAssignment open = new OpenShiftAssignment();
+                    open.Shift = shift;
+                    open.IsActive = true;
+                    open.RequiredCount = 1;
+                    open.Date = Day;
+                    Assert.True(session.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(open));
+
+                    TimeOffSchedule timeOff = new TimeOffSchedule();
+                    timeOff.Employee = employee;
+                    timeOff.Date = Day.AddDays(1);
+                    Assert.True(session.TimeOffScheduleDataManager.SaveTimeOffSchedule(timeOff));
+
                     ToDo toDo = new ToDo();
                     toDo.Employee = employee;
                     toDo.Description = "todo " + employee.Code;
@@ -222,6 +242,9 @@ namespace Scheduling.SDK.Tests
                     Assert.Equal(new[] { "SAU-E" }, session.ShiftDataManager.ReadShifts().Where(s => s.Code.StartsWith("SAU-")).Select(s => s.Code).ToArray());
                     Assert.Equal(new[] { "todo AUE1" }, session.ToDoDataManager.ReadToDos().Where(t => t.Description.StartsWith("todo AU")).Select(t => t.Description).ToArray());
                     Assert.Equal(0, session.EmployeeDataManager.ReadEmployee(westEmployee.ID, false).ID);
+                    Assert.Equal(new[] { shiftIDs[0] }, session.ShiftAssignmentDataManager.ReadShiftAssignments(Day, Day).Select(a => a.Shift.ID).ToArray());
+                    Assert.Equal(new[] { shiftIDs[0] }, session.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(Day, Day).Select(a => a.Shift.ID).ToArray());
+                    Assert.Equal(new[] { eastEmployee.ID }, session.TimeOffScheduleDataManager.ReadTimeOffSchedules(Day, Day.AddDays(1)).Select(t => t.Employee.ID).ToArray());
                 }
             }
             finally
