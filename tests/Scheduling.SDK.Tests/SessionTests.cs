@@ -206,6 +206,18 @@ namespace Scheduling.SDK.Tests
                     open.Date = Day;
                     Assert.True(session.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(open));
 
+                    ShiftRequirement requirement = new ShiftRequirement();
+                    requirement.Shift = shift;
+                    requirement.Date = Day;
+                    requirement.RequiredCount = 2;
+                    Assert.True(session.ShiftRequirementDataManager.SaveShiftRequirement(requirement));
+
+                    Punch punch = new Punch();
+                    punch.Shift = shift;
+                    punch.Employee = employee;
+                    punch.SnapshotAssignmentDate = Day;
+                    Assert.True(session.PunchDataManager.SavePunch(punch));
+
                     TimeOffSchedule timeOff = new TimeOffSchedule();
                     timeOff.Employee = employee;
                     timeOff.Date = Day.AddDays(1);
@@ -244,6 +256,8 @@ namespace Scheduling.SDK.Tests
                     Assert.Equal(0, session.EmployeeDataManager.ReadEmployee(westEmployee.ID, false).ID);
                     Assert.Equal(new[] { shiftIDs[0] }, session.ShiftAssignmentDataManager.ReadShiftAssignments(Day, Day).Select(a => a.Shift.ID).ToArray());
                     Assert.Equal(new[] { shiftIDs[0] }, session.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(Day, Day).Select(a => a.Shift.ID).ToArray());
+                    Assert.Equal(new[] { shiftIDs[0] }, session.ShiftRequirementDataManager.ReadShiftRequirements(Day, Day).Select(r => r.Shift.ID).ToArray());
+                    Assert.Equal(new[] { shiftIDs[0] }, session.PunchDataManager.ReadPunches(Day, Day).Select(p => p.Shift.ID).ToArray());
                     Assert.Equal(new[] { eastEmployee.ID }, session.TimeOffScheduleDataManager.ReadTimeOffSchedules(Day, Day.AddDays(1)).Select(t => t.Employee.ID).ToArray());
                 }
             }
