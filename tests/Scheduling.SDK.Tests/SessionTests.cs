@@ -154,13 +154,18 @@ namespace Scheduling.SDK.Tests
                 session.CloseDatabase();
             }
 
-            // A database that does not exist fails the test open.
+            // A database that does not exist fails the test open (no client retry of the 4060 login error).
+            string missingDatabase = DatabaseFixture.ConnectionStringFor("Missing" + Guid.NewGuid().ToString("N")) + ";ConnectRetryCount=0";
             using (Session session = new Session())
             {
                 DatabaseOperationException missing = Assert.Throws<DatabaseOperationException>(
-                    () => session.OpenDatabase(DatabaseFixture.ConnectionStringFor("Missing" + Guid.NewGuid().ToString("N"))));
+                    () => session.OpenDatabase(missingDatabase));
                 Assert.IsType<DatabaseOperationException>(missing.InnerException);
             }
+            // Without the test open, the failed version read still refuses it.
+            using (Session session = new Session())
+                Assert.Throws<DatabaseOperationException>(
+                    () => session.ConnectToDatabase(missingDatabase));
         }
 
         private static readonly DateTime Day = new DateTime(2026, 3, 2);
