@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
+using TORSATRA.Framework.SDK;
 using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
@@ -17,6 +19,21 @@ namespace Scheduling.SDK.Tests
         public TimeclockTests(DatabaseFixture database)
         {
             this.database = database;
+        }
+
+        /// <summary>The delete records the persistence classes leave in DatabaseUpdateLog for a table.</summary>
+        private List<int> DeleteLog(string table)
+        {
+            List<int> keys = new List<int>();
+            using (SqlConnection c = new SqlConnection(database.ConnectionString))
+            {
+                c.Open();
+                SqlCommand cmd = new SqlCommand("SELECT PrimaryKey FROM DatabaseUpdateLog WHERE IsDeleteAction = 1 AND TableName = @t ORDER BY ID", c);
+                cmd.Parameters.AddWithValue("@t", table);
+                using (SqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read()) keys.Add(r.GetInt32(0));
+            }
+            return keys;
         }
 
         private static Definition[] Definitions(Session s, DefinitionCategory.CategoryEnum category, params string[] names)
@@ -50,7 +67,10 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 PunchDataManager pm = s.PunchDataManager;
+                Definition late = Definitions(s, DefinitionCategory.CategoryEnum.PunchReason, "Late")[0];
                 Punch a = NewPunch(7, 101, d1, Entry(PunchEntry.Type.PunchOut, d1.AddHours(17), "out"), Entry(PunchEntry.Type.PunchIn, d1.AddHours(9), "in"));
+                a.PunchEntries[1].PunchReason = late;
+                a.PunchEntries[1].IsAdjusted = true;
                 Punch b = NewPunch(8, 102, d2, Entry(PunchEntry.Type.PunchIn, d2.AddHours(8), "b-in"));
                 Punch c = NewPunch(7, 102, d3, Entry(PunchEntry.Type.PunchIn, d3.AddHours(6), "c-in"), Entry(PunchEntry.Type.PunchOut, d3.AddHours(8).AddMinutes(30), "c-out"));
                 Assert.True(pm.SavePunch(a));
@@ -74,6 +94,8 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("dev-in", rin.DeviceIdentifier);
                 Assert.Equal(1.5, rin.DeviceLatitude);
                 Assert.Equal(-2.25, rin.DeviceLongitude);
+                Assert.Equal(new object[] { "Late", true, DateRange.DateToDaysOffset(d1), a.ID }, new object[] { rin.PunchReason.Description, rin.IsAdjusted, rin.DateOffset, rin.PunchID });
+                Assert.False(ra.FindPunchEntry(PunchEntry.Type.PunchOut).IsAdjusted);
                 Assert.Equal(480, ra.CalculateWorkDuration());
                 Assert.Equal("out", ra.FindLastPunchEntry().Notes);
                 Assert.Equal(0, week[1].CalculateWorkDuration());
@@ -83,15 +105,19 @@ namespace Scheduling.SDK.Tests
                 Dictionary<int, Shift> shifts = new Dictionary<int, Shift> { { 8, new Shift(8) { Code = "S8" } } };
                 Punch rb = pm.ReadPunches(d1, d3, shifts, null).Single(p => p.ID == b.ID);
                 Assert.Same(shifts[8], rb.Shift);
+                Dictionary<int, Employee> employees = new Dictionary<int, Employee> { { 101, new Employee(101) } };
+                Assert.Same(employees[101], pm.ReadPunches(d1, d1, null, employees).Single().Employee);
                 Assert.Empty(pm.ReadPunches(d2.AddDays(1), d3.AddDays(-1)));
 
-                // change: add a punch out to b, move c's punch out, delete c's punch in
+                // change: move b to d3 and add a punch out, change c's punch out, delete c's punch in
                 Punch eb = pm.ReadPunch(b.ID);
                 Assert.Equal(new[] { "b-in" }, eb.PunchEntries.Select(e => e.Notes));
                 eb.PunchEntries.Add(Entry(PunchEntry.Type.PunchOut, d2.AddHours(12), "b-out"));
                 eb.SnapshotAssignmentDuration = 240;
+                eb.SnapshotAssignmentDate = d3;
                 Assert.True(pm.SavePunch(eb));
                 Punch ec = pm.ReadPunch(c.ID);
+                int cIn = ec.FindPunchEntry(PunchEntry.Type.PunchIn).ID, cOut = ec.FindPunchEntry(PunchEntry.Type.PunchOut).ID;
                 ec.FindPunchEntry(PunchEntry.Type.PunchIn).MarkedForDeletion = true;
                 ec.FindPunchEntry(PunchEntry.Type.PunchOut).Notes = "late";
                 Assert.True(pm.SavePunch(ec));
@@ -99,6 +125,8 @@ namespace Scheduling.SDK.Tests
                 Punch rb2 = pm.ReadPunch(b.ID);
                 Assert.Equal(240, rb2.SnapshotAssignmentDuration);
                 Assert.Equal(240, rb2.CalculateWorkDuration());
+                Assert.Equal(new[] { "b-in", "b-out" }, pm.ReadPunches(d3, d3).Single(p => p.ID == b.ID).PunchEntries.Select(e => e.Notes));
+                Assert.Equal(new[] { a.ID }, pm.ReadPunches(d1, d2).Select(p => p.ID));
                 Punch rc2 = pm.ReadPunch(c.ID);
                 Assert.Equal(new[] { "late" }, rc2.PunchEntries.Select(e => e.Notes));
                 Assert.Null(rc2.FindPunchEntry(PunchEntry.Type.PunchIn));
@@ -108,6 +136,8 @@ namespace Scheduling.SDK.Tests
                 Assert.True(pm.SavePunch(rc2));
                 Assert.Equal(new[] { a.ID, b.ID }, pm.ReadPunches(d1, d3).Select(p => p.ID));
                 Assert.Equal(0, pm.ReadPunch(c.ID).ID);
+                Assert.Equal(new[] { cIn, cOut }, DeleteLog("PunchEntry"));
+                Assert.Equal(new[] { c.ID }, DeleteLog("Punch"));
             }
         }
 
@@ -152,6 +182,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(before + 2, rm.ReadTimeOffReasons().Count);
                 Assert.False(rm.ReadTimeOffReasonDictionary().ContainsKey(jury.ID));
                 Assert.Equal(0, rm.ReadTimeOffReason("JURY").ID);
+                Assert.Equal(new[] { jury.ID }, DeleteLog("TimeOffReason"));
             }
         }
 
@@ -201,6 +232,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(450, rb2.EffectiveDuration);
                 Assert.Equal(new[] { "a", "b2" }, sm.ReadTimeOffSchedules(d1, d3).Select(t => t.Notes));
                 Assert.Equal(0, sm.ReadTimeOffSchedule(c.ID).ID);
+                Assert.Equal(new[] { c.ID }, DeleteLog("TimeOffSchedule"));
             }
         }
 
@@ -248,6 +280,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("b2", rb2.Notes);
                 Assert.Equal(new[] { "b2", "c" }, qm.ReadTimeOffRequests(d1, d3).Select(t => t.Notes));
                 Assert.Equal(0, qm.ReadTimeOffRequest(a.ID).ID);
+                Assert.Equal(new[] { a.ID }, DeleteLog("TimeOffRequest"));
             }
         }
 
@@ -285,6 +318,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("<x2/>", rx2.FileData);
                 Assert.Equal(before + 1, rm.ReadReportTemplates().Count);
                 Assert.False(rm.ReadReportTemplateDictionary().ContainsKey(y.ID));
+                Assert.Equal(new[] { y.ID }, DeleteLog("ReportTemplate"));
             }
         }
     }
