@@ -88,7 +88,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(new TimeSpan(9, 0, 0), ra.SnapshotAssignmentStartTime);
                 Assert.Equal(480, ra.SnapshotAssignmentDuration);
                 Assert.False(ra.IsDirty);
-                Assert.Equal(new[] { "out", "in" }, ra.PunchEntries.Select(e => e.Notes));
+                Assert.Equal(new[] { "out", "in" }, ra.PunchEntries.OrderBy(e => e.ID).Select(e => e.Notes));
                 PunchEntry rin = ra.FindPunchEntry(PunchEntry.Type.PunchIn);
                 Assert.Equal(d1.AddHours(9), rin.PunchDate);
                 Assert.Equal("dev-in", rin.DeviceIdentifier);
@@ -125,7 +125,7 @@ namespace Scheduling.SDK.Tests
                 Punch rb2 = pm.ReadPunch(b.ID);
                 Assert.Equal(240, rb2.SnapshotAssignmentDuration);
                 Assert.Equal(240, rb2.CalculateWorkDuration());
-                Assert.Equal(new[] { "b-in", "b-out" }, pm.ReadPunches(d3, d3).Single(p => p.ID == b.ID).PunchEntries.Select(e => e.Notes));
+                Assert.Equal(new[] { "b-in", "b-out" }, pm.ReadPunches(d3, d3).Single(p => p.ID == b.ID).PunchEntries.OrderBy(e => e.ID).Select(e => e.Notes));
                 Assert.Equal(new[] { a.ID }, pm.ReadPunches(d1, d2).Select(p => p.ID));
                 Punch rc2 = pm.ReadPunch(c.ID);
                 Assert.Equal(new[] { "late" }, rc2.PunchEntries.Select(e => e.Notes));
@@ -319,6 +319,174 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(before + 1, rm.ReadReportTemplates().Count);
                 Assert.False(rm.ReadReportTemplateDictionary().ContainsKey(y.ID));
                 Assert.Equal(new[] { y.ID }, DeleteLog("ReportTemplate"));
+            }
+        }
+
+        [Fact]
+        public void Punch_WorkDuration_PairsInWithNextOut_SkipsDeleted_FiltersAndForcesPunchOut()
+        {
+            DateTime d = new DateTime(2026, 7, 1);
+            PunchEntry lastOut = Entry(PunchEntry.Type.PunchOut, d.AddHours(17.25), "out3");
+            Punch p = NewPunch(1, 1, d,
+                Entry(PunchEntry.Type.PunchOut, d.AddHours(12.5), "stray-out"),
+                Entry(PunchEntry.Type.PunchIn, d.AddHours(8.5), "in-again"),
+                lastOut,
+                Entry(PunchEntry.Type.PunchIn, d.AddHours(8), "in1"),
+                Entry(PunchEntry.Type.PunchOut, d.AddHours(12), "out1"),
+                Entry(PunchEntry.Type.PunchIn, d.AddHours(13), "in2"),
+                Entry(PunchEntry.Type.PunchOut, d.AddHours(17), "out2-deleted"));
+            p.PunchEntries[6].MarkedForDeletion = true;
+
+            // 8:00-12:00 (second punch in and lone punch out ignored) + 13:00-17:15
+            Assert.Equal(240 + 255, p.CalculateWorkDuration());
+            List<DateRange> ranges = new List<DateRange>();
+            Assert.Equal(60 + 60, p.CalculateWorkDuration(ranges, d.AddHours(11), d.AddHours(14)));
+            Assert.Equal(new[] { d.AddHours(11), d.AddHours(12), d.AddHours(13), d.AddHours(14) },
+                ranges.SelectMany(r => new[] { r.StartDate, r.EndDate }));
+            Assert.Equal(0, p.CalculateWorkDuration(d.AddHours(12), d.AddHours(13)));
+            Assert.Equal("stray-out", p.FindPunchEntry(PunchEntry.Type.PunchOut).Notes);
+            Assert.Same(lastOut, p.FindLastPunchEntry());
+            Assert.True(p.IsPunchedOut);
+
+            // with the last punch out gone the second pair is open: a forced punch out at 16:00 closes it
+            lastOut.MarkedForDeletion = true;
+            Assert.Equal(240, p.CalculateWorkDuration());
+            Assert.Equal(240 + 180, p.CalculateWorkDuration(d.AddHours(16)));
+            Assert.Equal("in2", p.FindLastPunchEntry().Notes);
+            Assert.False(p.IsPunchedOut);
+            Assert.Equal(7, p.PunchEntries.Count);
+        }
+
+        [Fact]
+        public void TimeOff_OvernightAndAllDaySpans_SurviveSaveAndRead()
+        {
+            DateTime d = new DateTime(2026, 8, 3);
+            using (Session s = database.Open())
+            {
+                TimeOffReason reason = Reason("SPAN", 1, true, 465);
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(reason));
+
+                TimeOffSchedule sched = new TimeOffSchedule(new Employee(401), reason) { Date = d };
+                TimeOffRequest req = new TimeOffRequest(new Employee(401), reason) { Date = d };
+                Assert.True(sched.IsAllDay && req.IsAllDay);
+                Assert.Equal(new[] { 1440, 465, 1440, 465 }, new[] { sched.Duration, sched.EffectiveDuration, req.Duration, req.EffectiveDuration });
+                sched.StartTime = req.StartTime = new TimeSpan(22, 0, 0);
+                sched.EndTime = req.EndTime = new TimeSpan(6, 15, 0);
+                Assert.True(s.TimeOffScheduleDataManager.SaveTimeOffSchedule(sched));
+                Assert.True(s.TimeOffRequestDataManager.SaveTimeOffRequest(req));
+
+                TimeOffSchedule rs = s.TimeOffScheduleDataManager.ReadTimeOffSchedule(sched.ID);
+                TimeOffRequest rq = s.TimeOffRequestDataManager.ReadTimeOffRequest(req.ID);
+                Assert.Equal(new object[] { new TimeSpan(22, 0, 0), 495, new TimeSpan(1, 6, 15, 0), false, 495 },
+                    new object[] { rs.StartTime, rs.Duration, rs.EndTime, rs.IsAllDay, rs.EffectiveDuration });
+                Assert.Equal(new object[] { new TimeSpan(22, 0, 0), 495, new TimeSpan(1, 6, 15, 0), false, 495 },
+                    new object[] { rq.StartTime, rq.Duration, rq.EndTime, rq.IsAllDay, rq.EffectiveDuration });
+
+                rs.IsAllDay = true;
+                rq.IsAllDay = true;
+                Assert.True(s.TimeOffScheduleDataManager.SaveTimeOffSchedule(rs));
+                Assert.True(s.TimeOffRequestDataManager.SaveTimeOffRequest(rq));
+                rs = s.TimeOffScheduleDataManager.ReadTimeOffSchedule(sched.ID);
+                rq = s.TimeOffRequestDataManager.ReadTimeOffRequest(req.ID);
+                Assert.Equal(new object[] { TimeSpan.Zero, 1440, true, 465 }, new object[] { rs.StartTime, rs.Duration, rs.IsAllDay, rs.EffectiveDuration });
+                Assert.Equal(new object[] { TimeSpan.Zero, 1440, true, 465 }, new object[] { rq.StartTime, rq.Duration, rq.IsAllDay, rq.EffectiveDuration });
+
+                rq.IsAllDay = false;
+                Assert.Equal(new object[] { new TimeSpan(8, 0, 0), 540 }, new object[] { rq.StartTime, rq.Duration });
+            }
+        }
+
+        [Fact]
+        public void LocationFilter_LimitsPunchesAndTimeOffSchedulesToEmployeesAndShiftsOfTheLocations()
+        {
+            DateTime d = new DateTime(2026, 9, 7);
+            using (SqlConnection c = new SqlConnection(database.ConnectionString))
+            {
+                c.Open();
+                new SqlCommand("INSERT INTO Shift (Code, LocationID, ApplicableDayMask, IsActive, GeoFenceLatitude, GeoFenceLongitude, GeoFenceRadius) VALUES ('L1', 1, 127, 1, 0, 0, 0); " +
+                    "INSERT INTO Shift (Code, LocationID, ApplicableDayMask, IsActive, GeoFenceLatitude, GeoFenceLongitude, GeoFenceRadius) VALUES ('L2', 2, 127, 1, 0, 0, 0); " +
+                    "INSERT INTO EmployeeLocation (EmployeeID, LocationID, IsHome) VALUES (501, 1, 1); INSERT INTO EmployeeLocation (EmployeeID, LocationID, IsHome) VALUES (502, 2, 1); " +
+                    "INSERT INTO EmployeeLocation (EmployeeID, LocationID, IsHome) VALUES (503, 1, 1); INSERT INTO EmployeeLocation (EmployeeID, LocationID, IsHome) VALUES (503, 2, 0)", c).ExecuteNonQuery();
+            }
+            using (Session s = database.Open())
+            {
+                int l1 = s.ShiftDataManager.ReadShifts().Single(x => x.Code == "L1").ID, l2 = s.ShiftDataManager.ReadShifts().Single(x => x.Code == "L2").ID;
+                TimeOffReason reason = Reason("LOC", 1, true, 480);
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(reason));
+                Punch[] punches = { NewPunch(l1, 501, d), NewPunch(l2, 502, d), NewPunch(l1, 503, d), NewPunch(l1, 502, d), NewPunch(l2, 503, d), NewPunch(l1, 504, d) };
+                foreach (Punch p in punches)
+                {
+                    p.PunchEntries.Add(Entry(PunchEntry.Type.PunchIn, d.AddHours(9), "e" + p.Employee.ID));
+                    Assert.True(s.PunchDataManager.SavePunch(p));
+                }
+                foreach (int employeeID in new[] { 501, 502, 503, 504 })
+                    Assert.True(s.TimeOffScheduleDataManager.SaveTimeOffSchedule(new TimeOffSchedule(new Employee(employeeID), reason) { Date = d.AddDays(1) }));
+
+                try
+                {
+                    TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(new List<int> { 1 });
+                    List<Punch> read = s.PunchDataManager.ReadPunches(d, d).OrderBy(p => p.ID).ToList();
+                    Assert.Equal(new[] { punches[0].ID, punches[2].ID }, read.Select(p => p.ID));
+                    Assert.Equal(new[] { "e501", "e503" }, read.Select(p => p.PunchEntries.Single().Notes));
+                    Assert.Equal(new[] { 501, 503 }, s.TimeOffScheduleDataManager.ReadTimeOffSchedules(d, d.AddDays(1)).Select(t => t.Employee.ID).OrderBy(x => x));
+
+                    TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(new List<int> { 1, 2 });
+                    Assert.Equal(new[] { 501, 502, 503, 502, 503 }, s.PunchDataManager.ReadPunches(d, d).OrderBy(p => p.ID).Select(p => p.Employee.ID));
+                    Assert.Equal(new[] { 501, 502, 503 }, s.TimeOffScheduleDataManager.ReadTimeOffSchedules(d, d.AddDays(1)).Select(t => t.Employee.ID).OrderBy(x => x));
+                }
+                finally
+                {
+                    TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(null);
+                }
+                Assert.Equal(6, s.PunchDataManager.ReadPunches(d, d).Count);
+            }
+        }
+
+        [Fact]
+        public void CachedReasonsAndTemplates_PickUpChangesSavedOnAnotherThread()
+        {
+            using (Session s = database.Open())
+            {
+                TimeOffReason keep = Reason("CKEEP", 1, true, 480), gone = Reason("CGONE", 2, true, 480);
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(keep));
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(gone));
+                ReportTemplate template = new ReportTemplate(Definitions(s, DefinitionCategory.CategoryEnum.TemplateType, "Cached")[0]) { Name = "Cached", Description = "c" };
+                Assert.True(s.ReportDataManager.SaveReportTemplate(template));
+                // fill this thread's caches
+                Assert.Equal("CKEEP desc", s.TimeOffReasonDataManager.ReadTimeOffReason(keep.ID).Description);
+                Assert.True(s.TimeOffReasonDataManager.ReadTimeOffReasonDictionary().ContainsKey(gone.ID));
+                Assert.Equal("Cached", s.ReportDataManager.ReadReportTemplate(template.ID).Name);
+
+                Exception failure = null;
+                System.Threading.Thread other = new System.Threading.Thread(() =>
+                {
+                    try
+                    {
+                        using (Session t = database.Open())
+                        {
+                            TimeOffReason r = t.TimeOffReasonDataManager.ReadTimeOffReason(keep.ID);
+                            r.Description = "changed elsewhere";
+                            Assert.True(t.TimeOffReasonDataManager.SaveTimeOffReason(r));
+                            TimeOffReason g = t.TimeOffReasonDataManager.ReadTimeOffReason(gone.ID);
+                            g.MarkedForDeletion = true;
+                            Assert.True(t.TimeOffReasonDataManager.SaveTimeOffReason(g));
+                            ReportTemplate rt = t.ReportDataManager.ReadReportTemplate(template.ID);
+                            rt.Name = "Renamed";
+                            Assert.True(t.ReportDataManager.SaveReportTemplate(rt));
+                        }
+                    }
+                    catch (Exception e) { failure = e; }
+                });
+                other.Start();
+                other.Join();
+                Assert.Null(failure);
+
+                // the update-time log is polled at most every 3 seconds
+                System.Threading.Thread.Sleep(3200);
+                Assert.Equal("changed elsewhere", s.TimeOffReasonDataManager.ReadTimeOffReason(keep.ID).Description);
+                Assert.False(s.TimeOffReasonDataManager.ReadTimeOffReasonDictionary().ContainsKey(gone.ID));
+                Assert.Equal(0, s.TimeOffReasonDataManager.ReadTimeOffReason("CGONE").ID);
+                Assert.Equal("Renamed", s.ReportDataManager.ReadReportTemplate(template.ID).Name);
             }
         }
     }
