@@ -108,6 +108,10 @@ namespace Scheduling.SDK.Tests
                 Dictionary<int, Employee> employees = new Dictionary<int, Employee> { { 101, new Employee(101) } };
                 Assert.Same(employees[101], pm.ReadPunches(d1, d1, null, employees).Single().Employee);
                 Assert.Empty(pm.ReadPunches(d2.AddDays(1), d3.AddDays(-1)));
+                Punch unsaved = NewPunch(9, 109, d2.AddDays(2), Entry(PunchEntry.Type.PunchIn, d2.AddDays(2), "never"));
+                unsaved.MarkedForDeletion = true;
+                Assert.True(pm.SavePunch(unsaved));
+                Assert.Equal(new[] { 0, 0 }, new[] { unsaved.ID, unsaved.PunchEntries[0].ID });
 
                 // change: move b to d3 and add a punch out, change c's punch out, delete c's punch in
                 Punch eb = pm.ReadPunch(b.ID);
