@@ -174,14 +174,14 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(before + 3, all.Count);
                 Assert.Equal("JURY", all[jury.ID].Code);
 
-                r.Description = "Sick leave";
+                r.Description = "Sick leave – Zoë ☕";
                 r.IsPaid = true;
                 Assert.True(rm.SaveTimeOffReason(r));
                 jury.MarkedForDeletion = true;
                 Assert.True(rm.SaveTimeOffReason(jury));
 
                 TimeOffReason r2 = rm.ReadTimeOffReason("SICK");
-                Assert.Equal("Sick leave", r2.Description);
+                Assert.Equal("Sick leave – Zoë ☕", r2.Description);
                 Assert.True(r2.IsPaid);
                 Assert.Equal(before + 2, rm.ReadTimeOffReasons().Count);
                 Assert.False(rm.ReadTimeOffReasonDictionary().ContainsKey(jury.ID));
@@ -296,13 +296,13 @@ namespace Scheduling.SDK.Tests
                 ReportDataManager rm = s.ReportDataManager;
                 int before = rm.ReadReportTemplates().Count;
                 Definition[] types = Definitions(s, DefinitionCategory.CategoryEnum.TemplateType, "Schedule", "Roster");
-                ReportTemplate x = new ReportTemplate(types[0]) { Name = "Weekly", Description = "Week view", IsDefault = true, FileData = "<x/>", DefaultFileData = "<dx/>" };
+                ReportTemplate x = new ReportTemplate(types[0]) { Name = "Weekly", Description = "Week view", IsDefault = true, FileData = "<x>Zoë ☕ 日本</x>", DefaultFileData = "<dx/>" };
                 ReportTemplate y = new ReportTemplate(types[1]) { Name = "Daily", Description = "Day view", IsActive = false, FileData = new string('z', 5000) };
                 Assert.True(rm.SaveReportTemplate(x));
                 Assert.True(rm.SaveReportTemplate(y));
 
                 ReportTemplate rx = rm.ReadReportTemplate(x.ID);
-                Assert.Equal(new object[] { "Weekly", "Week view", types[0].ID, true, true, "<x/>", "<dx/>", false },
+                Assert.Equal(new object[] { "Weekly", "Week view", types[0].ID, true, true, "<x>Zoë ☕ 日本</x>", "<dx/>", false },
                     new object[] { rx.Name, rx.Description, rx.TemplateType.ID, rx.IsActive, rx.IsDefault, rx.FileData, rx.DefaultFileData, rx.IsDirty });
                 Dictionary<int, ReportTemplate> all = rm.ReadReportTemplateDictionary();
                 Assert.Equal(before + 2, all.Count);
