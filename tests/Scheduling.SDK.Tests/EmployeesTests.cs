@@ -129,5 +129,90 @@ namespace Scheduling.SDK.Tests
                 Assert.Empty(none.EmployeeSkills);
             }
         }
+
+        [Fact]
+        public void SaveLocation_WithContactAndCustomInfo_ReadsBackChangeAndDeletion()
+        {
+            int eastID, westID;
+            using (Session s = database.Open())
+            {
+                Location east = new Location { Code = "EAST", Description = "East side", IPAddresses = "10.0.0.1", GeoFenceLatitude = 59.91, GeoFenceLongitude = 10.75, GeoFenceRadius = 150, Notes = "dock", IsActive = false };
+                east.ContactInfo.Address = "1 Quay";
+                east.ContactInfo.WorkPhone = "555-0101";
+                east.CustomInfo.CustomNumber1 = 2.5;
+                east.CustomInfo.CustomCheckBox2 = true;
+                Location west = new Location { Code = "WEST", Description = "West side" };
+                west.ContactInfo.City = "Bergen";
+                Assert.True(s.LocationDataManager.SaveLocation(east));
+                Assert.True(s.LocationDataManager.SaveLocation(west));
+                eastID = east.ID;
+                westID = west.ID;
+            }
+            using (Session s = database.Open())
+            {
+                Location e = s.LocationDataManager.ReadLocation(eastID);
+                Assert.Equal(new object[] { "EAST", "East side", "10.0.0.1", 59.91, 10.75, 150.0, "dock", false, "1 Quay", "555-0101", 2.5, true },
+                    new object[] { e.Code, e.Description, e.IPAddresses, e.GeoFenceLatitude, e.GeoFenceLongitude, e.GeoFenceRadius, e.Notes, e.IsActive, e.ContactInfo.Address, e.ContactInfo.WorkPhone, e.CustomInfo.CustomNumber1, e.CustomInfo.CustomCheckBox2 });
+                Assert.Equal(new[] { "EAST:", "WEST:Bergen" }, s.LocationDataManager.ReadLocations().Select(l => l.Code + ":" + l.ContactInfo.City).OrderBy(c => c));
+                e.Description = "East wing";
+                e.ContactInfo.WorkPhone = "555-0199";
+                Assert.True(s.LocationDataManager.SaveLocation(e));
+                Location w = s.LocationDataManager.ReadLocation(westID);
+                w.MarkedForDeletion = true;
+                Assert.True(s.LocationDataManager.SaveLocation(w));
+            }
+            using (Session s = database.Open())
+            {
+                Location e = s.LocationDataManager.ReadLocation(eastID);
+                Assert.Equal(new object[] { "East wing", "555-0199", "1 Quay" }, new object[] { e.Description, e.ContactInfo.WorkPhone, e.ContactInfo.Address });
+                Assert.Equal(new[] { eastID }, s.LocationDataManager.ReadLocations().Select(l => l.ID));
+                Assert.Equal(0, s.LocationDataManager.ReadLocation(westID).ID);
+                Assert.Equal(0, s.LocationDataManager.ReadLocation(9999).ID);
+            }
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM ContactInfo WHERE City = 'Bergen'"));
+        }
+
+        [Fact]
+        public void SaveDefinitionCategory_AddChangeDelete_ReadsBackSortedDefinitions()
+        {
+            int categoryID;
+            using (Session s = database.Open())
+            {
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
+                Assert.Equal(new object[] { "Position", "S", 0 }, new object[] { dc.Category, dc.CategoryType, dc.Definitions.Count });
+                dc.Definitions.Add(new Definition { Description = "Manager", ShortDescription = "MGR", DisplayOrder = 2, Value1 = "v1", ColorValue = 255 });
+                dc.Definitions.Add(new Definition { Description = "Clerk", ShortDescription = "CLK", DisplayOrder = 1 });
+                dc.Definitions.Add(new Definition { Description = "Cashier", ShortDescription = "CSH", DisplayOrder = 2 });
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(dc));
+                categoryID = dc.ID;
+                Assert.True(dc.Definitions.All(d => d.ID != 0 && d.DefinitionCategoryID == categoryID));
+            }
+            using (Session s = database.Open())
+            {
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(categoryID);
+                Assert.Equal(new[] { "Clerk", "Cashier", "Manager" }, dc.Definitions.Select(d => d.Description));
+                Definition mgr = dc.FindDefinition("MGR");
+                Assert.Equal(new object[] { "v1", 255, true }, new object[] { mgr.Value1, mgr.ColorValue, mgr.IsActive });
+                mgr.Description = "Boss";
+                mgr.DisplayOrder = 0;
+                dc.FindDefinition("CLK").MarkedForDeletion = true;
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(dc));
+            }
+            using (Session s = database.Open())
+            {
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
+                Assert.Equal(new[] { "Boss", "Cashier" }, dc.Definitions.Select(d => d.Description));
+                Assert.Empty(s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Team).Definitions);
+            }
+        }
+
+        private long Count(string sql)
+        {
+            using (var connection = new System.Data.SqlClient.SqlConnection(database.ConnectionString))
+            {
+                connection.Open();
+                return Convert.ToInt64(new System.Data.SqlClient.SqlCommand(sql, connection).ExecuteScalar());
+            }
+        }
     }
 }
