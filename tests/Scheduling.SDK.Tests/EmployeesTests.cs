@@ -206,6 +206,152 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        [Fact]
+        public void Picture_IsReadOnlyWhenAsked_ReplacedInPlace_AndDeletedWithEmployee()
+        {
+            int id, pictureID;
+            using (Session s = database.Open())
+            {
+                Employee cy = new Employee { Code = "P1", Name = "Cy" };
+                cy.PictureInfo.Picture = new Bitmap(4, 3);
+                cy.PictureInfo.IsLoaded = true;
+                Assert.True(s.EmployeeDataManager.SaveEmployee(cy));
+                id = cy.ID;
+                pictureID = cy.PictureInfo.ID;
+                Assert.NotEqual(0, pictureID);
+            }
+            using (Session s = database.Open())
+            {
+                Employee plain = s.EmployeeDataManager.ReadEmployees().Single(e => e.ID == id);
+                Assert.Equal(new object[] { pictureID, null, false }, new object[] { plain.PictureInfo.ID, plain.PictureInfo.Picture, plain.PictureInfo.IsLoaded });
+                Employee withPicture = s.EmployeeDataManager.ReadEmployees(true).Single(e => e.ID == id);
+                Assert.Equal(new object[] { 4, 3, false }, new object[] { withPicture.PictureInfo.Picture.Width, withPicture.PictureInfo.Picture.Height, withPicture.IsDirty });
+                Employee cy = s.EmployeeDataManager.ReadEmployee(id, true);
+                cy.PictureInfo.Picture = new Bitmap(8, 6);
+                Assert.True(s.EmployeeDataManager.SaveEmployee(cy));
+            }
+            using (Session s = database.Open())
+            {
+                Employee cy = s.EmployeeDataManager.ReadEmployee(id, true);
+                Assert.Equal(new object[] { pictureID, 8, 6 }, new object[] { cy.PictureInfo.ID, cy.PictureInfo.Picture.Width, cy.PictureInfo.Picture.Height });
+                cy.MarkedForDeletion = true;
+                Assert.True(s.EmployeeDataManager.SaveEmployee(cy));
+            }
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM PictureInfo WHERE ID = " + pictureID));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM AvailabilitySchedule WHERE EmployeeID = " + id));
+        }
+
+        [Fact]
+        public void Availability_OvernightUnavailableAndExceptions_AppliedToWhatWasRead()
+        {
+            int id;
+            using (Session s = database.Open())
+            {
+                Employee dee = new Employee { Code = "A1", Name = "Dee" };
+                foreach (AvailabilitySchedule day in dee.AvailabilitySchedules)
+                {
+                    // Fridays 22:00 to Saturday 06:00; Thursdays 08:00-12:00; no other day.
+                    day.StartTime = day.DayOfWeek == DayOfWeek.Friday ? new TimeSpan(22, 0, 0) : day.DayOfWeek == DayOfWeek.Thursday ? new TimeSpan(8, 0, 0) : TimeSpan.MinValue;
+                    day.EndTime = day.DayOfWeek == DayOfWeek.Friday ? new TimeSpan(30, 0, 0) : day.DayOfWeek == DayOfWeek.Thursday ? new TimeSpan(12, 0, 0) : TimeSpan.MinValue;
+                }
+                // Thursday 2026-12-10 is 13:00-15:00 instead; Thursday 2026-12-17 is "not available", which leaves the week's pattern.
+                dee.AvailabilitySchedules.Add(new AvailabilitySchedule { ExceptionDate = new DateTime(2026, 12, 10), StartTime = new TimeSpan(13, 0, 0), EndTime = new TimeSpan(15, 0, 0) });
+                dee.AvailabilitySchedules.Add(new AvailabilitySchedule { ExceptionDate = new DateTime(2026, 12, 17), StartTime = TimeSpan.MinValue, EndTime = TimeSpan.MinValue });
+                Assert.True(s.EmployeeDataManager.SaveEmployee(dee));
+                id = dee.ID;
+            }
+            using (Session s = database.Open())
+            {
+                Employee dee = s.EmployeeDataManager.ReadEmployee(id, false);
+                Assert.Equal(new[] { false, false, false, false, true, true, false, true, false, true, true },
+                    dee.AvailabilitySchedules.Select(a => a.IsAvailable).Concat(dee.AvailabilitySchedules.Skip(7).Select(a => a.IsException)));
+                Func<int, int, int, int, int, bool> free = (day, h1, m1, days, h2) =>
+                    dee.IsAvailable(new DateRange(new DateTime(2026, 12, day, h1, m1, 0), new DateTime(2026, 12, day + days, h2, 0, 0)));
+                Assert.True(free(11, 23, 0, 1, 5));    // Friday night into Saturday
+                Assert.True(free(12, 1, 0, 0, 6));     // Saturday early, from Friday's range
+                Assert.False(free(12, 6, 0, 0, 7));
+                Assert.False(free(11, 21, 0, 0, 23));
+                Assert.True(free(3, 8, 0, 0, 12));     // plain Thursday
+                Assert.False(free(10, 9, 0, 0, 11));   // exception replaces the pattern
+                Assert.True(free(10, 13, 30, 0, 15));
+                Assert.True(free(17, 9, 0, 0, 11));    // unavailable exception does not block
+                List<DateRange> saturday = dee.FindAvailabilityDateRanges(new DateTime(2026, 12, 12));
+                Assert.Equal(new[] { new DateTime(2026, 12, 11, 22, 0, 0), new DateTime(2026, 12, 12, 6, 0, 0) }, new[] { saturday.Single().StartDate, saturday.Single().EndDate });
+            }
+        }
+
+        [Fact]
+        public void RemoveHelpers_MarkChildren_AndSaveDeletesOnlyThose()
+        {
+            int id;
+            List<Definition> skills = null, reasons = null;
+            Task t1 = new Task { Code = "RT1" }, t2 = new Task { Code = "RT2" };
+            Location l1, l2;
+            using (Session s = database.Open())
+            {
+                skills = AddDefinitions(s, DefinitionCategory.CategoryEnum.Skill, "Lifting", "Typing");
+                reasons = AddDefinitions(s, DefinitionCategory.CategoryEnum.AssignmentReason, "Swap", "Extra");
+                l1 = AddLocation(s, "R1");
+                l2 = AddLocation(s, "R2");
+                Assert.True(s.TaskDataManager.SaveTask(t1) && s.TaskDataManager.SaveTask(t2));
+                Employee eve = new Employee { Code = "R", Name = "Eve" };
+                foreach (Definition d in skills) eve.EmployeeSkills.Add(new EmployeeSkill(d));
+                foreach (Definition d in reasons) eve.EmployeeAssignmentReasons.Add(new EmployeeAssignmentReason(d));
+                eve.EmployeeLocations.Add(new EmployeeLocation(l1));
+                eve.EmployeeLocations.Add(new EmployeeLocation(l2) { IsHome = true });
+                eve.EmployeeTasks.Add(new EmployeeTask(t1));
+                eve.EmployeeTasks.Add(new EmployeeTask(t2));
+                Assert.True(s.EmployeeDataManager.SaveEmployee(eve));
+                id = eve.ID;
+            }
+            using (Session s = database.Open())
+            {
+                Employee eve = s.EmployeeDataManager.ReadEmployee(id, false);
+                Assert.Equal("R2", eve.HomeLocationCode);
+                Assert.Same(eve.EmployeeLocations[1], eve.FindEmployeeLocationByLocation(l2.ID));
+                eve.RemoveSkill(skills[0].ID);
+                eve.RemoveAssignmentReason(reasons[1].ID);
+                eve.RemoveLocation(l2.ID);
+                eve.RemoveTask(t1.ID);
+                Assert.True(s.EmployeeDataManager.SaveEmployee(eve));
+            }
+            using (Session s = database.Open())
+            {
+                Employee eve = s.EmployeeDataManager.ReadEmployee(id, false);
+                Assert.Equal(new[] { skills[1].ID }, eve.EmployeeSkills.Select(k => k.Skill.ID));
+                Assert.Equal(new[] { reasons[0].ID }, eve.EmployeeAssignmentReasons.Select(r => r.AssignmentReason.ID));
+                Assert.Equal(new[] { l1.ID }, eve.EmployeeLocations.Select(l => l.Location.ID));
+                Assert.Equal(new[] { t2.ID }, eve.EmployeeTasks.Select(t => t.Task.ID));
+                Assert.Equal(string.Empty, eve.HomeLocationCode);
+                Assert.Null(new Employee().FindEmployeeLocationByLocation(l1.ID));
+            }
+        }
+
+        [Fact]
+        public void UserCategory_ReadByID_AndDeletedWithItsDefinitions()
+        {
+            int id;
+            using (Session s = database.Open())
+            {
+                DefinitionCategory dc = new DefinitionCategory { Category = "TokenReplacement", CategoryType = "U", Description = "Tokens" };
+                dc.Definitions.Add(new Definition { Description = "Zed", DisplayOrder = 1, Value2 = "z" });
+                dc.Definitions.Add(new Definition { Description = "Alpha", DisplayOrder = 1, Value3 = "a" });
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(dc));
+                id = dc.ID;
+            }
+            using (Session s = database.Open())
+            {
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(id);
+                Assert.Equal(new object[] { "Tokens", DefinitionCategory.CategoryTypeEnum.UserDefined, "Alpha", "a", "Zed", "z" },
+                    new object[] { dc.Description, dc.CategoryTypeCode, dc.Definitions[0].Description, dc.Definitions[0].Value3, dc.Definitions[1].Description, dc.Definitions[1].Value2 });
+                Assert.Equal(0, s.DefinitionDataManager.ReadDefinitionCategory(9999).ID);
+                dc.MarkedForDeletion = true;
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(dc));
+            }
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM Definition WHERE DefinitionCategoryID = " + id));
+            Assert.Equal(0L, Count("SELECT COUNT(*) FROM DefinitionCategory WHERE ID = " + id));
+        }
+
         private long Count(string sql)
         {
             using (var connection = new System.Data.SqlClient.SqlConnection(database.ConnectionString))
