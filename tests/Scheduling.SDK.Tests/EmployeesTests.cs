@@ -52,13 +52,16 @@ namespace Scheduling.SDK.Tests
                 task = new Task { Code = "T1", Description = "Stock" };
                 Assert.True(s.TaskDataManager.SaveTask(task));
 
-                ann = new Employee { Code = "E1", Name = "Ann", HourlyCost = 12.5m, Notes = "first" };
-                ann.ContactInfo.LastName = "Lee";
-                ann.ContactInfo.EmailAddress = "ann@x.test";
-                ann.CustomInfo.CustomText1 = "badge 7";
+                ann = new Employee();
+                Fill(ann, 1);
+                Fill(ann.ContactInfo, 2);
+                Fill(ann.CustomInfo, 3);
+                ann.Code = "E1";
+                ann.Name = "Ann";
                 ann.PictureInfo.Picture = new Bitmap(4, 3);
                 ann.PictureInfo.IsLoaded = true;
-                ann.EmployeeSkills.Add(new EmployeeSkill(skills[0]) { ExpirationDate = new DateTime(2030, 1, 1) });
+                ann.EmployeeSkills.Add(new EmployeeSkill(skills[0]));
+                Fill(ann.EmployeeSkills[0], 7);
                 ann.EmployeeSkills.Add(new EmployeeSkill(skills[1]));
                 ann.EmployeeLocations.Add(new EmployeeLocation(north) { IsHome = true });
                 ann.EmployeeLocations.Add(new EmployeeLocation(south));
@@ -82,10 +85,12 @@ namespace Scheduling.SDK.Tests
             {
                 a = s.EmployeeDataManager.ReadEmployee("E1", true);
                 Assert.Equal(ann.ID, a.ID);
-                Assert.Equal(new object[] { "Ann", 12.5m, "first", "Lee", "ann@x.test", "badge 7", 4, 3 },
-                    new object[] { a.Name, a.HourlyCost, a.Notes, a.ContactInfo.LastName, a.ContactInfo.EmailAddress, a.CustomInfo.CustomText1, a.PictureInfo.Picture.Width, a.PictureInfo.Picture.Height });
+                Assert.Equal(Snapshot(ann), Snapshot(a));
+                Assert.Equal(Snapshot(ann.ContactInfo), Snapshot(a.ContactInfo));
+                Assert.Equal(Snapshot(ann.CustomInfo), Snapshot(a.CustomInfo));
+                Assert.Equal(new[] { 4, 3 }, new[] { a.PictureInfo.Picture.Width, a.PictureInfo.Picture.Height });
                 Assert.Equal(new[] { "Welding", "Driving" }, a.EmployeeSkills.Select(k => k.Skill.Description));
-                Assert.Equal(new DateTime(2030, 1, 1), a.EmployeeSkills[0].ExpirationDate);
+                Assert.Equal(Snapshot(ann.EmployeeSkills[0]), Snapshot(a.EmployeeSkills[0]));
                 Assert.Equal("N", a.HomeLocationCode);
                 Assert.True(a.WorkAtLocation(south.ID) && a.PosessSkill(skills[1].ID) && a.IsAssignmentReasonAllowed(reasons[0].ID) && a.IsTaskAllowed(task.ID));
                 Assert.Equal(8, a.AvailabilitySchedules.Count);
@@ -108,7 +113,7 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 a = s.EmployeeDataManager.ReadEmployee(ann.ID, false);
-                Assert.Equal(new object[] { "Annie", "Oslo", "Lee" }, new object[] { a.Name, a.ContactInfo.City, a.ContactInfo.LastName });
+                Assert.Equal(new object[] { "Annie", "Oslo", ann.ContactInfo.LastName }, new object[] { a.Name, a.ContactInfo.City, a.ContactInfo.LastName });
                 Assert.Equal(new[] { "Driving" }, a.EmployeeSkills.Select(k => k.Skill.Description));
                 Assert.Equal(new[] { "N" }, a.EmployeeLocations.Select(l => l.Location.Code));
                 Assert.Equal(7, a.AvailabilitySchedules.Count);
@@ -134,13 +139,14 @@ namespace Scheduling.SDK.Tests
         public void SaveLocation_WithContactAndCustomInfo_ReadsBackChangeAndDeletion()
         {
             int eastID, westID;
+            Location east;
             using (Session s = database.Open())
             {
-                Location east = new Location { Code = "EAST", Description = "East side", IPAddresses = "10.0.0.1", GeoFenceLatitude = 59.91, GeoFenceLongitude = 10.75, GeoFenceRadius = 150, Notes = "dock", IsActive = false };
-                east.ContactInfo.Address = "1 Quay";
-                east.ContactInfo.WorkPhone = "555-0101";
-                east.CustomInfo.CustomNumber1 = 2.5;
-                east.CustomInfo.CustomCheckBox2 = true;
+                east = new Location();
+                Fill(east, 4);
+                Fill(east.ContactInfo, 5);
+                Fill(east.CustomInfo, 6);
+                east.Code = "EAST";
                 Location west = new Location { Code = "WEST", Description = "West side" };
                 west.ContactInfo.City = "Bergen";
                 Assert.True(s.LocationDataManager.SaveLocation(east));
@@ -151,9 +157,10 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 Location e = s.LocationDataManager.ReadLocation(eastID);
-                Assert.Equal(new object[] { "EAST", "East side", "10.0.0.1", 59.91, 10.75, 150.0, "dock", false, "1 Quay", "555-0101", 2.5, true },
-                    new object[] { e.Code, e.Description, e.IPAddresses, e.GeoFenceLatitude, e.GeoFenceLongitude, e.GeoFenceRadius, e.Notes, e.IsActive, e.ContactInfo.Address, e.ContactInfo.WorkPhone, e.CustomInfo.CustomNumber1, e.CustomInfo.CustomCheckBox2 });
-                Assert.Equal(new[] { "EAST:", "WEST:Bergen" }, s.LocationDataManager.ReadLocations().Select(l => l.Code + ":" + l.ContactInfo.City).OrderBy(c => c));
+                Assert.Equal(Snapshot(east), Snapshot(e));
+                Assert.Equal(Snapshot(east.ContactInfo), Snapshot(e.ContactInfo));
+                Assert.Equal(Snapshot(east.CustomInfo), Snapshot(e.CustomInfo));
+                Assert.Equal(new[] { "EAST:" + east.ContactInfo.City, "WEST:Bergen" }, s.LocationDataManager.ReadLocations().Select(l => l.Code + ":" + l.ContactInfo.City).OrderBy(c => c));
                 e.Description = "East wing";
                 e.ContactInfo.WorkPhone = "555-0199";
                 Assert.True(s.LocationDataManager.SaveLocation(e));
@@ -164,7 +171,7 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 Location e = s.LocationDataManager.ReadLocation(eastID);
-                Assert.Equal(new object[] { "East wing", "555-0199", "1 Quay" }, new object[] { e.Description, e.ContactInfo.WorkPhone, e.ContactInfo.Address });
+                Assert.Equal(new object[] { "East wing", "555-0199", east.ContactInfo.Address }, new object[] { e.Description, e.ContactInfo.WorkPhone, e.ContactInfo.Address });
                 Assert.Equal(new[] { eastID }, s.LocationDataManager.ReadLocations().Select(l => l.ID));
                 Assert.Equal(0, s.LocationDataManager.ReadLocation(westID).ID);
                 Assert.Equal(0, s.LocationDataManager.ReadLocation(9999).ID);
@@ -176,11 +183,17 @@ namespace Scheduling.SDK.Tests
         public void SaveDefinitionCategory_AddChangeDelete_ReadsBackSortedDefinitions()
         {
             int categoryID;
+            Definition manager;
             using (Session s = database.Open())
             {
                 DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
                 Assert.Equal(new object[] { "Position", "S", 0 }, new object[] { dc.Category, dc.CategoryType, dc.Definitions.Count });
-                dc.Definitions.Add(new Definition { Description = "Manager", ShortDescription = "MGR", DisplayOrder = 2, Value1 = "v1", ColorValue = 255 });
+                manager = new Definition();
+                Fill(manager, 8);
+                manager.Description = "Manager";
+                manager.ShortDescription = "MGR";
+                manager.DisplayOrder = 2;
+                dc.Definitions.Add(manager);
                 dc.Definitions.Add(new Definition { Description = "Clerk", ShortDescription = "CLK", DisplayOrder = 1 });
                 dc.Definitions.Add(new Definition { Description = "Cashier", ShortDescription = "CSH", DisplayOrder = 2 });
                 Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(dc));
@@ -192,7 +205,7 @@ namespace Scheduling.SDK.Tests
                 DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(categoryID);
                 Assert.Equal(new[] { "Clerk", "Cashier", "Manager" }, dc.Definitions.Select(d => d.Description));
                 Definition mgr = dc.FindDefinition("MGR");
-                Assert.Equal(new object[] { "v1", 255, true }, new object[] { mgr.Value1, mgr.ColorValue, mgr.IsActive });
+                Assert.Equal(Snapshot(manager), Snapshot(mgr));
                 mgr.Description = "Boss";
                 mgr.DisplayOrder = 0;
                 dc.FindDefinition("CLK").MarkedForDeletion = true;
@@ -350,6 +363,38 @@ namespace Scheduling.SDK.Tests
             }
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM Definition WHERE DefinitionCategoryID = " + id));
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM DefinitionCategory WHERE ID = " + id));
+        }
+
+        private static readonly string[] NotFilled = { "ID", "IsDirty", "MarkedForDeletion", "DateCreated", "LastUpdated", "DefinitionCategoryID", "EmployeeID" };
+
+        /// <summary>Gives every plain column property of an entity its own value (short strings fit every column).</summary>
+        private static void Fill(object entity, int seed)
+        {
+            int i = 0;
+            foreach (var p in Columns(entity))
+            {
+                i++;
+                object v = p.PropertyType == typeof(string) ? (object)((char)('A' + i) + seed.ToString())
+                    : p.PropertyType == typeof(int) ? 10 * seed + i
+                    : p.PropertyType == typeof(double) ? seed + i / 4.0
+                    : p.PropertyType == typeof(decimal) ? seed + i * 0.25m
+                    : p.PropertyType == typeof(bool) ? !(bool)p.GetValue(entity)
+                    : (object)new DateTime(2020, 1, 1).AddDays(40 * seed + i).AddMinutes(7 * i);
+                p.SetValue(entity, v);
+            }
+        }
+
+        /// <summary>The plain column properties of an entity as "Name=value" lines.</summary>
+        private static List<string> Snapshot(object entity)
+        {
+            // money comes back with four decimals, so decimals are compared by value.
+            return Columns(entity).Select(p => p.Name + "=" + (p.GetValue(entity) is decimal d ? d.ToString("0.####") : p.GetValue(entity))).ToList();
+        }
+
+        private static IEnumerable<System.Reflection.PropertyInfo> Columns(object entity)
+        {
+            Type[] plain = { typeof(string), typeof(int), typeof(double), typeof(decimal), typeof(bool), typeof(DateTime) };
+            return entity.GetType().GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null && plain.Contains(p.PropertyType) && !NotFilled.Contains(p.Name));
         }
 
         private long Count(string sql)
