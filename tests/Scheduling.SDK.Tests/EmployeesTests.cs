@@ -365,6 +365,25 @@ namespace Scheduling.SDK.Tests
             Assert.Equal(0L, Count("SELECT COUNT(*) FROM DefinitionCategory WHERE ID = " + id));
         }
 
+        [Fact]
+        public void SaveEmployee_FailingMidway_RollsBackEverything_AndNextSaveWorks()
+        {
+            using (Session s = database.Open())
+            {
+                long contacts = Count("SELECT COUNT(*) FROM ContactInfo"), customs = Count("SELECT COUNT(*) FROM CustomInfo"), employees = Count("SELECT COUNT(*) FROM Employee");
+                Employee bad = new Employee { Code = "BAD", Name = null };
+                bad.ContactInfo.LastName = "Ghost";
+                // The contact and custom rows are written before the employee row fails to build.
+                Assert.Throws<NullReferenceException>(() => s.EmployeeDataManager.SaveEmployee(bad));
+                Assert.Equal(new[] { contacts, customs, employees },
+                    new[] { Count("SELECT COUNT(*) FROM ContactInfo"), Count("SELECT COUNT(*) FROM CustomInfo"), Count("SELECT COUNT(*) FROM Employee") });
+
+                Employee good = new Employee { Code = "GOOD", Name = "Hal" };
+                Assert.True(s.EmployeeDataManager.SaveEmployee(good));
+                Assert.Equal(employees + 1, Count("SELECT COUNT(*) FROM Employee"));
+            }
+        }
+
         private static readonly string[] NotFilled = { "ID", "IsDirty", "MarkedForDeletion", "DateCreated", "LastUpdated", "DefinitionCategoryID", "EmployeeID" };
 
         /// <summary>Gives every plain column property of an entity its own value (short strings fit every column).</summary>
