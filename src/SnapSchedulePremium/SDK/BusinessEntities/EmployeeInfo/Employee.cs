@@ -217,11 +217,11 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo
 				if (dateRangesFromPreviousDay.Count > 0)
 				{
 					// If today's first range starts before the previous day's last range ends,
-					// today's start is moved to that end so the two do not overlap. Otherwise the
-					// whole previous-day range is put in front, even when it ends before this date
-					// begins.
+					// the two are joined: today's start is moved back to that range's start.
+					// Otherwise the whole previous-day range is put in front, even when it ends
+					// before this date begins.
 					if (dateRanges.Count > 0 && dateRanges[0].StartDate <= dateRangesFromPreviousDay[dateRangesFromPreviousDay.Count - 1].EndDate)
-						dateRanges[0].StartDate = dateRangesFromPreviousDay[dateRangesFromPreviousDay.Count - 1].EndDate;
+						dateRanges[0].StartDate = dateRangesFromPreviousDay[dateRangesFromPreviousDay.Count - 1].StartDate;
 					else
 						dateRanges.Insert(0, dateRangesFromPreviousDay[dateRangesFromPreviousDay.Count - 1]);
 				}
