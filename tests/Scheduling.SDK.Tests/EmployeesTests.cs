@@ -263,9 +263,10 @@ namespace Scheduling.SDK.Tests
                 Employee dee = new Employee { Code = "A1", Name = "Dee" };
                 foreach (AvailabilitySchedule day in dee.AvailabilitySchedules)
                 {
-                    // Fridays 22:00 to Saturday 06:00; Thursdays 08:00-12:00; no other day.
-                    day.StartTime = day.DayOfWeek == DayOfWeek.Friday ? new TimeSpan(22, 0, 0) : day.DayOfWeek == DayOfWeek.Thursday ? new TimeSpan(8, 0, 0) : TimeSpan.MinValue;
-                    day.EndTime = day.DayOfWeek == DayOfWeek.Friday ? new TimeSpan(30, 0, 0) : day.DayOfWeek == DayOfWeek.Thursday ? new TimeSpan(12, 0, 0) : TimeSpan.MinValue;
+                    // Thursdays 08:00-12:00; Fridays 22:00 to Saturday 06:00; Saturdays 04:00-10:00; no other day.
+                    int[] hours = day.DayOfWeek == DayOfWeek.Thursday ? new[] { 8, 12 } : day.DayOfWeek == DayOfWeek.Friday ? new[] { 22, 30 } : day.DayOfWeek == DayOfWeek.Saturday ? new[] { 4, 10 } : null;
+                    day.StartTime = hours == null ? TimeSpan.MinValue : TimeSpan.FromHours(hours[0]);
+                    day.EndTime = hours == null ? TimeSpan.MinValue : TimeSpan.FromHours(hours[1]);
                 }
                 // Thursday 2026-12-10 is 13:00-15:00 instead; Thursday 2026-12-17 is "not available", which leaves the week's pattern.
                 dee.AvailabilitySchedules.Add(new AvailabilitySchedule { ExceptionDate = new DateTime(2026, 12, 10), StartTime = new TimeSpan(13, 0, 0), EndTime = new TimeSpan(15, 0, 0) });
@@ -276,20 +277,21 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 Employee dee = s.EmployeeDataManager.ReadEmployee(id, false);
-                Assert.Equal(new[] { false, false, false, false, true, true, false, true, false, true, true },
+                Assert.Equal(new[] { false, false, false, false, true, true, true, true, false, true, true },
                     dee.AvailabilitySchedules.Select(a => a.IsAvailable).Concat(dee.AvailabilitySchedules.Skip(7).Select(a => a.IsException)));
                 Func<int, int, int, int, int, bool> free = (day, h1, m1, days, h2) =>
                     dee.IsAvailable(new DateRange(new DateTime(2026, 12, day, h1, m1, 0), new DateTime(2026, 12, day + days, h2, 0, 0)));
-                Assert.True(free(11, 23, 0, 1, 5));    // Friday night into Saturday
-                Assert.True(free(12, 1, 0, 0, 6));     // Saturday early, from Friday's range
-                Assert.False(free(12, 6, 0, 0, 7));
+                Assert.True(free(11, 23, 0, 1, 9));    // Friday night into Saturday's own range
+                Assert.True(free(12, 1, 0, 0, 5));     // Saturday early, from Friday's range
+                Assert.True(free(12, 5, 0, 0, 9));
+                Assert.False(free(12, 9, 0, 0, 11));
                 Assert.False(free(11, 21, 0, 0, 23));
                 Assert.True(free(3, 8, 0, 0, 12));     // plain Thursday
                 Assert.False(free(10, 9, 0, 0, 11));   // exception replaces the pattern
                 Assert.True(free(10, 13, 30, 0, 15));
                 Assert.True(free(17, 9, 0, 0, 11));    // unavailable exception does not block
                 List<DateRange> saturday = dee.FindAvailabilityDateRanges(new DateTime(2026, 12, 12));
-                Assert.Equal(new[] { new DateTime(2026, 12, 11, 22, 0, 0), new DateTime(2026, 12, 12, 6, 0, 0) }, new[] { saturday.Single().StartDate, saturday.Single().EndDate });
+                Assert.Equal(new[] { new DateTime(2026, 12, 11, 22, 0, 0), new DateTime(2026, 12, 12, 10, 0, 0) }, new[] { saturday.Single().StartDate, saturday.Single().EndDate });
             }
         }
 
