@@ -58,6 +58,10 @@ namespace Scheduling.SDK.Tests
                 Fill(ann.CustomInfo, 3);
                 ann.Code = "E1";
                 ann.Name = "Ann";
+                ann.Position = AddDefinitions(s, DefinitionCategory.CategoryEnum.Position, "Lead")[0];
+                ann.Team = AddDefinitions(s, DefinitionCategory.CategoryEnum.Team, "Blue")[0];
+                ann.Gender = AddDefinitions(s, DefinitionCategory.CategoryEnum.Gender, "F")[0];
+                ann.ContactInfo.CommunicationType = AddDefinitions(s, DefinitionCategory.CategoryEnum.CommunicationType, "Mail")[0];
                 ann.PictureInfo.Picture = new Bitmap(4, 3);
                 ann.PictureInfo.IsLoaded = true;
                 ann.EmployeeSkills.Add(new EmployeeSkill(skills[0]));
@@ -88,6 +92,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(Snapshot(ann), Snapshot(a));
                 Assert.Equal(Snapshot(ann.ContactInfo), Snapshot(a.ContactInfo));
                 Assert.Equal(Snapshot(ann.CustomInfo), Snapshot(a.CustomInfo));
+                Assert.Equal(new[] { "Lead", "Blue", "F", "Mail" }, new[] { a.Position.Description, a.Team.Description, a.Gender.Description, a.ContactInfo.CommunicationType.Description });
                 Assert.Equal(new[] { 4, 3 }, new[] { a.PictureInfo.Picture.Width, a.PictureInfo.Picture.Height });
                 Assert.Equal(new[] { "Welding", "Driving" }, a.EmployeeSkills.Select(k => k.Skill.Description));
                 Assert.Equal(Snapshot(ann.EmployeeSkills[0]), Snapshot(a.EmployeeSkills[0]));
@@ -186,8 +191,8 @@ namespace Scheduling.SDK.Tests
             Definition manager;
             using (Session s = database.Open())
             {
-                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
-                Assert.Equal(new object[] { "Position", "S", 0 }, new object[] { dc.Category, dc.CategoryType, dc.Definitions.Count });
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.ShiftCategory);
+                Assert.Equal(new object[] { "ShiftCategory", "S", 0 }, new object[] { dc.Category, dc.CategoryType, dc.Definitions.Count });
                 manager = new Definition();
                 Fill(manager, 8);
                 manager.Description = "Manager";
@@ -213,7 +218,7 @@ namespace Scheduling.SDK.Tests
             }
             using (Session s = database.Open())
             {
-                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
+                DefinitionCategory dc = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.ShiftCategory);
                 Assert.Equal(new[] { "Boss", "Cashier" }, dc.Definitions.Select(d => d.Description));
                 Assert.Empty(s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Team).Definitions);
             }
