@@ -104,6 +104,7 @@ namespace Scheduling.SDK.Tests
                 Assert.True(a.IsAvailable(new DateRange(new DateTime(2026, 12, 14, 6, 30, 0), new DateTime(2026, 12, 14, 7, 30, 0))));
                 Assert.False(a.IsAvailable(new DateRange(new DateTime(2026, 12, 14, 10, 0, 0), new DateTime(2026, 12, 14, 11, 0, 0))));
                 Assert.Equal(new[] { "E1", "E2" }, s.EmployeeDataManager.ReadEmployees().Select(e => e.Code).OrderBy(c => c));
+                Assert.Equal(ann.ID, s.EmployeeDataManager.ReadEmployee("e1", false).ID);
                 Assert.Equal("S", s.EmployeeDataManager.ReadEmployeeDictionary()[bob.ID].HomeLocationCode);
 
                 // Change, then remove one skill, a location and the exception from the list.
