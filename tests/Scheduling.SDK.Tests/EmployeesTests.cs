@@ -82,6 +82,7 @@ namespace Scheduling.SDK.Tests
                 Assert.True(s.EmployeeDataManager.SaveEmployee(bob));
             }
 
+            List<string>[] changed;
             // Each phase reads in a new session: within one session the per-thread caches see a
             // child row removed by the DELETE batch only after the next update-log poll (3 s).
             Employee a;
@@ -107,22 +108,31 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(ann.ID, s.EmployeeDataManager.ReadEmployee("e1", false).ID);
                 Assert.Equal("S", s.EmployeeDataManager.ReadEmployeeDictionary()[bob.ID].HomeLocationCode);
 
-                // Change, then remove one skill, a location and the exception from the list.
-                a.Name = "Annie";
-                a.ContactInfo.City = "Oslo";
+                // Change every column and some children, then remove one skill, a location, the exception and the task.
+                Fill(a, 11);
+                Fill(a.ContactInfo, 12);
+                Fill(a.CustomInfo, 13);
+                a.Code = "E1";
                 a.EmployeeSkills.RemoveAt(0);
+                Fill(a.EmployeeSkills[0], 14);
                 a.EmployeeLocations.RemoveAll(l => l.Location.ID == south.ID);
+                a.EmployeeLocations[0].IsHome = false;
                 a.AvailabilitySchedules.RemoveAll(x => x.IsException);
+                a.AvailabilitySchedules.First(x => x.DayOfWeek == DayOfWeek.Monday).EndTime = new TimeSpan(11, 30, 0);
                 a.EmployeeTasks.Clear();
+                changed = new[] { Snapshot(a), Snapshot(a.ContactInfo), Snapshot(a.CustomInfo), Snapshot(a.EmployeeSkills[0]) };
                 Assert.True(s.EmployeeDataManager.SaveEmployee(a));
             }
             using (Session s = database.Open())
             {
                 a = s.EmployeeDataManager.ReadEmployee(ann.ID, false);
-                Assert.Equal(new object[] { "Annie", "Oslo", ann.ContactInfo.LastName }, new object[] { a.Name, a.ContactInfo.City, a.ContactInfo.LastName });
+                Assert.Equal(changed, new[] { Snapshot(a), Snapshot(a.ContactInfo), Snapshot(a.CustomInfo), Snapshot(a.EmployeeSkills[0]) });
                 Assert.Equal(new[] { "Driving" }, a.EmployeeSkills.Select(k => k.Skill.Description));
                 Assert.Equal(new[] { "N" }, a.EmployeeLocations.Select(l => l.Location.Code));
+                Assert.Equal(string.Empty, a.HomeLocationCode);
                 Assert.Equal(7, a.AvailabilitySchedules.Count);
+                Assert.True(a.IsAvailable(new DateRange(new DateTime(2026, 12, 7, 10, 0, 0), new DateTime(2026, 12, 7, 11, 30, 0))));
+                Assert.False(a.IsAvailable(new DateRange(new DateTime(2026, 12, 7, 10, 0, 0), new DateTime(2026, 12, 7, 12, 0, 0))));
                 Assert.Empty(a.EmployeeTasks);
                 Assert.Single(a.EmployeeAssignmentReasons);
 
