@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using TORSATRA.Framework.SDK;
+using TORSATRA.SnapSchedulePremium.SDK;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessRules;
+using TORSATRA.SnapSchedulePremium.SDK.ReportExtensions;
+using Xunit;
+
+namespace Scheduling.SDK.Tests
+{
+    /// <summary>
+    /// One business week, filled once through the data managers: employee Ann (20.00/h, location
+    /// Main, position Nurse) works shift DAY (08:00, 600 min, 60 unpaid = 540 paid) Monday
+    /// 2024-01-01 to Saturday 2024-01-06; weekly overtime policy from Monday 2024-01-01 (daily
+    /// 480 min at 1.5, period 2400 min at 1.5); premium policy PREM 2.00/h all day on DAY,
+    /// counted in overtime; a punch pair on Monday 08:00-17:30; paid time off VAC on Sunday
+    /// 09:00 for 480 min and a pending request that day; an open shift DAY on Wednesday for Nurse
+    /// with a bid from Ann. Bob (Clerk, no location) has no work.
+    /// </summary>
+    public class PayrulesScenario
+    {
+        public static readonly DateTime Monday = new DateTime(2024, 1, 1);
+        public readonly string ConnectionString;
+        public int AnnID, BobID, DayShiftID, NurseID, ClerkID, OpenShiftID, PunchID, ShiftAssignmentMondayID;
+
+        public PayrulesScenario()
+        {
+            ConnectionString = DatabaseFixture.CreateDatabase("T" + Guid.NewGuid().ToString("N"));
+            using (Session s = Open())
+            {
+                Location main = new Location { Code = "MAIN", Description = "Main" };
+                Assert.True(s.LocationDataManager.SaveLocation(main));
+
+                DefinitionCategory positions = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.Position);
+                Definition nurse = new Definition { Description = "Nurse", ShortDescription = "RN", IsActive = true };
+                Definition clerk = new Definition { Description = "Clerk", ShortDescription = "CL", IsActive = true };
+                positions.Definitions.Add(nurse);
+                positions.Definitions.Add(clerk);
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(positions));
+                NurseID = nurse.ID; ClerkID = clerk.ID;
+
+                BusinessInformation bi = s.BusinessInformationDataManager.ReadBusinessInformation();
+                OvertimePayPolicy ot = bi.OvertimePayPolicy;
+                ot.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneWeek;
+                ot.ReferenceOvertimePeriodStartDate = Monday;
+                ot.DailyDurationBeforeOvertime1 = 480;
+                ot.DailyOvertimePayMultiplier1 = 1.5;
+                ot.PeriodDurationBeforeOvertime1 = 2400;
+                ot.PeriodOvertimePayMultiplier1 = 1.5;
+                bi.MinimumRestDuration = 600;
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(bi));
+
+                Employee ann = new Employee { Code = "ANN", Name = "Ann", HourlyCost = 20m, Position = nurse, MaxConsecutiveWorkDays = 5, MaxWorkDurationPerWeek = 2400, MaxOvertimeDurationPerDay = 30 };
+                ann.EmployeeLocations.Add(new EmployeeLocation(main));
+                Assert.True(s.EmployeeDataManager.SaveEmployee(ann));
+                Employee bob = new Employee { Code = "BOB", Name = "Bob", HourlyCost = 15m, Position = clerk };
+                Assert.True(s.EmployeeDataManager.SaveEmployee(bob));
+                AnnID = ann.ID; BobID = bob.ID;
+
+                Shift day = new Shift { Code = "DAY", Description = "Day", Location = main, StartTime = new TimeSpan(8, 0, 0), Duration = 600, UnpaidDuration = 60 };
+                Assert.True(s.ShiftDataManager.SaveShift(day));
+                DayShiftID = day.ID;
+
+                ShiftPremiumPolicy prem = new ShiftPremiumPolicy { Code = "PREM", Description = "Premium", IsHourlyRate = true, HourlyRate = 2m, IncludeInOvertimeCalculation = true };
+                prem.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(day));
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(prem));
+
+                for (int d = 0; d < 6; d++)
+                {
+                    ShiftAssignment sa = new ShiftAssignment(day, ann, new Definition(), new Definition()) { Date = Monday.AddDays(d) };
+                    Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(sa));
+                    if (d == 0) ShiftAssignmentMondayID = sa.ID;
+                }
+
+                TimeOffReason vac = new TimeOffReason { Code = "VAC", Description = "Vacation", IsPaid = true, AllDayDuration = 480, IsActive = true };
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(vac));
+                TimeOffSchedule off = new TimeOffSchedule(ann, vac) { Date = Monday.AddDays(6), StartTime = new TimeSpan(9, 0, 0), Duration = 480 };
+                Assert.True(s.TimeOffScheduleDataManager.SaveTimeOffSchedule(off));
+                TimeOffRequest req = new TimeOffRequest(ann, vac) { Date = Monday.AddDays(6), StartTime = new TimeSpan(9, 0, 0), Duration = 480 };
+                Assert.True(s.TimeOffRequestDataManager.SaveTimeOffRequest(req));
+
+                Punch punch = new Punch(day, ann) { SnapshotAssignmentDate = Monday, SnapshotAssignmentStartTime = day.StartTime, SnapshotAssignmentDuration = 600 };
+                punch.PunchEntries.Add(new PunchEntry { PunchType = PunchEntry.Type.PunchIn, PunchDate = Monday.AddHours(8) });
+                punch.PunchEntries.Add(new PunchEntry { PunchType = PunchEntry.Type.PunchOut, PunchDate = Monday.AddHours(17.5) });
+                Assert.True(s.PunchDataManager.SavePunch(punch));
+                PunchID = punch.ID;
+
+                OpenShiftAssignment open = new OpenShiftAssignment(day, nurse, new Definition(), new Definition()) { Date = Monday.AddDays(2), RequiredCount = 1 };
+                open.OpenShiftAssignmentBids.Add(new OpenShiftAssignmentBid(ann));
+                Assert.True(s.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(open));
+                OpenShiftID = open.ID;
+            }
+        }
+
+        public Session Open()
+        {
+            Session session = new Session();
+            session.OpenDatabase(ConnectionString);
+            return session;
+        }
+
+        public static DateRange Week { get { return new DateRange(Monday, Monday.AddDays(6)); } }
+    }
+
+    public class PayrulesTests : IClassFixture<PayrulesScenario>
+    {
+        private readonly PayrulesScenario db;
+
+        public PayrulesTests(PayrulesScenario db)
+        {
+            this.db = db;
+        }
+
+        private static void Near(double expected, decimal actual)
+        {
+            Assert.Equal(expected, (double)actual, 6);
+        }
+
+        // Job 1. Monday planned: 540 paid, 60 daily overtime; effective rate 20 + 108/54h = 22,
+        // so overtime is (20 + 0.5*22) * 1h = 31; regular 8h * 20 = 160 plus premium 9h * 2 = 18.
+        // Saturday: running total 3240 - 2400 = 840, less 360 daily overtime = 480 period overtime.
+        // Monday recorded: 570 punched, 90 daily overtime = 31 * 1.5; premium 9.5h * 2 = 19.
+        [Fact]
+        public void PayData_ComputesPlannedAndRecordedPay_AndRecomputesOnRemove()
+        {
+            using (Session s = db.Open())
+            {
+                PayData pay = new PayData(s, PayrulesScenario.Week);
+                PayData.PayDataDaily mon = pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday);
+                Assert.Equal(540, mon.Planned.TotalWorkDuration);
+                Assert.Equal(60, mon.Planned.OvertimeWorkDuration);
+                Assert.Equal(480, mon.Planned.RegularWorkDuration);
+                Near(160, mon.Planned.RegularPayData.PayAtRegularRate);
+                Near(18, mon.Planned.RegularPayData.ShiftPremiumPay);
+                Near(31, mon.Planned.OvertimePay);
+                Near(209, mon.Planned.TotalPay);
+
+                Assert.Equal(570, mon.Recorded.TotalWorkDuration);
+                Assert.Equal(90, mon.Recorded.OvertimeWorkDuration);
+                Near(179, mon.Recorded.RegularPay);
+                Near(46.5, mon.Recorded.OvertimePay);
+                Assert.Single(mon.Recorded.AssociatedPunches);
+                Assert.False(mon.Recorded.PunchOutPending);
+
+                PayData.PayDataDaily sat = pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday.AddDays(5));
+                Assert.Equal(60, sat.Planned.OvertimePayData.DailyLimitOvertimeDuration[0]);
+                Assert.Equal(480, sat.Planned.OvertimePayData.PeriodLimitOvertimeDuration[0]);
+                Assert.Equal(0, sat.Planned.RegularWorkDuration);
+                Near(31 * 9, sat.Planned.OvertimePay);
+
+                PayData.PayDataDaily sun = pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday.AddDays(6));
+                Assert.Equal(480, sun.Planned.TotalPaidTimeOffDuration);
+                Single(sun.Planned.PaidTimeOffRequests);
+                Near(160, sun.Planned.TimeOffPay);
+                Near(160, sun.Recorded.TimeOffPay);
+                Near(160, sun.Planned.TotalPay);
+
+                Assert.Equal(3240, pay.GetPeriodTotalWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+                Assert.Equal(840, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+                Assert.Equal(570, pay.GetPeriodTotalWorkDurationToDate(PayData.PayDataType.Recorded, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+                Assert.Equal(0, pay.GetPayDataDaily(db.BobID, PayrulesScenario.Monday).Planned.TotalWorkDuration);
+
+                ShiftAssignment saturday = pay.GetShiftAssignments(new DateRange(PayrulesScenario.Monday.AddDays(5), PayrulesScenario.Monday.AddDays(5)))[0];
+                pay.RemoveShiftAssignment(saturday);
+                Assert.Equal(0, pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday.AddDays(5)).Planned.TotalWorkDuration);
+                Assert.Equal(300, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+                pay.AddShiftAssignment(saturday);
+                Assert.Equal(840, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+            }
+        }
+
+        private static void Single<T>(List<T> list)
+        {
+            Assert.Single(list);
+        }
+    }
+}
