@@ -12,6 +12,7 @@ using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessRules;
 using TORSATRA.SnapSchedulePremium.SDK.ReportExtensions;
 using Xunit;
+using V = TORSATRA.SnapSchedulePremium.SDK.BusinessRules.ShiftAssignmentBusinessRule.Validation;
 
 namespace Scheduling.SDK.Tests
 {
@@ -55,6 +56,7 @@ namespace Scheduling.SDK.Tests
                 ot.PeriodDurationBeforeOvertime1 = 2400;
                 ot.PeriodOvertimePayMultiplier1 = 1.5;
                 bi.MinimumRestDuration = 600;
+                bi.ScheduleValidationOptions.SetIsEnabled(ScheduleValidationOptions.ValidationTest.EmployeeConsecutiveWorkDaysAboveMaximum, false);
                 Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(bi));
 
                 Employee ann = new Employee { Code = "ANN", Name = "Ann", HourlyCost = 20m, Position = nurse, MaxConsecutiveWorkDays = 5, MaxWorkDurationPerWeek = 2400, MaxOvertimeDurationPerDay = 30 };
@@ -173,6 +175,57 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(300, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
                 pay.AddShiftAssignment(saturday);
                 Assert.Equal(840, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+            }
+        }
+
+        // Job 2. Saturday: period total 3240 > 2400, daily overtime 60 > 30, six days in a row
+        // (the consecutive test is disabled in the saved options, so only performAllTests runs it).
+        [Fact]
+        public void ShiftAssignmentRule_FlagsLimitsTimeOffDuplicateAndLocation()
+        {
+            using (Session s = db.Open())
+            {
+                PayData pay = new PayData(s, PayrulesScenario.Week);
+                ShiftAssignmentBusinessRule rule = new ShiftAssignmentBusinessRule(pay);
+                DateTime sat = PayrulesScenario.Monday.AddDays(5), sun = sat.AddDays(1);
+                ShiftAssignment saturday = pay.GetShiftAssignments(new DateRange(sat, sat))[0];
+                ShiftAssignment monday = pay.GetShiftAssignments(new DateRange(PayrulesScenario.Monday, PayrulesScenario.Monday))[0];
+
+                Assert.Equal(new List<V> { V.EmployeePeriodHoursAboveMaximum, V.EmployeeDailyOvertimeHoursAboveMaximum },
+                    rule.Validate(saturday));
+                Assert.Equal(new List<V> { V.EmployeePeriodHoursAboveMaximum, V.EmployeeDailyOvertimeHoursAboveMaximum, V.EmployeeConsecutiveWorkDaysAboveMaximum },
+                    rule.Validate(saturday, true));
+                Assert.Equal(V.EmployeeDailyOvertimeHoursAboveMaximum, rule.ValidateFirstOnly(monday));
+                Assert.Equal("Work period to date work hours (54.00) exceed the work period maximum hours (40.00) allowed for this employee.",
+                    rule.ValidationToString(V.EmployeePeriodHoursAboveMaximum, saturday));
+                Assert.Equal("Above maximum consecutive days", rule.ValidationToShortString(V.EmployeeConsecutiveWorkDaysAboveMaximum));
+                Assert.Equal(18, rule.GetValidationList().Count);
+
+                // A second DAY on Saturday duplicates and overlaps the first; a Sunday shift moved to
+                // 03:00-13:00 meets the 09:00 time off and has 9 hours of rest after Saturday 18:00.
+                ShiftAssignment second = new ShiftAssignment(saturday.Shift, saturday.Employee, new Definition(), new Definition()) { Date = sat };
+                ShiftAssignment sunday = new ShiftAssignment(saturday.Shift, saturday.Employee, new Definition(), new Definition()) { Date = sun, IsShiftAdjusted = true, AdjustedStartTime = new TimeSpan(3, 0, 0), AdjustedDuration = 600 };
+                pay.AddShiftAssignment(second);
+                pay.AddShiftAssignment(sunday);
+                List<V> flags = rule.Validate(second);
+                Assert.Contains(V.AssignmentIsDuplicated, flags);
+                Assert.Contains(V.AssignmentIsOverlapped, flags);
+                Assert.Equal(V.AssignmentConflictsWithEmployeeTimeOff, rule.ValidateFirstOnly(sunday));
+                Assert.Contains(V.AssignmentHasNotEnoughRest, rule.Validate(sunday));
+                Assert.DoesNotContain(V.AssignmentIsDuplicated, rule.Validate(monday));
+                Dictionary<ShiftAssignment, List<V>> all = rule.Validate(new List<ShiftAssignment> { monday, second, monday });
+                Assert.Equal(2, all.Count);
+
+                // Bob has no location.
+                Employee bob = s.EmployeeDataManager.ReadEmployee(db.BobID, false);
+                ShiftAssignment bobs = new ShiftAssignment(saturday.Shift, bob, new Definition(), new Definition()) { Date = PayrulesScenario.Monday };
+                pay.AddShiftAssignment(bobs);
+                Assert.Equal(new List<V> { V.EmployeeNotAuthorizedForLocation }, rule.Validate(bobs));
+
+                using (Image flag = rule.CreateFlagImage(V.AssignmentIsDuplicated, new Size(12, 9)))
+                {
+                    Assert.Equal(Color.Red.ToArgb(), ((Bitmap)flag).GetPixel(5, 4).ToArgb());
+                }
             }
         }
 
