@@ -29,7 +29,7 @@ namespace Scheduling.SDK.Tests
     {
         public static readonly DateTime Monday = new DateTime(2024, 1, 1);
         public readonly string ConnectionString;
-        public int AnnID, BobID, DayShiftID, NurseID, ClerkID, OpenShiftID, PunchID, ShiftAssignmentMondayID;
+        public int TaskID, AnnID, BobID, DayShiftID, NurseID, ClerkID, OpenShiftID, PunchID, ShiftAssignmentMondayID;
 
         public PayrulesScenario()
         {
@@ -59,8 +59,13 @@ namespace Scheduling.SDK.Tests
                 bi.ScheduleValidationOptions.SetIsEnabled(ScheduleValidationOptions.ValidationTest.EmployeeConsecutiveWorkDaysAboveMaximum, false);
                 Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(bi));
 
+                Task chart = new Task { Code = "CHART", Description = "Charting", WindowStartTime = new TimeSpan(9, 0, 0), WindowDuration = 240, Duration = 120 };
+                Assert.True(s.TaskDataManager.SaveTask(chart));
+                TaskID = chart.ID;
+
                 Employee ann = new Employee { Code = "ANN", Name = "Ann", HourlyCost = 20m, Position = nurse, MaxConsecutiveWorkDays = 5, MaxWorkDurationPerWeek = 2400, MaxOvertimeDurationPerDay = 30 };
                 ann.EmployeeLocations.Add(new EmployeeLocation(main));
+                ann.EmployeeTasks.Add(new EmployeeTask(chart));
                 Assert.True(s.EmployeeDataManager.SaveEmployee(ann));
                 Employee bob = new Employee { Code = "BOB", Name = "Bob", HourlyCost = 15m, Position = clerk };
                 Assert.True(s.EmployeeDataManager.SaveEmployee(bob));
@@ -77,6 +82,7 @@ namespace Scheduling.SDK.Tests
                 for (int d = 0; d < 6; d++)
                 {
                     ShiftAssignment sa = new ShiftAssignment(day, ann, new Definition(), new Definition()) { Date = Monday.AddDays(d) };
+                    if (d == 0) sa.TaskAssignments.Add(new TaskAssignment(chart) { StartTime = new TimeSpan(9, 0, 0), Duration = 120 });
                     Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(sa));
                     if (d == 0) ShiftAssignmentMondayID = sa.ID;
                 }
@@ -226,6 +232,35 @@ namespace Scheduling.SDK.Tests
                 {
                     Assert.Equal(Color.Red.ToArgb(), ((Bitmap)flag).GetPixel(5, 4).ToArgb());
                 }
+            }
+        }
+
+        // Job 3. The saved Monday task 09:00-11:00 sits inside its 09:00-13:00 window and the shift.
+        // A second one 07:00-09:30 is outside the window, before the 08:00 start, a duplicate of a
+        // single-assignment task and overlaps; 17:00-19:00 ends after 18:00; Bob may not do it.
+        [Fact]
+        public void TaskAssignmentRule_ChecksWindowShiftDuplicateOverlapAndAuthorization()
+        {
+            using (Session s = db.Open())
+            {
+                TaskAssignmentBusinessRule rule = new TaskAssignmentBusinessRule(s.BusinessInformationDataManager.ReadBusinessInformation());
+                ShiftAssignment monday = s.ShiftAssignmentDataManager.ReadShiftAssignments(PayrulesScenario.Monday, PayrulesScenario.Monday,
+                    s.ShiftDataManager.ReadShiftDictionary(), s.EmployeeDataManager.ReadEmployeeDictionary(), s.TaskDataManager.ReadTaskDictionary())[0];
+                TaskAssignment saved = Assert.Single(monday.TaskAssignments);
+                Assert.Equal(new List<TaskAssignmentBusinessRule.Validation> { TaskAssignmentBusinessRule.Validation.OK }, rule.Validate(monday, saved));
+
+                TaskAssignment early = new TaskAssignment(saved.Task) { StartTime = new TimeSpan(7, 0, 0), Duration = 150 };
+                Assert.Equal(new List<TaskAssignmentBusinessRule.Validation> { TaskAssignmentBusinessRule.Validation.TaskOutsideOfWindow, TaskAssignmentBusinessRule.Validation.TaskStartsBeforeShiftAssignment,
+                    TaskAssignmentBusinessRule.Validation.TaskIsDuplicated, TaskAssignmentBusinessRule.Validation.TaskIsOverlapped }, rule.Validate(monday, early));
+                TaskAssignment late = new TaskAssignment(saved.Task) { StartTime = new TimeSpan(17, 0, 0), Duration = 120 };
+                saved.MarkedForDeletion = true;
+                Assert.Equal(new List<TaskAssignmentBusinessRule.Validation> { TaskAssignmentBusinessRule.Validation.TaskOutsideOfWindow, TaskAssignmentBusinessRule.Validation.TaskEndsAfterShiftEndAssignment },
+                    rule.Validate(monday, late, true));
+
+                monday.Employee = s.EmployeeDataManager.ReadEmployee(db.BobID, false);
+                Assert.Equal(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask, rule.ValidateFirstOnly(monday, saved));
+                Assert.Equal("This employee is not authorized to perform this task.", rule.ValidationToString(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask));
+                Assert.Equal("Overlapped task", rule.ValidationToShortString(TaskAssignmentBusinessRule.Validation.TaskIsOverlapped));
             }
         }
 
