@@ -29,6 +29,7 @@ namespace Scheduling.SDK.Tests
     {
         public static readonly DateTime Monday = new DateTime(2024, 1, 1);
         public readonly string ConnectionString;
+        public readonly List<int> ShiftAssignmentIDs = new List<int>();
         public int TaskID, AnnID, BobID, DayShiftID, NurseID, ClerkID, OpenShiftID, PunchID, ShiftAssignmentMondayID;
 
         public PayrulesScenario()
@@ -56,6 +57,9 @@ namespace Scheduling.SDK.Tests
                 ot.PeriodDurationBeforeOvertime1 = 2400;
                 ot.PeriodOvertimePayMultiplier1 = 1.5;
                 bi.MinimumRestDuration = 600;
+                PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
+                portal.MaxEarlyPunchInDuration = 15; portal.MaxLatePunchInDuration = 10; portal.MaxEarlyPunchOutDuration = 5; portal.MaxLatePunchOutDuration = 30;
+                Assert.True(s.PortalInformationDataManager.SavePortalInformation(portal));
                 bi.ScheduleValidationOptions.SetIsEnabled(ScheduleValidationOptions.ValidationTest.EmployeeConsecutiveWorkDaysAboveMaximum, false);
                 Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(bi));
 
@@ -85,6 +89,7 @@ namespace Scheduling.SDK.Tests
                     if (d == 0) sa.TaskAssignments.Add(new TaskAssignment(chart) { StartTime = new TimeSpan(9, 0, 0), Duration = 120 });
                     Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(sa));
                     if (d == 0) ShiftAssignmentMondayID = sa.ID;
+                    ShiftAssignmentIDs.Add(sa.ID);
                 }
 
                 TimeOffReason vac = new TimeOffReason { Code = "VAC", Description = "Vacation", IsPaid = true, AllDayDuration = 480, IsActive = true };
@@ -261,6 +266,86 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask, rule.ValidateFirstOnly(monday, saved));
                 Assert.Equal("This employee is not authorized to perform this task.", rule.ValidationToString(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask));
                 Assert.Equal("Overlapped task", rule.ValidationToShortString(TaskAssignmentBusinessRule.Validation.TaskIsOverlapped));
+            }
+        }
+
+        // Job 4. The saved Wednesday open shift names Nurse and has Ann's bid.
+        [Fact]
+        public void OpenShiftRule_ChecksPositionSkillReasonAndDuplicateBids()
+        {
+            using (Session s = db.Open())
+            {
+                OpenShiftAssignmentBusinessRule rule = new OpenShiftAssignmentBusinessRule();
+                List<OpenShiftAssignment> opens = s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(PayrulesScenario.Monday, PayrulesScenario.Monday.AddDays(6),
+                    s.ShiftDataManager.ReadShiftDictionary(), s.EmployeeDataManager.ReadEmployeeDictionary());
+                OpenShiftAssignment open = Assert.Single(opens);
+                OpenShiftAssignmentBid annBid = Assert.Single(open.OpenShiftAssignmentBids);
+                Assert.Equal(OpenShiftAssignmentBusinessRule.Validation.OK, rule.Validate(open));
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.OK, rule.Validate(open, annBid));
+
+                OpenShiftAssignmentBid bobBid = new OpenShiftAssignmentBid(s.EmployeeDataManager.ReadEmployee(db.BobID, false));
+                OpenShiftAssignmentBid annAgain = new OpenShiftAssignmentBid(annBid.Employee);
+                open.OpenShiftAssignmentBids.Add(bobBid);
+                open.OpenShiftAssignmentBids.Add(annAgain);
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.EmployeeNotMatchPosition, rule.Validate(open, bobBid));
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.EmployeeDuplicated, rule.Validate(open, annBid));
+                annAgain.MarkedForDeletion = true;
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.OK, rule.Validate(open, annBid));
+
+                open.AssignmentReason = new Definition(987);
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.EmployeeNotAuthorizedReason, rule.Validate(open, annBid));
+                open.Skill = new Definition(986);
+                Assert.Equal(OpenShiftAssignmentBusinessRule.BidValidation.EmployeeNotPosessSkill, rule.Validate(open, annBid));
+                Assert.Equal("Not posess skill", rule.ValidationToShortString(OpenShiftAssignmentBusinessRule.BidValidation.EmployeeNotPosessSkill));
+
+                open.Position = new Definition();
+                Assert.Equal(OpenShiftAssignmentBusinessRule.Validation.PositionNotSpecified, rule.Validate(open));
+                Assert.Equal("No position was specified for this open shift assignment.", rule.ValidationToString(OpenShiftAssignmentBusinessRule.Validation.PositionNotSpecified));
+                Assert.Equal(4, rule.GetValidationList().Count);
+            }
+        }
+
+        // Job 5. The Monday punch pairs with Monday's assignment; the other five days stay alone.
+        // The portal allows punch in 07:45-08:10 and punch out 17:55-18:30 for the 08:00-18:00 shift.
+        [Fact]
+        public void PunchRule_MatchesPunchesToAssignmentsAndChecksWindows()
+        {
+            using (Session s = db.Open())
+            {
+                PunchBusinessRule rule = new PunchBusinessRule(s.BusinessInformationDataManager.ReadBusinessInformation());
+                PayData pay = new PayData(s, PayrulesScenario.Week);
+                List<PunchShiftAssignment> pairs = rule.GeneratePunchShiftAssignmentList(pay.GetShiftAssignments(PayrulesScenario.Week), pay.GetPunches(PayrulesScenario.Week));
+                Assert.Equal(6, pairs.Count);
+                Assert.Equal(db.PunchID, pairs[0].Punch.ID);
+                Assert.Equal(db.ShiftAssignmentMondayID, pairs[0].ShiftAssignment.ID);
+                Assert.All(pairs.GetRange(1, 5), p => Assert.Null(p.Punch));
+
+                Punch found = rule.FindOrCreateCorrespondingPunch(s, db.ShiftAssignmentMondayID);
+                Assert.Equal(db.PunchID, found.ID);
+                Assert.Equal(2, found.PunchEntries.Count);
+                Punch made = rule.FindOrCreateCorrespondingPunch(s, db.ShiftAssignmentIDs[1]);
+                Assert.Equal(0, made.ID);
+                Assert.Equal(PayrulesScenario.Monday.AddDays(1), made.SnapshotAssignmentDate);
+                Assert.Equal(new TimeSpan(8, 0, 0), made.SnapshotAssignmentStartTime);
+                Assert.Equal(db.ShiftAssignmentMondayID, rule.FindCorrespondingShiftAssignment(s, found).ID);
+                Assert.Null(rule.FindCorrespondingShiftAssignment(s, new Punch(found.Shift, found.Employee) { SnapshotAssignmentDate = PayrulesScenario.Monday.AddDays(6) }));
+                Assert.Same(found, rule.FindCorrespondingPunch(new List<Punch> { made, found }, pairs[0].ShiftAssignment));
+
+                PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
+                Assert.Equal(PunchBusinessRule.Validation.OK, rule.Validate(pairs[0]));
+                Func<PunchEntry.Type, double, PunchBusinessRule.Validation> at = (type, hour) =>
+                    rule.Validate(pairs[0], portal, new PunchEntry { PunchType = type, PunchDate = PayrulesScenario.Monday.AddHours(hour) });
+                Assert.Equal(PunchBusinessRule.Validation.OK, at(PunchEntry.Type.PunchIn, 7.75));
+                Assert.Equal(PunchBusinessRule.Validation.WarningPunchInOutsideAllowableWindow, at(PunchEntry.Type.PunchIn, 7.5));
+                Assert.Equal(PunchBusinessRule.Validation.PunchInOutsideTwelveHourWindow, at(PunchEntry.Type.PunchIn, -5));
+                Assert.Equal(PunchBusinessRule.Validation.WarningPunchOutOutsideAllowableWindow, at(PunchEntry.Type.PunchOut, 17.5));
+                Assert.Equal(PunchBusinessRule.Validation.OK, at(PunchEntry.Type.PunchOut, 18.25));
+                Assert.Equal(PunchBusinessRule.Validation.PunchOutOutsideTwelveHourWindow, at(PunchEntry.Type.PunchOut, 30.5));
+
+                found.PunchEntries[0].MarkedForDeletion = true;
+                Assert.Equal(PunchBusinessRule.Validation.ContainsPunchOutWithoutPunchIn, rule.Validate(new PunchShiftAssignment { Punch = found }));
+                Assert.Equal("Punch Out", rule.PunchTypeToString(PunchEntry.Type.PunchOut));
+                Assert.Equal("No shift assignment found", rule.ValidationToShortString(PunchBusinessRule.Validation.NoMatchingShiftAssignment));
             }
         }
 
