@@ -349,6 +349,67 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        private static DataRow[] Rows(DataSet set, int table, string filter)
+        {
+            return set.Tables[table].Select(filter);
+        }
+
+        // Job 6. Every report over the scenario week. Ann's planned week: Monday-Friday 209 each,
+        // Saturday 18 premium + 9h overtime at 31 = 297, Sunday 160 time off: 1502; 14h overtime.
+        [Fact]
+        public void Reports_ReturnRowsForTheWeek()
+        {
+            using (Session s = db.Open())
+            {
+                DateTime mon = PayrulesScenario.Monday, sun = mon.AddDays(6);
+
+                DataSet employees = new EmployeeListExtension().GenerateReportDataSet(s);
+                Assert.Equal(2, employees.Tables[0].Rows.Count);
+                Assert.Single(Rows(employees, 0, "EmployeeCode = 'ANN'"));
+
+                DataSet cost = new LaborCostExtension().GenerateReportDataSet(s, PayData.PayDataType.Planned, mon, sun, true);
+                DataRow ann = Assert.Single(Rows(cost, 0, "ID = " + db.AnnID));
+                Assert.Equal(6, (int)ann["AssignedShifts"]);
+                Assert.Equal(54.0, Convert.ToDouble(ann["TotalWorkHours"]), 6);
+                Assert.Equal(14.0, Convert.ToDouble(ann["TotalOvertimeHours"]), 6);
+                Assert.Equal(8.0, Convert.ToDouble(ann["PaidTimeOffHours"]), 6);
+                Assert.Equal(1502.0, Convert.ToDouble(ann["TotalCost"]), 4);
+                DataSet recorded = new LaborCostExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun, false);
+                Assert.Equal(14, recorded.Tables[0].Rows.Count);
+                DataRow annMonday = Assert.Single(Rows(recorded, 0, "ID = " + db.AnnID + " AND AssignedShifts = 1"));
+                Assert.Equal(9.5, Convert.ToDouble(annMonday["TotalWorkHours"]), 6);
+                Assert.Equal(225.5, Convert.ToDouble(annMonday["TotalWorkLaborCost"]), 4);
+
+                DataSet open = new OpenShiftAssignmentExtension().GenerateReportDataSet(s, mon, sun);
+                DataRow openRow = Assert.Single(open.Tables[0].Select());
+                Assert.Equal(1, (int)openRow["TotalBidCount"]);
+                Assert.Equal("ANN", Assert.Single(open.Tables[1].Select())["EmployeeCode"]);
+
+                DataSet versus = new PlannedVsRecordedExtension().GenerateReportDataSet(s, mon, sun);
+                Assert.Equal(6, versus.Tables[0].Rows.Count);
+                DataRow punched = Assert.Single(Rows(versus, 0, "PunchID = " + db.PunchID));
+                Assert.Equal(9.0, Convert.ToDouble(punched["PaidHoursPlanned"]), 6);
+                Assert.Equal(9.5, Convert.ToDouble(punched["PaidHoursRecorded"]), 6);
+                Assert.Equal(2, versus.Tables[1].Rows.Count);
+
+                DataSet sheet = new TimeSheetExtension().GenerateReportDataSet(s, mon, sun);
+                Assert.Equal(10, sheet.Tables[0].Rows.Count);
+                DataRow dayHours = Assert.Single(Rows(sheet, 0, "EmployeeID = " + db.AnnID + " AND Code = 'DAY'"));
+                Assert.Equal(54.0, Convert.ToDouble(dayHours["TotalHoursPlanned"]), 6);
+                Assert.Equal(9.5, Convert.ToDouble(dayHours["TotalHoursRecorded"]), 6);
+                Assert.Equal(8.0, Convert.ToDouble(Assert.Single(Rows(sheet, 0, "Code = 'VAC'"))["TotalHoursPlanned"]), 6);
+                Assert.Equal(70, sheet.Tables[1].Rows.Count);
+
+                DataSet planned = new WorkDetailExtension().GenerateReportDataSet(s, PayData.PayDataType.Planned, mon, sun);
+                Assert.Equal(6, planned.Tables[0].Rows.Count);
+                Assert.Equal(9.0, Convert.ToDouble(planned.Tables[0].Rows[0]["PaidHours"]), 6);
+                DataSet punches = new WorkDetailExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun);
+                DataRow punchRow = Assert.Single(punches.Tables[0].Select());
+                Assert.Equal(9.5, Convert.ToDouble(punchRow["WorkLength"]), 6);
+                Assert.Equal(new DateTime(1, 1, 1, 17, 30, 0), punchRow["EndTime"]);
+            }
+        }
+
         private static void Single<T>(List<T> list)
         {
             Assert.Single(list);
