@@ -416,3 +416,138 @@ namespace Scheduling.SDK.Tests
         }
     }
 }
+
+namespace Scheduling.SDK.Tests
+{
+    /// <summary>
+    /// Night, on-call and holiday pay: Cal (10.00/h) works NIGHT (22:00, 600 min) on Monday and
+    /// Friday 2024-01-01/05, is on call (ONC 08:00, 480 min) on Tuesday, has an open punch on
+    /// Wednesday night and all-day unpaid time off (UNP, 450 min) on Thursday. Overtime: daily
+    /// tiers 480 at 1.5 and 540 at 2.0. Premiums: EVE 3.00/h for 18:00-24:00 on NIGHT; ONCALL
+    /// 25 + 1.50/h + 0.25x on ONC, counted in overtime; HOL 50 per shift on NIGHT on 2024-01-05
+    /// only. Monday's NIGHT is punched 22:00 to 08:00.
+    /// </summary>
+    public class PayrulesNightScenario
+    {
+        public static readonly DateTime Monday = PayrulesScenario.Monday;
+        public readonly string ConnectionString;
+        public int CalID;
+
+        public PayrulesNightScenario()
+        {
+            ConnectionString = DatabaseFixture.CreateDatabase("T" + Guid.NewGuid().ToString("N"));
+            using (Session s = Open())
+            {
+                Location main = new Location { Code = "MAIN", Description = "Main" };
+                Assert.True(s.LocationDataManager.SaveLocation(main));
+                BusinessInformation bi = s.BusinessInformationDataManager.ReadBusinessInformation();
+                OvertimePayPolicy ot = bi.OvertimePayPolicy;
+                ot.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneWeek;
+                ot.ReferenceOvertimePeriodStartDate = Monday;
+                ot.DailyDurationBeforeOvertime1 = 480;
+                ot.DailyOvertimePayMultiplier1 = 1.5;
+                ot.DailyDurationBeforeOvertime2 = 540;
+                ot.DailyOvertimePayMultiplier2 = 2.0;
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(bi));
+
+                Employee cal = new Employee { Code = "CAL", Name = "Cal", HourlyCost = 10m };
+                Assert.True(s.EmployeeDataManager.SaveEmployee(cal));
+                CalID = cal.ID;
+                Shift night = new Shift { Code = "NIGHT", Description = "Night", Location = main, StartTime = new TimeSpan(22, 0, 0), Duration = 600 };
+                Shift onc = new Shift { Code = "ONC", Description = "On call", Location = main, StartTime = new TimeSpan(8, 0, 0), Duration = 480 };
+                Assert.True(s.ShiftDataManager.SaveShift(night));
+                Assert.True(s.ShiftDataManager.SaveShift(onc));
+
+                ShiftPremiumPolicy eve = new ShiftPremiumPolicy { Code = "EVE", Description = "Evening", IsHourlyRate = true, HourlyRate = 3m, ApplicableStartTime = new TimeSpan(18, 0, 0), ApplicableDuration = 360 };
+                eve.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(night));
+                ShiftPremiumPolicy oncall = new ShiftPremiumPolicy { Code = "ONCALL", Description = "On call", IsOnCallShiftRate = true, OnCallShiftRate = 25m, IsOnCallHourlyRate = true, OnCallHourlyRate = 1.5m,
+                    IsOnCallRateMulitiplier = true, OnCallRateMultiplier = 0.25, IncludeOnCallInOvertimeCalculation = true };
+                oncall.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(onc));
+                ShiftPremiumPolicy hol = new ShiftPremiumPolicy { Code = "HOL", Description = "Holiday", IsShiftRate = true, ShiftRate = 50m, ApplicableDayMask = 0 };
+                hol.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(night));
+                hol.ShiftPremiumPolicyDates.Add(new ShiftPremiumPolicyDate { Date = Monday.AddDays(4) });
+                foreach (ShiftPremiumPolicy policy in new[] { eve, oncall, hol })
+                    Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(policy));
+
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(night, cal, new Definition(), new Definition()) { Date = Monday }));
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(onc, cal, new Definition(), new Definition()) { Date = Monday.AddDays(1), IsOnCall = true }));
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(night, cal, new Definition(), new Definition()) { Date = Monday.AddDays(4) }));
+
+                TimeOffReason unp = new TimeOffReason { Code = "UNP", Description = "Unpaid", IsPaid = false, AllDayDuration = 450, IsActive = true };
+                Assert.True(s.TimeOffReasonDataManager.SaveTimeOffReason(unp));
+                TimeOffSchedule off = new TimeOffSchedule(cal, unp) { Date = Monday.AddDays(3) };
+                off.IsAllDay = true;
+                Assert.True(s.TimeOffScheduleDataManager.SaveTimeOffSchedule(off));
+
+                Punch monday = new Punch(night, cal) { SnapshotAssignmentDate = Monday, SnapshotAssignmentStartTime = night.StartTime, SnapshotAssignmentDuration = 600 };
+                monday.PunchEntries.Add(new PunchEntry { PunchType = PunchEntry.Type.PunchIn, PunchDate = Monday.AddHours(22) });
+                monday.PunchEntries.Add(new PunchEntry { PunchType = PunchEntry.Type.PunchOut, PunchDate = Monday.AddHours(32) });
+                Assert.True(s.PunchDataManager.SavePunch(monday));
+                Punch open = new Punch(night, cal) { SnapshotAssignmentDate = Monday.AddDays(2), SnapshotAssignmentStartTime = night.StartTime, SnapshotAssignmentDuration = 600 };
+                open.PunchEntries.Add(new PunchEntry { PunchType = PunchEntry.Type.PunchIn, PunchDate = Monday.AddDays(2).AddHours(22) });
+                Assert.True(s.PunchDataManager.SavePunch(open));
+            }
+        }
+
+        public Session Open()
+        {
+            Session session = new Session();
+            session.OpenDatabase(ConnectionString);
+            return session;
+        }
+    }
+
+    public class PayrulesNightTests : IClassFixture<PayrulesNightScenario>
+    {
+        private readonly PayrulesNightScenario db;
+
+        public PayrulesNightTests(PayrulesNightScenario db)
+        {
+            this.db = db;
+        }
+
+        private static void Near(double expected, decimal actual)
+        {
+            Assert.Equal(expected, (double)actual, 6);
+        }
+
+        // On call: 25 + 1.5*8 + 10*0.25*8 = 57, counted in overtime: planned rate 10 + 57/20h =
+        // 12.85, recorded 10 + 57/10h = 15.7. Monday 600 min: tiers 60 (to 540) and 60 (over 540);
+        // evening premium 22:00-24:00 = 2h * 3 = 6; Friday adds HOL 50.
+        [Fact]
+        public void PayData_TiersOnCallPartialAndDatedPremiumsPendingPunchAndUnpaidTimeOff()
+        {
+            using (Session s = db.Open())
+            {
+                PayData pay = new PayData(s, new DateRange(PayrulesNightScenario.Monday, PayrulesNightScenario.Monday.AddDays(6)));
+                PayData.PayDataDaily mon = pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday);
+                Assert.Equal(new[] { 60, 60, 0 }, mon.Planned.OvertimePayData.DailyLimitOvertimeDuration);
+                Near(10 + 0.5 * 12.85, mon.Planned.OvertimePayData.DailyLimitOvertimePays[0]);
+                Near(10 + 1.0 * 12.85, mon.Planned.OvertimePayData.DailyLimitOvertimePays[1]);
+                Near(80, mon.Planned.RegularPayData.PayAtRegularRate);
+                Near(6, mon.Planned.RegularPayData.ShiftPremiumPay);
+                Near(6, mon.Recorded.RegularPayData.ShiftPremiumPay);
+                Assert.Equal(600, mon.Recorded.TotalWorkDuration);
+                Near(10 + 0.5 * 15.7 + 10 + 15.7, mon.Recorded.OvertimePay);
+
+                PayData.PayDataDaily tue = pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(1));
+                Assert.Equal(480, tue.Planned.TotalOnCallDuration);
+                Assert.Equal(0, tue.Planned.TotalWorkDuration);
+                Near(57, tue.Planned.OnCallPay);
+                Near(57, tue.Recorded.TotalPay);
+
+                PayData.PayDataDaily wed = pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(2));
+                Assert.True(wed.Recorded.PunchOutPending);
+                Assert.Equal(0, wed.Recorded.TotalWorkDuration);
+
+                PayData.PayDataDaily thu = pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(3));
+                Assert.Equal(450, thu.Planned.TotalUnpaidTimeOffDuration);
+                Assert.Equal(0, thu.Planned.TotalPaidTimeOffDuration);
+                Near(0, thu.Planned.TimeOffPay);
+                Assert.True(thu.Planned.HasActivities);
+
+                Near(56, pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(4)).Planned.RegularPayData.ShiftPremiumPay);
+            }
+        }
+    }
+}
