@@ -57,6 +57,7 @@ namespace Scheduling.SDK.Tests
                 ot.PeriodDurationBeforeOvertime1 = 2400;
                 ot.PeriodOvertimePayMultiplier1 = 1.5;
                 bi.MinimumRestDuration = 600;
+                bi.NonWorkingDays.Add(new NonWorkingDay { Description = "Closed", Date = Monday.AddDays(3) });
                 PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
                 portal.MaxEarlyPunchInDuration = 15; portal.MaxLatePunchInDuration = 10; portal.MaxEarlyPunchOutDuration = 5; portal.MaxLatePunchOutDuration = 30;
                 Assert.True(s.PortalInformationDataManager.SavePortalInformation(portal));
@@ -266,6 +267,8 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask, rule.ValidateFirstOnly(monday, saved));
                 Assert.Equal("This employee is not authorized to perform this task.", rule.ValidationToString(TaskAssignmentBusinessRule.Validation.EmployeeNotAuthorizedForTask));
                 Assert.Equal("Overlapped task", rule.ValidationToShortString(TaskAssignmentBusinessRule.Validation.TaskIsOverlapped));
+                using (Image flag = rule.CreateFlagImage(TaskAssignmentBusinessRule.Validation.TaskIsDuplicated, new Size(12, 9)))
+                    Assert.Equal(Color.Red.ToArgb(), ((Bitmap)flag).GetPixel(5, 4).ToArgb());
             }
         }
 
@@ -346,6 +349,53 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(PunchBusinessRule.Validation.ContainsPunchOutWithoutPunchIn, rule.Validate(new PunchShiftAssignment { Punch = found }));
                 Assert.Equal("Punch Out", rule.PunchTypeToString(PunchEntry.Type.PunchOut));
                 Assert.Equal("No shift assignment found", rule.ValidationToShortString(PunchBusinessRule.Validation.NoMatchingShiftAssignment));
+                using (Image flag = rule.CreateFlagImage(PunchBusinessRule.Validation.NoMatchingShiftAssignment, new Size(12, 9)))
+                    Assert.Equal(Color.Red.ToArgb(), ((Bitmap)flag).GetPixel(5, 4).ToArgb());
+            }
+        }
+
+        // Job 2, employee and shift checks, each switched on in memory on the objects PayData read.
+        [Fact]
+        public void ShiftAssignmentRule_ChecksNonWorkingDayShiftDayReasonSkillAvailabilityAndOtherLimits()
+        {
+            using (Session s = db.Open())
+            {
+                PayData pay = new PayData(s, PayrulesScenario.Week);
+                ShiftAssignmentBusinessRule rule = new ShiftAssignmentBusinessRule(pay);
+                List<ShiftAssignment> week = pay.GetShiftAssignments(PayrulesScenario.Week);
+                week.Sort((a, b) => a.Date.CompareTo(b.Date));
+                ShiftAssignment monday = week[0], friday = week[4], saturday = week[5];
+                Employee ann = monday.Employee;
+                Assert.Equal(new List<V> { V.AssignmentConflictsWithNonWorkingDay, V.EmployeeDailyOvertimeHoursAboveMaximum }, rule.Validate(week[3]));
+                Assert.Equal(new List<V> { V.EmployeeDailyOvertimeHoursAboveMaximum }, rule.Validate(week[2]));
+
+                ann.MaxOvertimeDurationPerDay = 0;
+                ann.MaxWorkDurationPerWeek = 0;
+                ann.MaxConsecutiveWorkDays = 0;
+                ann.MaxWorkDurationPerDay = 500;
+                ann.MaxOvertimeDurationPerWeek = 600;
+                Assert.Equal(new List<V> { V.EmployeeDailyHoursAboveMaximum }, rule.Validate(friday, true));
+                Assert.Equal(new List<V> { V.EmployeeDailyHoursAboveMaximum, V.EmployeePeriodOvertimeHoursAboveMaximum }, rule.Validate(saturday, true));
+                ann.MaxWorkDurationPerDay = 0;
+                ann.MaxOvertimeDurationPerWeek = 0;
+                ann.MinWorkDurationPerDay = 600;
+                ann.MinWorkDurationPerWeek = 4000;
+                Assert.Equal(new List<V> { V.EmployeeDailyHoursBelowMinimum }, rule.Validate(friday, true));
+                Assert.Equal(new List<V> { V.EmployeeDailyHoursBelowMinimum, V.EmployeePeriodHoursBelowMinimum }, rule.Validate(saturday, true));
+                ann.MinWorkDurationPerDay = 0;
+                ann.MinWorkDurationPerWeek = 0;
+
+                monday.AssignmentReason = new Definition(55);
+                monday.Shift.SetApplicableDay(DayOfWeek.Monday, false);
+                ann.EmployeeSkills.Add(new EmployeeSkill { Skill = new Definition { Value2 = "30" }, ExpirationDate = new DateTime(2024, 1, 20) });
+                foreach (AvailabilitySchedule availability in ann.AvailabilitySchedules)
+                    if (availability.DayOfWeek == DayOfWeek.Monday) availability.StartTime = new TimeSpan(12, 0, 0);
+                Assert.Equal(new List<V> { V.ShiftNotApplicableForDayOfWeek, V.EmployeeNotAuthorizedForAssignmentReason, V.EmployeeSkillAboutToExpire, V.AssignmentConflictsWithEmployeeAvailability },
+                    rule.Validate(monday, true));
+                Assert.Equal(new List<V> { V.ShiftNotApplicableForDayOfWeek, V.EmployeeNotAuthorizedForAssignmentReason, V.AssignmentConflictsWithEmployeeAvailability }, rule.Validate(monday));
+                ann.EmployeeSkills[0].ExpirationDate = PayrulesScenario.Monday;
+                Assert.Contains(V.EmployeeSkillExpired, rule.Validate(monday, true));
+                Assert.Equal(new List<V> { V.OK }, rule.Validate(week[1]));
             }
         }
 
@@ -547,6 +597,42 @@ namespace Scheduling.SDK.Tests
                 Assert.True(thu.Planned.HasActivities);
 
                 Near(56, pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(4)).Planned.RegularPayData.ShiftPremiumPay);
+                Assert.Equal(0, pay.GetPayDataDaily(-1, PayrulesNightScenario.Monday).Planned.TotalWorkDuration);
+
+                PayData empty = new PayData(s, new DateRange(new DateTime(2025, 1, 6), new DateTime(2025, 1, 12)));
+                Assert.Empty(empty.GetShiftAssignments());
+                Assert.Empty(empty.GetPunches());
+                Assert.Equal(0m, empty.GetPayDataDaily(db.CalID, new DateTime(2025, 1, 6)).Planned.TotalPay);
+                Assert.Equal(0, empty.GetPeriodTotalWorkDurationToDate(PayData.PayDataType.Recorded, db.CalID, new DateTime(2025, 1, 12)));
+            }
+        }
+
+        // Reports over the night week: on-call and unpaid time off rows, the open punch pending.
+        [Fact]
+        public void Reports_ShowOnCallUnpaidTimeOffAndPendingPunch()
+        {
+            using (Session s = db.Open())
+            {
+                DateTime mon = PayrulesNightScenario.Monday, sun = mon.AddDays(6);
+                DataRow cost = Assert.Single(new LaborCostExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun, true).Tables[0].Select());
+                Assert.Equal(1, (int)cost["OnCallShifts"]);
+                Assert.Equal(8.0, Convert.ToDouble(cost["OnCallHours"]), 6);
+                Assert.Equal(57.0, Convert.ToDouble(cost["OnCallCost"]), 4);
+                Assert.Equal(7.5, Convert.ToDouble(cost["UnpaidTimeOffHours"]), 6);
+                Assert.True((bool)cost["PunchOutPending"]);
+
+                DataSet sheet = new TimeSheetExtension().GenerateReportDataSet(s, mon, sun);
+                Assert.Equal(8.0, Convert.ToDouble(Assert.Single(sheet.Tables[0].Select("Code = 'ONC'"))["TotalHoursPlanned"]), 6);
+                DataRow unpaid = Assert.Single(sheet.Tables[0].Select("Code = 'UNP'"));
+                Assert.Equal("UnpaidTimeOffHours", unpaid["RecordType"]);
+                Assert.Equal(7.5, Convert.ToDouble(unpaid["TotalHoursRecorded"]), 6);
+                Assert.True((bool)Assert.Single(sheet.Tables[0].Select("Code = 'NIGHT'"))["PunchOutPending"]);
+
+                DataSet versus = new PlannedVsRecordedExtension().GenerateReportDataSet(s, mon, sun);
+                Assert.Equal(3, versus.Tables[0].Rows.Count);
+                Assert.Single(versus.Tables[0].Select("PunchOutPending = true AND ShiftAssignmentID = 0"));
+                DataRow punch = Assert.Single(new WorkDetailExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun).Tables[0].Select("PunchOutPending = true"));
+                Assert.Equal(mon.AddDays(2), punch["Date"]);
             }
         }
     }
