@@ -940,7 +940,7 @@ namespace TORSATRA.Framework.SDK
 
         public static double DurationToDays(int duration)
         {
-            return ((double)duration) / 60 / 60;
+            return ((double)duration) / 60 / 24;
         }
 
         public static int HoursToDuration(double hours)
