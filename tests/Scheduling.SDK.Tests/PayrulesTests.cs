@@ -475,13 +475,14 @@ namespace Scheduling.SDK.Tests
     /// Wednesday night and all-day unpaid time off (UNP, 450 min) on Thursday. Overtime: daily
     /// tiers 480 at 1.5 and 540 at 2.0. Premiums: EVE 3.00/h for 18:00-24:00 on NIGHT; ONCALL
     /// 25 + 1.50/h + 0.25x on ONC, counted in overtime; HOL 50 per shift on NIGHT on 2024-01-05
-    /// only. Monday's NIGHT is punched 22:00 to 08:00.
+    /// only. Monday's NIGHT is punched 22:00 to 08:00. Dee works LATE (09:00, 240 min), which
+    /// counts 2880 minutes (two days) later, on Saturday 2023-12-30, so it belongs to Monday.
     /// </summary>
     public class PayrulesNightScenario
     {
         public static readonly DateTime Monday = PayrulesScenario.Monday;
         public readonly string ConnectionString;
-        public int CalID;
+        public int CalID, DeeID;
 
         public PayrulesNightScenario()
         {
@@ -520,6 +521,12 @@ namespace Scheduling.SDK.Tests
                     Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(policy));
 
                 Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(night, cal, new Definition(), new Definition()) { Date = Monday }));
+                Employee dee = new Employee { Code = "DEE", Name = "Dee", HourlyCost = 10m };
+                Assert.True(s.EmployeeDataManager.SaveEmployee(dee));
+                DeeID = dee.ID;
+                Shift late = new Shift { Code = "LATE", Description = "Counted late", Location = main, StartTime = new TimeSpan(9, 0, 0), Duration = 240, AssociationDateOffset = 2880 };
+                Assert.True(s.ShiftDataManager.SaveShift(late));
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(late, dee, new Definition(), new Definition()) { Date = Monday.AddDays(-2) }));
                 Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(onc, cal, new Definition(), new Definition()) { Date = Monday.AddDays(1), IsOnCall = true }));
                 Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(new ShiftAssignment(night, cal, new Definition(), new Definition()) { Date = Monday.AddDays(4) }));
 
@@ -598,6 +605,9 @@ namespace Scheduling.SDK.Tests
 
                 Near(56, pay.GetPayDataDaily(db.CalID, PayrulesNightScenario.Monday.AddDays(4)).Planned.RegularPayData.ShiftPremiumPay);
                 Assert.Equal(0, pay.GetPayDataDaily(-1, PayrulesNightScenario.Monday).Planned.TotalWorkDuration);
+                PayData.PayDataDaily deeMonday = pay.GetPayDataDaily(db.DeeID, PayrulesNightScenario.Monday);
+                Assert.Equal(240, deeMonday.Planned.TotalWorkDuration);
+                Near(40, deeMonday.Planned.RegularPay);
 
                 PayData empty = new PayData(s, new DateRange(new DateTime(2025, 1, 6), new DateTime(2025, 1, 12)));
                 Assert.Empty(empty.GetShiftAssignments());
@@ -614,7 +624,7 @@ namespace Scheduling.SDK.Tests
             using (Session s = db.Open())
             {
                 DateTime mon = PayrulesNightScenario.Monday, sun = mon.AddDays(6);
-                DataRow cost = Assert.Single(new LaborCostExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun, true).Tables[0].Select());
+                DataRow cost = Assert.Single(new LaborCostExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun, true).Tables[0].Select("ID = " + db.CalID));
                 Assert.Equal(1, (int)cost["OnCallShifts"]);
                 Assert.Equal(8.0, Convert.ToDouble(cost["OnCallHours"]), 6);
                 Assert.Equal(57.0, Convert.ToDouble(cost["OnCallCost"]), 4);
@@ -629,7 +639,8 @@ namespace Scheduling.SDK.Tests
                 Assert.True((bool)Assert.Single(sheet.Tables[0].Select("Code = 'NIGHT'"))["PunchOutPending"]);
 
                 DataSet versus = new PlannedVsRecordedExtension().GenerateReportDataSet(s, mon, sun);
-                Assert.Equal(3, versus.Tables[0].Rows.Count);
+                Assert.Equal(4, versus.Tables[0].Rows.Count);
+                Assert.Equal(mon, Assert.Single(versus.Tables[0].Select("ShiftCode = 'LATE'"))["AssociationDate"]);
                 Assert.Single(versus.Tables[0].Select("PunchOutPending = true AND ShiftAssignmentID = 0"));
                 DataRow punch = Assert.Single(new WorkDetailExtension().GenerateReportDataSet(s, PayData.PayDataType.Recorded, mon, sun).Tables[0].Select("PunchOutPending = true"));
                 Assert.Equal(mon.AddDays(2), punch["Date"]);
