@@ -187,6 +187,9 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(300, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
                 pay.AddShiftAssignment(saturday);
                 Assert.Equal(840, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+#pragma warning disable 618
+                Assert.Equal(209m, Math.Round(new EmployeePayData(s, PayrulesScenario.Week).GetEmployeeDailyPayData(db.AnnID, PayrulesScenario.Monday).TotalPay, 6));
+#pragma warning restore 618
             }
         }
 
@@ -333,6 +336,8 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(db.ShiftAssignmentMondayID, rule.FindCorrespondingShiftAssignment(s, found).ID);
                 Assert.Null(rule.FindCorrespondingShiftAssignment(s, new Punch(found.Shift, found.Employee) { SnapshotAssignmentDate = PayrulesScenario.Monday.AddDays(6) }));
                 Assert.Same(found, rule.FindCorrespondingPunch(new List<Punch> { made, found }, pairs[0].ShiftAssignment));
+                Assert.Equal(PunchEntry.Type.PunchOut, rule.FindLastPunchEntry(pay.GetPunches()).PunchType);
+                Assert.Null(rule.FindLastPunchEntry(pay.GetPunches(), new List<ShiftAssignment> { pairs[1].ShiftAssignment }));
 
                 PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
                 Assert.Equal(PunchBusinessRule.Validation.OK, rule.Validate(pairs[0]));
