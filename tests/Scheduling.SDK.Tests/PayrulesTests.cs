@@ -187,6 +187,15 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(300, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
                 pay.AddShiftAssignment(saturday);
                 Assert.Equal(840, pay.GetPeriodOvertimeWorkDurationToDate(PayData.PayDataType.Planned, db.AnnID, PayrulesScenario.Monday.AddDays(5)));
+
+                // Overtime-exempt: no overtime, all 540 minutes at 20.00, and PREM (not including
+                // exempt employees) pays nothing.
+                pay.GetEmployees().Find(e => e.ID == db.AnnID).IsOvertimeExempt = true;
+                pay.Calculate();
+                mon = pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday);
+                Assert.Equal(0, mon.Planned.OvertimeWorkDuration);
+                Near(180, mon.Planned.RegularPayData.PayAtRegularRate);
+                Near(0, mon.Planned.RegularPayData.ShiftPremiumPay);
 #pragma warning disable 618
                 Assert.Equal(209m, Math.Round(new EmployeePayData(s, PayrulesScenario.Week).GetEmployeeDailyPayData(db.AnnID, PayrulesScenario.Monday).TotalPay, 6));
 #pragma warning restore 618
