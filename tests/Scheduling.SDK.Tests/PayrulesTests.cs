@@ -171,7 +171,7 @@ namespace Scheduling.SDK.Tests
 
                 PayData.PayDataDaily sun = pay.GetPayDataDaily(db.AnnID, PayrulesScenario.Monday.AddDays(6));
                 Assert.Equal(480, sun.Planned.TotalPaidTimeOffDuration);
-                Single(sun.Planned.PaidTimeOffRequests);
+                Assert.Single(sun.Planned.PaidTimeOffRequests);
                 Near(160, sun.Planned.TimeOffPay);
                 Near(160, sun.Recorded.TimeOffPay);
                 Near(160, sun.Planned.TotalPay);
@@ -224,6 +224,7 @@ namespace Scheduling.SDK.Tests
                     rule.ValidationToString(V.EmployeePeriodHoursAboveMaximum, saturday));
                 Assert.Equal("Above maximum consecutive days", rule.ValidationToShortString(V.EmployeeConsecutiveWorkDaysAboveMaximum));
                 Assert.Equal(18, rule.GetValidationList().Count);
+                Assert.Equal(new List<V> { V.OK }, new ShiftAssignmentBusinessRule(pay.GetBusinessInformation()).Validate(saturday, true));
 
                 // A second DAY on Saturday duplicates and overlaps the first; a Sunday shift moved to
                 // 03:00-13:00 meets the 09:00 time off and has 9 hours of rest after Saturday 18:00.
@@ -472,11 +473,6 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(9.5, Convert.ToDouble(punchRow["WorkLength"]), 6);
                 Assert.Equal(new DateTime(1, 1, 1, 17, 30, 0), punchRow["EndTime"]);
             }
-        }
-
-        private static void Single<T>(List<T> list)
-        {
-            Assert.Single(list);
         }
     }
 }
