@@ -102,6 +102,16 @@ namespace Scheduling.SDK.Tests
                 day.ContactInfo.FirstName = "Ada";
                 day.ContactInfo.City = "Leeds";
                 day.CustomInfo.CustomText1 = "badge";
+                day.ShiftCategory = NewDefinition(s, DefinitionCategory.CategoryEnum.ShiftCategory, "SH days");
+                day.ForegroundColorValue = 0x112233;
+                day.BackgroundColorValue = -16776961;
+                day.ApplicableStartDate = Day1;
+                day.ApplicableEndDate = Day1.AddYears(1);
+                day.AssociationDateOffset = -60;
+                day.IsActive = false;
+                day.GeoFenceLatitude = 53.8;
+                day.GeoFenceLongitude = -1.55;
+                day.IPAddresses = "10.0.0.1";
                 Assert.True(s.ShiftDataManager.SaveShift(day));
 
                 Shift night = NewShift(s, south, "SHNIGHT", 22, 600);
@@ -116,6 +126,8 @@ namespace Scheduling.SDK.Tests
                 Assert.True(read.IsApplicableDay(DayOfWeek.Monday));
                 Assert.True(read.IsApplicableDay(DayOfWeek.Friday));
                 Assert.False(read.IsApplicableDay(DayOfWeek.Saturday));
+                Assert.Equal(new object[] { "SH days", 0x112233, -16776961, Day1, Day1.AddYears(1), -60, false, 53.8, -1.55, "10.0.0.1", new TimeSpan(16, 0, 0), 480 },
+                    new object[] { read.ShiftCategory.Description, read.ForegroundColorValue, read.BackgroundColorValue, read.ApplicableStartDate, read.ApplicableEndDate, read.AssociationDateOffset, read.IsActive, read.GeoFenceLatitude, read.GeoFenceLongitude, read.IPAddresses, read.EndTime, read.PaidDuration });
 
                 Assert.Equal(night.ID, s.ShiftDataManager.ReadShift("SHNIGHT").ID);
                 Assert.Equal("SHSOUTH", s.ShiftDataManager.ReadShift("shnight").Location.Code);
@@ -162,12 +174,18 @@ namespace Scheduling.SDK.Tests
                 clean.Notes = "mop";
                 clean.ContactInfo.LastName = "Bloggs";
                 clean.CustomInfo.CustomNumber1 = 2.5;
+                clean.TaskCategory = NewDefinition(s, DefinitionCategory.CategoryEnum.TaskCategory, "TK chores");
+                clean.ForegroundColorValue = 7;
+                clean.BackgroundColorValue = 9;
+                clean.IsActive = false;
                 Assert.True(s.TaskDataManager.SaveTask(clean));
                 Task stock = NewTask(s, "TKSTOCK", 60);
 
                 Task read = s.TaskDataManager.ReadTask(clean.ID);
                 Assert.Equal(new object[] { "TKCLEAN", "Clean up", new TimeSpan(9, 15, 0), 120, 45, true, "mop", "Bloggs", 2.5 },
                     new object[] { read.Code, read.Description, read.WindowStartTime, read.WindowDuration, read.Duration, read.AllowMultipleAssignments, read.Notes, read.ContactInfo.LastName, read.CustomInfo.CustomNumber1 });
+                Assert.Equal(new object[] { "TK chores", 7, 9, false, new TimeSpan(11, 15, 0) },
+                    new object[] { read.TaskCategory.Description, read.ForegroundColorValue, read.BackgroundColorValue, read.IsActive, read.WindowEndTime });
                 Assert.Equal(stock.ID, s.TaskDataManager.ReadTask("TKSTOCK").ID);
                 Assert.Equal(0, s.TaskDataManager.ReadTask("NOSUCH").ID);
                 Assert.Equal(0, s.TaskDataManager.ReadTask(99999).ID);
@@ -210,6 +228,16 @@ namespace Scheduling.SDK.Tests
                 night.ApplicableStartTime = new TimeSpan(20, 0, 0);
                 night.ApplicableDuration = 600;
                 night.SetApplicableDay(DayOfWeek.Sunday, false);
+                night.IsRateMulitiplier = true;
+                night.IncludeOvertimeExempt = true;
+                night.IncludeInOvertimeCalculation = true;
+                night.IsOnCallShiftRate = true;
+                night.OnCallShiftRate = 12.5m;
+                night.IsOnCallHourlyRate = true;
+                night.OnCallHourlyRate = 0.25m;
+                night.IsOnCallRateMulitiplier = true;
+                night.OnCallRateMultiplier = 1.25;
+                night.IncludeOnCallInOvertimeCalculation = true;
                 night.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(a));
                 night.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(b));
                 night.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(c));
@@ -231,6 +259,8 @@ namespace Scheduling.SDK.Tests
                 ShiftPremiumPolicy read = s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(night.ID);
                 Assert.Equal(new object[] { "PPNIGHT", "Night premium", true, 1.75m, 1.5, new TimeSpan(20, 0, 0), 600, false, true },
                     new object[] { read.Code, read.Description, read.IsHourlyRate, read.HourlyRate, read.RateMultiplier, read.ApplicableStartTime, read.ApplicableDuration, read.IsApplicableDay(DayOfWeek.Sunday), read.IsApplicableDay(DayOfWeek.Monday) });
+                Assert.Equal(new object[] { true, true, true, true, 12.5m, true, 0.25m, true, 1.25, true, new TimeSpan(30, 0, 0), false },
+                    new object[] { read.IsRateMulitiplier, read.IncludeOvertimeExempt, read.IncludeInOvertimeCalculation, read.IsOnCallShiftRate, read.OnCallShiftRate, read.IsOnCallHourlyRate, read.OnCallHourlyRate, read.IsOnCallRateMulitiplier, read.OnCallRateMultiplier, read.IncludeOnCallInOvertimeCalculation, read.ApplicableEndTime, read.IsApplicableAllDay });
                 Assert.Equal(new[] { a.ID, b.ID, c.ID }, read.ShiftPremiumPolicyShifts.Select(x => x.Shift.ID).OrderBy(x => x).ToArray());
                 Assert.Equal(new[] { Day1, Day1.AddDays(7), Day1.AddDays(14) }, read.ShiftPremiumPolicyDates.Select(x => x.Date).OrderBy(x => x).ToArray());
                 Assert.True(read.IsApplicableShift(b.ID));
@@ -310,6 +340,8 @@ namespace Scheduling.SDK.Tests
                 second.IsShiftAdjusted = true;
                 second.AdjustedStartTime = new TimeSpan(15, 0, 0);
                 second.AdjustedDuration = 420;
+                second.AdjustedUnpaidDuration = 20;
+                second.Skill = NewDefinition(s, DefinitionCategory.CategoryEnum.Skill, "SA forklift");
                 TaskAssignment secondSweep = new TaskAssignment(sweep);
                 secondSweep.StartTime = new TimeSpan(16, 0, 0);
                 secondSweep.Duration = 15;
@@ -331,7 +363,10 @@ namespace Scheduling.SDK.Tests
                     all[0].TaskAssignments.OrderBy(x => x.StartTime).Select(x => x.Task.ID + " " + x.StartTime + " " + x.Duration + " " + x.Notes).ToArray());
                 Assert.Equal(new object[] { true, overtime.ID, true, new TimeSpan(15, 0, 0), 420, 1 },
                     new object[] { all[1].IsOnCall, all[1].AssignmentReason.ID, all[1].IsShiftAdjusted, all[1].AdjustedStartTime, all[1].AdjustedDuration, all[1].TaskAssignments.Count });
+                Assert.Equal(new object[] { "SA forklift", 20, 0, 400 }, new object[] { all[1].Skill.Description, all[1].AdjustedUnpaidDuration, all[1].PaidDuration, all[1].PaidOnCallDuration });
                 Assert.Empty(all[2].TaskAssignments);
+                Assert.Equal(0, s.ShiftAssignmentDataManager.ReadShiftAssignment(99999).ID);
+                Assert.Empty(s.ShiftAssignmentDataManager.ReadShiftAssignment(99999).TaskAssignments);
 
                 // the range is inclusive at both ends and stops there
                 Assert.Equal(new[] { second.ID }, s.ShiftAssignmentDataManager.ReadShiftAssignments(Day1.AddDays(1), Day1.AddDays(2)).Select(x => x.ID).ToArray());
@@ -415,7 +450,16 @@ namespace Scheduling.SDK.Tests
                 second.Position = nurse;
                 second.Date = Day1.AddDays(2);
                 second.RequiredCount = 1;
+                second.IsActive = false;
+                second.IsOnCall = true;
+                second.Skill = NewDefinition(s, DefinitionCategory.CategoryEnum.Skill, "OS triage");
+                second.AssignmentReason = NewDefinition(s, DefinitionCategory.CategoryEnum.AssignmentReason, "OS cover");
+                second.IsShiftAdjusted = true;
+                second.AdjustedStartTime = new TimeSpan(13, 30, 0);
+                second.AdjustedDuration = 300;
+                second.AdjustedUnpaidDuration = 15;
                 second.OpenShiftAssignmentBids.Add(new OpenShiftAssignmentBid(ann));
+                second.OpenShiftAssignmentBids[0].Notes = "can do";
                 Assert.True(s.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(second));
 
                 List<OpenShiftAssignment> all = s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(Day1, Day1.AddDays(2));
@@ -425,7 +469,10 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(new[] { ann.ID + " Pending", bob.ID + " Approved" },
                     all[0].OpenShiftAssignmentBids.Select(x => x.Employee.ID + " " + x.Status).OrderBy(x => x).ToArray());
                 Assert.Equal(1, all[0].CalculateStillNeededCount());
-                Assert.Equal(new[] { ann.ID }, all[1].OpenShiftAssignmentBids.Select(x => x.Employee.ID).ToArray());
+                Assert.Equal(new[] { ann.ID + " can do" }, all[1].OpenShiftAssignmentBids.Select(x => x.Employee.ID + " " + x.Notes).ToArray());
+                Assert.Equal(new object[] { false, true, "OS triage", "OS cover", true, new TimeSpan(13, 30, 0), 300, 15 },
+                    new object[] { all[1].IsActive, all[1].IsOnCall, all[1].Skill.Description, all[1].AssignmentReason.Description, all[1].IsShiftAdjusted, all[1].AdjustedStartTime, all[1].AdjustedDuration, all[1].AdjustedUnpaidDuration });
+                Assert.Equal(0, s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignment(99999).ID);
                 Assert.Empty(s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(Day1.AddDays(3), Day1.AddDays(9)));
 
                 Dictionary<int, Shift> shifts = s.ShiftDataManager.ReadShiftDictionary();
@@ -490,11 +537,14 @@ namespace Scheduling.SDK.Tests
                     Assert.True(s.ShiftRequirementDataManager.SaveShiftRequirement(made[i]));
                 }
                 made[0].Position = cook;
+                made[0].Skill = NewDefinition(s, DefinitionCategory.CategoryEnum.Skill, "SR grill");
+                made[0].AssignmentReason = NewDefinition(s, DefinitionCategory.CategoryEnum.AssignmentReason, "SR rush");
                 Assert.True(s.ShiftRequirementDataManager.SaveShiftRequirement(made[0]));
 
                 ShiftRequirement read = s.ShiftRequirementDataManager.ReadShiftRequirement(made[0].ID);
                 Assert.Equal(new object[] { early.ID, cook.ID, Day1, 1.5, "req0" },
                     new object[] { read.Shift.ID, read.Position.ID, read.Date, read.RequiredCount, read.Notes });
+                Assert.Equal(new[] { "SR grill", "SR rush" }, new[] { read.Skill.Description, read.AssignmentReason.Description });
                 Assert.Equal(new[] { "req0", "req1", "req2" }, s.ShiftRequirementDataManager.ReadShiftRequirements(Day1, Day1.AddDays(2)).Select(x => x.Notes).OrderBy(x => x).ToArray());
                 Assert.Equal(new[] { "req1", "req2" }, s.ShiftRequirementDataManager.ReadShiftRequirements(Day1.AddDays(1), Day1.AddDays(5)).Select(x => x.Notes).OrderBy(x => x).ToArray());
                 Assert.Empty(s.ShiftRequirementDataManager.ReadShiftRequirements(Day1.AddDays(-5), Day1.AddDays(-1)));
