@@ -299,6 +299,61 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        // Fifty or more new children go through the bulk copy; a list rebuilt from new objects is
+        // matched to the stored rows (same shift, same date) instead of duplicating them, and stored
+        // rows missing from the list are deleted.
+        [Fact]
+        public void ShiftPremiumPolicies_ManyChildrenBulkInserted_RebuiltListMatchesStoredRows()
+        {
+            using (Session s = database.Open())
+            {
+                Location location = NewLocation(s, "PMLOC");
+                List<Shift> shifts = Enumerable.Range(0, 52).Select(i => NewShift(s, location, "PM" + i, i % 24, 60)).ToList();
+                ShiftPremiumPolicy policy = new ShiftPremiumPolicy();
+                policy.Code = "PMANY";
+                foreach (Shift shift in shifts)
+                    policy.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(shift));
+                for (int i = 0; i < 60; i++)
+                {
+                    ShiftPremiumPolicyDate policyDate = new ShiftPremiumPolicyDate();
+                    policyDate.Date = Day1.AddDays(i);
+                    policy.ShiftPremiumPolicyDates.Add(policyDate);
+                }
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(policy));
+                Assert.Equal(52, policy.ShiftPremiumPolicyShifts.Select(x => x.ID).Where(x => x != 0).Distinct().Count());
+                Assert.Equal(60, policy.ShiftPremiumPolicyDates.Select(x => x.ID).Where(x => x != 0).Distinct().Count());
+
+                ShiftPremiumPolicy read = s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID);
+                Assert.Equal(shifts.Select(x => x.ID).OrderBy(x => x), read.ShiftPremiumPolicyShifts.Select(x => x.Shift.ID).OrderBy(x => x));
+                Assert.Equal(Enumerable.Range(0, 60).Select(i => Day1.AddDays(i)), read.ShiftPremiumPolicyDates.Select(x => x.Date).OrderBy(x => x));
+                Assert.Equal(policy.ShiftPremiumPolicyShifts.Select(x => x.ID).OrderBy(x => x), read.ShiftPremiumPolicyShifts.Select(x => x.ID).OrderBy(x => x));
+
+                // the caller rebuilds the lists from new objects: two kept shifts, one kept and one new date
+                int keptShiftRowID = read.ShiftPremiumPolicyShifts.Single(x => x.Shift.ID == shifts[5].ID).ID;
+                int keptDateRowID = read.ShiftPremiumPolicyDates.Single(x => x.Date == Day1.AddDays(3)).ID;
+                ShiftPremiumPolicy rebuilt = s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID);
+                rebuilt.ShiftPremiumPolicyShifts.Clear();
+                rebuilt.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(shifts[5]));
+                rebuilt.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(shifts[7]));
+                rebuilt.ShiftPremiumPolicyDates.Clear();
+                foreach (DateTime date in new[] { Day1.AddDays(3), Day1.AddDays(100) })
+                {
+                    ShiftPremiumPolicyDate policyDate = new ShiftPremiumPolicyDate();
+                    policyDate.Date = date;
+                    rebuilt.ShiftPremiumPolicyDates.Add(policyDate);
+                }
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(rebuilt));
+
+                ShiftPremiumPolicy after = s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID);
+                Assert.Equal(new[] { shifts[5].ID, shifts[7].ID }, after.ShiftPremiumPolicyShifts.Select(x => x.Shift.ID).OrderBy(x => x).ToArray());
+                Assert.Equal(keptShiftRowID, after.ShiftPremiumPolicyShifts.Single(x => x.Shift.ID == shifts[5].ID).ID);
+                Assert.Equal(new[] { Day1.AddDays(3), Day1.AddDays(100) }, after.ShiftPremiumPolicyDates.Select(x => x.Date).OrderBy(x => x).ToArray());
+                Assert.Equal(keptDateRowID, after.ShiftPremiumPolicyDates.Single(x => x.Date == Day1.AddDays(3)).ID);
+                Assert.Equal(2, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyShift WHERE ShiftPremiumPolicyID = " + policy.ID));
+                Assert.Equal(2, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyDate WHERE ShiftPremiumPolicyID = " + policy.ID));
+            }
+        }
+
         // ---- job 4: the schedule ----
 
         [Fact]
