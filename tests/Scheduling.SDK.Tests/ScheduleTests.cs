@@ -157,6 +157,57 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        // Shifts and tasks are served from a per-thread cache: a change and a delete made by
+        // another client (here another thread with its own session) must show once the cache's
+        // refresh window (3 s) has passed.
+        [Fact]
+        public void ShiftsAndTasks_ChangedAndDeletedByAnotherClient_SeenAfterRefreshWindow()
+        {
+            using (Session s = database.Open())
+            {
+                Location location = NewLocation(s, "CCLOC");
+                Shift keep = NewShift(s, location, "CCKEEP", 8, 480);
+                Shift drop = NewShift(s, location, "CCDROP", 9, 480);
+                Task keepTask = NewTask(s, "CCKEEPT", 10);
+                Task dropTask = NewTask(s, "CCDROPT", 20);
+                Assert.Equal(2, s.ShiftDataManager.ReadShifts().Count(x => x.Code.StartsWith("CC")));
+                Assert.Equal(2, s.TaskDataManager.ReadTasks().Count(x => x.Code.StartsWith("CC")));
+
+                Exception failure = null;
+                System.Threading.Thread other = new System.Threading.Thread(() =>
+                {
+                    try
+                    {
+                        using (Session o = database.Open())
+                        {
+                            Shift shift = o.ShiftDataManager.ReadShift(keep.ID);
+                            shift.Description = "changed elsewhere";
+                            Assert.True(o.ShiftDataManager.SaveShift(shift));
+                            Shift gone = o.ShiftDataManager.ReadShift(drop.ID);
+                            gone.MarkedForDeletion = true;
+                            Assert.True(o.ShiftDataManager.SaveShift(gone));
+                            Task task = o.TaskDataManager.ReadTask(keepTask.ID);
+                            task.Duration = 15;
+                            Assert.True(o.TaskDataManager.SaveTask(task));
+                            Task goneTask = o.TaskDataManager.ReadTask(dropTask.ID);
+                            goneTask.MarkedForDeletion = true;
+                            Assert.True(o.TaskDataManager.SaveTask(goneTask));
+                        }
+                    }
+                    catch (Exception e) { failure = e; }
+                });
+                other.Start();
+                other.Join();
+                Assert.Null(failure);
+
+                System.Threading.Thread.Sleep(3200);
+                Assert.Equal(new[] { "CCKEEP changed elsewhere" }, s.ShiftDataManager.ReadShifts().Where(x => x.Code.StartsWith("CC")).Select(x => x.Code + " " + x.Description).ToArray());
+                Assert.Equal(0, s.ShiftDataManager.ReadShift(drop.ID).ID);
+                Assert.Equal(new[] { "CCKEEPT 15" }, s.TaskDataManager.ReadTasks().Where(x => x.Code.StartsWith("CC")).Select(x => x.Code + " " + x.Duration).ToArray());
+                Assert.Equal(0, s.TaskDataManager.ReadTask(dropTask.ID).ID);
+            }
+        }
+
         // ---- job 2: tasks ----
 
         [Fact]
@@ -351,6 +402,24 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(keptDateRowID, after.ShiftPremiumPolicyDates.Single(x => x.Date == Day1.AddDays(3)).ID);
                 Assert.Equal(2, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyShift WHERE ShiftPremiumPolicyID = " + policy.ID));
                 Assert.Equal(2, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyDate WHERE ShiftPremiumPolicyID = " + policy.ID));
+
+                // a stored child row added to another saved policy becomes a new row of that policy
+                ShiftPremiumPolicy other = new ShiftPremiumPolicy();
+                other.Code = "PMOTHER";
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(other));
+                other.ShiftPremiumPolicyShifts.Add(after.ShiftPremiumPolicyShifts.Single(x => x.Shift.ID == shifts[7].ID));
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(other));
+                Assert.Equal(new[] { shifts[7].ID }, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(other.ID).ShiftPremiumPolicyShifts.Select(x => x.Shift.ID).ToArray());
+                Assert.Equal(2, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID).ShiftPremiumPolicyShifts.Count);
+
+                // deleting by ID alone, with no children loaded, removes the stored children too
+                ShiftPremiumPolicy byID = new ShiftPremiumPolicy(policy.ID);
+                byID.MarkedForDeletion = true;
+                Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(byID));
+                Assert.Equal(0, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID).ID);
+                Assert.Equal(0, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyShift WHERE ShiftPremiumPolicyID = " + policy.ID));
+                Assert.Equal(0, (int)DatabaseScalar("SELECT COUNT(*) FROM ShiftPremiumPolicyDate WHERE ShiftPremiumPolicyID = " + policy.ID));
+                Assert.Single(s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(other.ID).ShiftPremiumPolicyShifts);
             }
         }
 
@@ -628,6 +697,54 @@ namespace Scheduling.SDK.Tests
             {
                 connection.Open();
                 return new System.Data.SqlClient.SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+    }
+}
+
+namespace Scheduling.SDK.Tests
+{
+    // Own database: this class breaks a table on purpose.
+    public class ScheduleRollbackTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public ScheduleRollbackTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
+
+        // A shift assignment and its tasks are saved all or nothing: when the task rows cannot be
+        // written the save reports false and the assignment row is rolled back too.
+        [Fact]
+        public void SaveShiftAssignment_TaskRowsFail_ReportsFalseAndLeavesNoAssignment()
+        {
+            using (Session s = database.Open())
+            {
+                Location location = new Location();
+                location.Code = "RBLOC";
+                Assert.True(s.LocationDataManager.SaveLocation(location));
+                Shift shift = new Shift();
+                shift.Code = "RBSHIFT";
+                shift.Location = location;
+                Assert.True(s.ShiftDataManager.SaveShift(shift));
+                Task task = new Task();
+                task.Code = "RBTASK";
+                Assert.True(s.TaskDataManager.SaveTask(task));
+                Employee employee = new Employee();
+                employee.Code = "RBEMP";
+                employee.Name = "Roll Back";
+                Assert.True(s.EmployeeDataManager.SaveEmployee(employee));
+
+                DatabaseFixture.Execute(database.ConnectionString, "DROP TABLE [TaskAssignment]");
+
+                ShiftAssignment assignment = new ShiftAssignment();
+                assignment.Shift = shift;
+                assignment.Employee = employee;
+                assignment.Date = new DateTime(2026, 4, 1);
+                assignment.TaskAssignments.Add(new TaskAssignment(task));
+                Assert.False(s.ShiftAssignmentDataManager.SaveShiftAssignment(assignment));
+                Assert.Empty(s.ShiftAssignmentDataManager.ReadShiftAssignmentsNoChildren(new DateTime(2026, 1, 1), new DateTime(2026, 12, 31), false));
             }
         }
     }
