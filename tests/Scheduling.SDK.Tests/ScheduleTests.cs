@@ -543,6 +543,47 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        // Callers pass DateTime.MinValue / MaxValue for an open-ended range: the driver clamps them
+        // to SQL Server's datetime range, so every range read still finds all rows.
+        [Fact]
+        public void RangeReads_OpenEndedBounds_FindEverything()
+        {
+            using (Session s = database.Open())
+            {
+                Location location = NewLocation(s, "OELOC");
+                Shift shift = NewShift(s, location, "OESHIFT", 8, 480);
+                Task task = NewTask(s, "OETASK", 30);
+                Employee employee = NewEmployee(s, "OEEMP");
+                Definition position = NewDefinition(s, DefinitionCategory.CategoryEnum.Position, "OE porter");
+                DateTime far = new DateTime(2090, 6, 30);
+
+                ShiftAssignment assignment = new ShiftAssignment();
+                assignment.Shift = shift;
+                assignment.Employee = employee;
+                assignment.Date = far;
+                assignment.TaskAssignments.Add(new TaskAssignment(task));
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(assignment));
+                OpenShiftAssignment open = new OpenShiftAssignment();
+                open.Shift = shift;
+                open.Position = position;
+                open.Date = far;
+                open.OpenShiftAssignmentBids.Add(new OpenShiftAssignmentBid(employee));
+                Assert.True(s.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(open));
+                ShiftRequirement requirement = new ShiftRequirement();
+                requirement.Shift = shift;
+                requirement.Date = far;
+                requirement.RequiredCount = 2;
+                Assert.True(s.ShiftRequirementDataManager.SaveShiftRequirement(requirement));
+
+                ShiftAssignment readAssignment = s.ShiftAssignmentDataManager.ReadShiftAssignments(DateTime.MinValue, DateTime.MaxValue, employee.ID, 0, null, null, null).Single();
+                Assert.Equal(new[] { task.ID }, readAssignment.TaskAssignments.Select(x => x.Task.ID).ToArray());
+                Assert.Equal(new[] { assignment.ID }, s.ShiftAssignmentDataManager.ReadShiftAssignmentsNoChildren(DateTime.MinValue, DateTime.MaxValue, false).Where(x => x.Employee.ID == employee.ID).Select(x => x.ID).ToArray());
+                OpenShiftAssignment readOpen = s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignments(DateTime.MinValue, DateTime.MaxValue, shift.ID, null, null).Single();
+                Assert.Equal(new[] { employee.ID }, readOpen.OpenShiftAssignmentBids.Select(x => x.Employee.ID).ToArray());
+                Assert.Equal(new[] { requirement.ID }, s.ShiftRequirementDataManager.ReadShiftRequirements(DateTime.MinValue, DateTime.MaxValue, null, shift.ID).Select(x => x.ID).ToArray());
+            }
+        }
+
         // ---- job 5: open shifts with bids ----
 
         [Fact]
