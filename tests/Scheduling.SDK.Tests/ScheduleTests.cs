@@ -154,6 +154,14 @@ namespace Scheduling.SDK.Tests
                 Assert.True(s.ShiftDataManager.SaveShift(night));
                 Assert.Equal(new[] { "SHDAY" }, s.ShiftDataManager.ReadShifts().Select(x => x.Code).Where(x => x.StartsWith("SH")).ToArray());
                 Assert.Equal(0, s.ShiftDataManager.ReadShift(night.ID).ID);
+
+                // deleting a shift deletes its contact and custom rows
+                Assert.Equal(1, (int)DatabaseScalar("SELECT COUNT(*) FROM ContactInfo WHERE FirstName = 'Ada'"));
+                changed.MarkedForDeletion = true;
+                Assert.True(s.ShiftDataManager.SaveShift(changed));
+                Assert.Equal(0, (int)DatabaseScalar("SELECT COUNT(*) FROM ContactInfo WHERE FirstName = 'Ada'"));
+                Assert.Equal(0, (int)DatabaseScalar("SELECT COUNT(*) FROM CustomInfo WHERE CustomText1 = 'badge'"));
+                Assert.Empty(s.ShiftDataManager.ReadShifts().Where(x => x.Code.StartsWith("SH")));
             }
         }
 
