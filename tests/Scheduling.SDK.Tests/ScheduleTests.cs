@@ -416,7 +416,10 @@ namespace Scheduling.SDK.Tests
                 other.Code = "PMOTHER";
                 Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(other));
                 other.ShiftPremiumPolicyShifts.Add(after.ShiftPremiumPolicyShifts.Single(x => x.Shift.ID == shifts[7].ID));
+                other.ShiftPremiumPolicyDates.Add(after.ShiftPremiumPolicyDates.Single(x => x.Date == Day1.AddDays(100)));
                 Assert.True(s.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(other));
+                Assert.Equal(new[] { Day1.AddDays(100) }, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(other.ID).ShiftPremiumPolicyDates.Select(x => x.Date).ToArray());
+                Assert.Equal(2, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID).ShiftPremiumPolicyDates.Count);
                 Assert.Equal(new[] { shifts[7].ID }, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(other.ID).ShiftPremiumPolicyShifts.Select(x => x.Shift.ID).ToArray());
                 Assert.Equal(2, s.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(policy.ID).ShiftPremiumPolicyShifts.Count);
 
