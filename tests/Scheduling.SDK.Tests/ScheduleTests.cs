@@ -595,6 +595,68 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        // The times and pay minutes of an assignment come from its shift unless the assignment is
+        // adjusted; on-call minutes are counted apart; an open shift closes when enough approved
+        // bids are in and none is pending.
+        [Fact]
+        public void ScheduleRules_TimesFromShiftOrAdjustment_OnCallApart_OpenShiftClosing()
+        {
+            using (Session s = database.Open())
+            {
+                Location location = NewLocation(s, "RULOC");
+                Shift night = new Shift();
+                night.Code = "RUNIGHT";
+                night.Location = location;
+                night.StartTime = new TimeSpan(1, 0, 0);
+                night.Duration = 480;
+                night.UnpaidDuration = 30;
+                night.AssociationDateOffset = -120;
+                Assert.True(s.ShiftDataManager.SaveShift(night));
+                Employee ann = NewEmployee(s, "RUANN");
+                Employee bob = NewEmployee(s, "RUBOB");
+                DateTime day = new DateTime(2026, 5, 4);
+
+                ShiftAssignment plain = new ShiftAssignment();
+                plain.Shift = night;
+                plain.Employee = ann;
+                plain.Date = day;
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(plain));
+                ShiftAssignment adjusted = new ShiftAssignment();
+                adjusted.Shift = night;
+                adjusted.Employee = bob;
+                adjusted.Date = day;
+                adjusted.IsOnCall = true;
+                adjusted.IsShiftAdjusted = true;
+                adjusted.AdjustedStartTime = new TimeSpan(1, 0, 0);
+                adjusted.AdjustedDuration = 600;
+                adjusted.AdjustedUnpaidDuration = 60;
+                Assert.True(s.ShiftAssignmentDataManager.SaveShiftAssignment(adjusted));
+
+                List<ShiftAssignment> read = s.ShiftAssignmentDataManager.ReadShiftAssignments(day, day, 0, night.ID, s.ShiftDataManager.ReadShiftDictionary(), null, null);
+                ShiftAssignment p = read.Single(x => x.ID == plain.ID), a = read.Single(x => x.ID == adjusted.ID);
+                Assert.Equal(new object[] { new TimeSpan(1, 0, 0), new TimeSpan(9, 0, 0), 480, 450, 0, false, false, false, day.AddDays(-1) },
+                    new object[] { p.StartTime, p.EndTime, p.Duration, p.PaidDuration, p.PaidOnCallDuration, p.IsShiftAdjustedStartTime, p.IsShiftAdjustedEndTime, p.IsShiftAdjustedPaidDuration, p.AssociationDate });
+                Assert.Equal(new object[] { new TimeSpan(1, 0, 0), new TimeSpan(11, 0, 0), 600, 60, 0, 540, false, true, true },
+                    new object[] { a.StartTime, a.EndTime, a.Duration, a.UnpaidDuration, a.PaidDuration, a.PaidOnCallDuration, a.IsShiftAdjustedStartTime, a.IsShiftAdjustedEndTime, a.IsShiftAdjustedPaidDuration });
+
+                OpenShiftAssignment open = new OpenShiftAssignment();
+                open.Shift = night;
+                open.Position = NewDefinition(s, DefinitionCategory.CategoryEnum.Position, "RU guard");
+                open.Date = day;
+                open.RequiredCount = 1.9;
+                open.OpenShiftAssignmentBids.Add(new OpenShiftAssignmentBid(ann));
+                open.OpenShiftAssignmentBids.Add(new OpenShiftAssignmentBid(bob));
+                open.OpenShiftAssignmentBids[0].Status = OpenShiftAssignmentBid.StatusEnum.Approved;
+                Assert.True(s.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(open));
+                OpenShiftAssignment pending = s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignment(open.ID);
+                Assert.Equal(new object[] { 0, 2, 1, false }, new object[] { pending.CalculateStillNeededCount(), pending.CalculateBidCount(), pending.CalculateBidCount(OpenShiftAssignmentBid.StatusEnum.Pending), pending.CalculateIsClosed() });
+                pending.FindEmployeeBid(bob.ID).Status = OpenShiftAssignmentBid.StatusEnum.Rejected;
+                Assert.True(s.OpenShiftAssignmentDataManager.SaveOpenShiftAssignment(pending));
+                Assert.True(s.OpenShiftAssignmentDataManager.ReadOpenShiftAssignment(open.ID).CalculateIsClosed());
+                Assert.Null(pending.FindEmployeeBid(99999));
+            }
+        }
+
         // ---- job 5: open shifts with bids ----
 
         [Fact]
