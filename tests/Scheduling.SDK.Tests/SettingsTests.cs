@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TORSATRA.SnapSchedulePremium.SDK;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
+using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo;
+using Xunit;
+
+namespace Scheduling.SDK.Tests
+{
+    /// <summary>Business information, portal settings, configuration and numbering, app users and roles, to-dos.</summary>
+    public class SettingsTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public SettingsTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
+
+        [Fact]
+        public void BusinessInformation_DefaultOnEmptyDatabase_SaveDaysAndPolicy_ChangeAndDeleteDay()
+        {
+            int id;
+            using (Session s = database.Open())
+            {
+                BusinessInformation created = s.BusinessInformationDataManager.ReadBusinessInformation();
+                Assert.NotEqual(0, created.ID);
+                Assert.NotEqual(0, created.OvertimePayPolicy.ID);
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                Assert.Equal(created.ID, info.ID);
+                Assert.Empty(info.NonWorkingDays);
+                id = info.ID;
+
+                info.Name = "Acme";
+                info.WorkWeekStartDay = (int)DayOfWeek.Monday + 1;
+                info.SetVisibleDay(DayOfWeek.Sunday, false);
+                info.OvertimePayPolicy.Code = "OT2";
+                info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.TwoWeeks;
+                info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate = new DateTime(2026, 1, 5);
+                info.OvertimePayPolicy.DailyDurationBeforeOvertime1 = 480;
+                info.OvertimePayPolicy.DailyOvertimePayMultiplier1 = 1.5;
+                info.NonWorkingDays.Add(new NonWorkingDay { Description = "New Year", Date = new DateTime(2026, 1, 1) });
+                info.NonWorkingDays.Add(new NonWorkingDay { Description = "Boxing Day", Date = new DateTime(2026, 12, 26) });
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(info));
+            }
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                Assert.Equal(id, info.ID);
+                Assert.Equal("Acme", info.Name);
+                Assert.Equal(DayOfWeek.Monday, info.WorkWeekStartDayOfWeek);
+                Assert.False(info.IsVisibleDay(DayOfWeek.Sunday));
+                Assert.True(info.IsVisibleDay(DayOfWeek.Saturday));
+                Assert.Equal("OT2", info.OvertimePayPolicy.Code);
+                Assert.Equal(OvertimePayPolicy.Frequency.TwoWeeks, info.OvertimePayPolicy.OvertimeResetFrequencyEnum);
+                Assert.Equal(new DateTime(2026, 1, 5), info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate);
+                Assert.Equal(480, info.OvertimePayPolicy.DailyDurationBeforeOvertime1);
+                Assert.Equal(1.5, info.OvertimePayPolicy.DailyOvertimePayMultiplier1);
+                Assert.Equal(new[] { "Boxing Day", "New Year" }, info.NonWorkingDays.Select(d => d.Description).OrderBy(d => d));
+                Assert.All(info.NonWorkingDays, d => Assert.Equal(id, d.BusinessInformationID));
+
+                info.FindNonWorkingDay(new DateTime(2026, 1, 1)).Description = "New Year's Day";
+                info.FindNonWorkingDay(new DateTime(2026, 12, 26)).MarkedForDeletion = true;
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(info));
+            }
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                NonWorkingDay day = Assert.Single(info.NonWorkingDays);
+                Assert.Equal("New Year's Day", day.Description);
+                Assert.Equal(new DateTime(2026, 1, 1), day.Date);
+
+                // Two-week periods from Monday 2026-01-05: 2026-01-20 lies in 01-19 .. 02-01.
+                Assert.Equal(new DateTime(2026, 1, 19), info.GetWorkPeriodStartDate(new DateTime(2026, 1, 20)));
+                Assert.Equal(new DateTime(2026, 2, 1), info.GetWorkPeriodEndDate(new DateTime(2026, 1, 20)));
+                Assert.Equal(new DateTime(2026, 2, 2), info.GetWorkPeriodStartDate(new DateTime(2026, 1, 20), 1));
+                Assert.Equal(new DateTime(2026, 1, 18), info.GetWorkPeriodEndDate(new DateTime(2026, 1, 20), -1));
+                // 2025-12-29 .. 2026-01-04 without Sundays and New Year's Day: 5 days.
+                Assert.Equal(5, info.CountVisibleWorkingDates(new DateTime(2025, 12, 29), new DateTime(2026, 1, 4)));
+                Assert.Equal(new DateTime(2026, 1, 2), info.FindNextVisibleWorkingDate(new DateTime(2025, 12, 31)));
+                Assert.Equal(new DateTime(2026, 1, 5), info.FindNextVisibleWorkingDate(new DateTime(2026, 1, 2), 2));
+            }
+        }
+
+        [Fact]
+        public void PortalInformation_DefaultOnEmptyDatabase_SaveAndChange()
+        {
+            int id;
+            using (Session s = database.Open())
+            {
+                PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
+                Assert.NotEqual(0, portal.ID);
+                id = portal.ID;
+                portal.CompanyCode = "ACME";
+                portal.CompanyPassword = "secret";
+                portal.AllowShiftTrade = true;
+                portal.AllowTimeCard = false;
+                portal.ScheduleViewPeriodLookAhead = 21;
+                portal.MaxLatePunchOutDuration = 15;
+                portal.NotifyAppUserViaSMS = true;
+                portal.AvailabilityPeriodLookBack = 3;
+                Assert.True(s.PortalInformationDataManager.SavePortalInformation(portal));
+            }
+            using (Session s = database.Open())
+            {
+                PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
+                Assert.Equal(id, portal.ID);
+                Assert.Equal("ACME", portal.CompanyCode);
+                Assert.Equal("secret", portal.CompanyPassword);
+                Assert.True(portal.AllowShiftTrade);
+                Assert.False(portal.AllowTimeCard);
+                Assert.Equal(21, portal.ScheduleViewPeriodLookAhead);
+                Assert.Equal(15, portal.MaxLatePunchOutDuration);
+                Assert.True(portal.NotifyAppUserViaSMS);
+                Assert.Equal(3, portal.AvailabilityPeriodLookBack);
+
+                portal.AllowShiftTrade = false;
+                portal.ScheduleViewPeriodLookAhead = 7;
+                Assert.True(s.PortalInformationDataManager.SavePortalInformation(portal));
+            }
+            using (Session s = database.Open())
+            {
+                PortalInformation portal = s.PortalInformationDataManager.ReadPortalInformation();
+                Assert.Equal(id, portal.ID);
+                Assert.False(portal.AllowShiftTrade);
+                Assert.Equal(7, portal.ScheduleViewPeriodLookAhead);
+                Assert.Equal("ACME", portal.CompanyCode);
+            }
+        }
+
+        [Fact]
+        public void Configuration_DefaultOnEmptyDatabase_SaveAndNewNumbers()
+        {
+            using (Session s = database.Open())
+            {
+                ConfigurationDataManager manager = s.ConfigurationDataManager;
+                Configuration configuration = manager.ReadConfiguration();
+                Assert.NotEqual(0, configuration.ID);
+                Assert.Equal(configuration.ID, manager.ReadConfiguration().ID);
+                configuration.LastEmployeeCode = "EMP009";
+                configuration.SmtpHost = "mail.example.com";
+                configuration.SmtpPort = 587;
+                configuration.SmtpUseSsl = true;
+                configuration.FromEmailAddress = "office@example.com";
+                Assert.True(manager.SaveConfiguration(configuration));
+            }
+            using (Session s = database.Open())
+            {
+                ConfigurationDataManager manager = s.ConfigurationDataManager;
+                Configuration configuration = manager.ReadConfiguration();
+                Assert.Equal("EMP009", configuration.LastEmployeeCode);
+                Assert.Equal("mail.example.com", configuration.SmtpHost);
+                Assert.Equal(587, configuration.SmtpPort);
+                Assert.True(configuration.SmtpUseSsl);
+                Assert.False(configuration.SmtpUseCredentials);
+                Assert.Equal("office@example.com", configuration.FromEmailAddress);
+
+                // reserve, cancel: the last code goes back
+                Assert.Equal("EMP10", manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                Assert.Equal("EMP10", manager.ReadConfiguration().LastEmployeeCode);
+                manager.CancelNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
+                Assert.Equal("EMP009", manager.ReadConfiguration().LastEmployeeCode);
+
+                // reserve, commit another number: that number stays
+                Assert.Equal("EMP10", manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                manager.CommitNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode, "EMP012");
+                Assert.Equal("EMP012", manager.ReadConfiguration().LastEmployeeCode);
+                Assert.Equal("EMP13", manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                manager.CommitNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode, "EMP13");
+            }
+            using (Session s = database.Open())
+            {
+                Configuration configuration = s.ConfigurationDataManager.ReadConfiguration();
+                Assert.Equal("EMP13", configuration.LastEmployeeCode);
+                Assert.Equal("mail.example.com", configuration.SmtpHost);
+            }
+        }
+
+        [Fact]
+        public void AppUser_SaveWithRoleAndTwoLocations_ThenSwapOneLocation()
+        {
+            int userID, northID, southID, eastID;
+            using (Session s = database.Open())
+            {
+                Location north = new Location { Code = "N", Description = "North" };
+                Location south = new Location { Code = "S", Description = "South" };
+                Location east = new Location { Code = "E", Description = "East" };
+                Assert.True(s.LocationDataManager.SaveLocation(north));
+                Assert.True(s.LocationDataManager.SaveLocation(south));
+                Assert.True(s.LocationDataManager.SaveLocation(east));
+                northID = north.ID; southID = south.ID; eastID = east.ID;
+
+                AppUserRole manager = new AppUserRole { Description = "Manager", Privileges1 = 7 };
+                Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(manager));
+
+                AppUser zed = new AppUser { Name = "zed", Password = "pw", Notes = "second", AppUserRole = manager };
+                zed.AppUserLocations.Add(new AppUserLocation(north));
+                zed.AppUserLocations.Add(new AppUserLocation(south));
+                Assert.True(s.AppUserDataManager.SaveAppUser(zed));
+                Assert.NotEqual(0, zed.ID);
+                userID = zed.ID;
+                Assert.True(s.AppUserDataManager.SaveAppUser(new AppUser { Name = "amy", AppUserRole = manager }));
+            }
+            using (Session s = database.Open())
+            {
+                AppUser zed = s.AppUserDataManager.ReadAppUser(userID);
+                Assert.Equal("zed", zed.Name);
+                Assert.Equal("pw", zed.Password);
+                Assert.Equal("second", zed.Notes);
+                Assert.Equal("Manager", zed.AppUserRole.Description);
+                Assert.Equal(7, zed.AppUserRole.Privileges1);
+                Assert.Equal(new[] { northID, southID }, zed.GenerateFilteredLocationIDs().OrderBy(i => i));
+                Assert.Equal(new[] { "North", "South" }, zed.AppUserLocations.Select(l => l.Location.Description).OrderBy(d => d));
+
+                zed.AppUserLocations.RemoveAll(l => l.Location.ID == northID);
+                zed.AppUserLocations.Add(new AppUserLocation(new Location(eastID)));
+                zed.Notes = "changed";
+                Assert.True(s.AppUserDataManager.SaveAppUser(zed));
+            }
+            using (Session s = database.Open())
+            {
+                List<AppUser> users = s.AppUserDataManager.ReadAppUserList();
+                Assert.Equal(new[] { "amy", "zed" }, users.Select(u => u.Name));
+                Assert.Empty(users[0].AppUserLocations);
+                AppUser zed = users[1];
+                Assert.Equal("changed", zed.Notes);
+                Assert.Equal(new[] { southID, eastID }, zed.GenerateFilteredLocationIDs().OrderBy(i => i));
+                Assert.Equal(new[] { "East", "South" }, zed.AppUserLocations.Select(l => l.Location.Description).OrderBy(d => d));
+            }
+        }
+
+        [Fact]
+        public void AppUserRole_SaveTwo_ChangeOne_DeleteOne()
+        {
+            int clerkID, adminID;
+            using (Session s = database.Open())
+            {
+                AppUserRole clerk = new AppUserRole { Description = "Clerk", Privileges1 = 1, Privileges5 = 16, Notes = "front desk" };
+                AppUserRole admin = new AppUserRole { Description = "Admin", Privileges1 = -1, Privileges3 = 255 };
+                Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(clerk));
+                Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(admin));
+                clerkID = clerk.ID; adminID = admin.ID;
+                Assert.NotEqual(clerkID, adminID);
+            }
+            using (Session s = database.Open())
+            {
+                AppUserRole clerk = s.AppUserRoleDataManager.ReadAppUserRole(clerkID);
+                Assert.Equal("Clerk", clerk.Description);
+                Assert.Equal(1, clerk.Privileges1);
+                Assert.Equal(16, clerk.Privileges5);
+                Assert.Equal("front desk", clerk.Notes);
+                Assert.Equal(new[] { "Admin", "Clerk" }, s.AppUserRoleDataManager.ReadAppUserRoleList().Select(r => r.Description).OrderBy(d => d));
+
+                clerk.Privileges2 = 4;
+                clerk.Description = "Senior clerk";
+                Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(clerk));
+                AppUserRole admin = s.AppUserRoleDataManager.ReadAppUserRole(adminID);
+                Assert.Equal(-1, admin.Privileges1);
+                Assert.Equal(255, admin.Privileges3);
+                admin.MarkedForDeletion = true;
+                Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(admin));
+            }
+            using (Session s = database.Open())
+            {
+                AppUserRole clerk = Assert.Single(s.AppUserRoleDataManager.ReadAppUserRoleList());
+                Assert.Equal(clerkID, clerk.ID);
+                Assert.Equal("Senior clerk", clerk.Description);
+                Assert.Equal(4, clerk.Privileges2);
+                Assert.Equal(0, s.AppUserRoleDataManager.ReadAppUserRole(adminID).ID);
+            }
+        }
+
+        [Fact]
+        public void ToDo_SaveTwo_ChangeOne_DeleteOne()
+        {
+            int callID, fileID;
+            using (Session s = database.Open())
+            {
+                Assert.Empty(s.ToDoDataManager.ReadToDos());
+                ToDo call = new ToDo { Description = "Call supplier", Notes = "before noon", DateDue = new DateTime(2026, 3, 2) };
+                ToDo file = new ToDo { Description = "File report", DateDue = new DateTime(2026, 3, 9), IsActive = false, DateCompleted = new DateTime(2026, 3, 8) };
+                Assert.True(s.ToDoDataManager.SaveToDo(call));
+                Assert.True(s.ToDoDataManager.SaveToDo(file));
+                callID = call.ID; fileID = file.ID;
+            }
+            using (Session s = database.Open())
+            {
+                ToDo call = s.ToDoDataManager.ReadToDo(callID);
+                Assert.Equal("Call supplier", call.Description);
+                Assert.Equal("before noon", call.Notes);
+                Assert.Equal(new DateTime(2026, 3, 2), call.DateDue);
+                Assert.True(call.IsActive);
+                ToDo file = s.ToDoDataManager.ReadToDo(fileID);
+                Assert.False(file.IsActive);
+                Assert.Equal(new DateTime(2026, 3, 8), file.DateCompleted);
+                Assert.Equal(2, s.ToDoDataManager.ReadToDos().Count);
+
+                call.Notes = "after lunch";
+                call.DateDue = new DateTime(2026, 3, 3);
+                Assert.True(s.ToDoDataManager.SaveToDo(call));
+                file.MarkedForDeletion = true;
+                Assert.True(s.ToDoDataManager.SaveToDo(file));
+            }
+            using (Session s = database.Open())
+            {
+                ToDo call = Assert.Single(s.ToDoDataManager.ReadToDos());
+                Assert.Equal(callID, call.ID);
+                Assert.Equal("after lunch", call.Notes);
+                Assert.Equal(new DateTime(2026, 3, 3), call.DateDue);
+                Assert.Equal(0, s.ToDoDataManager.ReadToDo(fileID).ID);
+            }
+        }
+    }
+}
