@@ -8,18 +8,18 @@ using Xunit;
 
 namespace Scheduling.SDK.Tests
 {
-    /// <summary>Business information, portal settings, configuration and numbering, app users and roles, to-dos.</summary>
-    public class SettingsTests : IClassFixture<DatabaseFixture>
+    /// <summary>Job 1: business information, its non-working days and overtime pay policy, and the work-period helpers.</summary>
+    public class BusinessInformationTests : IClassFixture<DatabaseFixture>
     {
         private readonly DatabaseFixture database;
 
-        public SettingsTests(DatabaseFixture database)
+        public BusinessInformationTests(DatabaseFixture database)
         {
             this.database = database;
         }
 
         [Fact]
-        public void BusinessInformation_DefaultOnEmptyDatabase_SaveDaysAndPolicy_ChangeAndDeleteDay()
+        public void DefaultOnEmptyDatabase_SaveDaysAndPolicy_ChangeAndDeleteDay()
         {
             int id;
             using (Session s = database.Open())
@@ -84,7 +84,56 @@ namespace Scheduling.SDK.Tests
         }
 
         [Fact]
-        public void PortalInformation_DefaultOnEmptyDatabase_SaveAndChange()
+        public void Delete_ThenReadCreatesFreshDefault_AndMonthlyPeriods()
+        {
+            int oldID, oldPolicyID;
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                info.NonWorkingDays.Add(new NonWorkingDay { Description = "Holiday", Date = new DateTime(2026, 7, 4) });
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(info));
+                oldID = info.ID; oldPolicyID = info.OvertimePayPolicy.ID;
+
+                info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                info.MarkedForDeletion = true;
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(info));
+            }
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                Assert.NotEqual(0, info.ID);
+                Assert.NotEqual(oldID, info.ID);
+                Assert.NotEqual(oldPolicyID, info.OvertimePayPolicy.ID);
+                Assert.Empty(info.NonWorkingDays);
+
+                info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneMonth;
+                Assert.Equal(new DateTime(2026, 2, 1), info.GetWorkPeriodStartDate(new DateTime(2026, 2, 17)));
+                Assert.Equal(new DateTime(2026, 2, 28), info.GetWorkPeriodEndDate(new DateTime(2026, 2, 17)));
+                Assert.Equal(new DateTime(2026, 3, 1), info.GetWorkPeriodStartDate(new DateTime(2026, 2, 17), 1));
+                info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.SemiMonth;
+                Assert.Equal(new DateTime(2026, 2, 16), info.GetWorkPeriodStartDate(new DateTime(2026, 2, 17)));
+                Assert.Equal(new DateTime(2026, 2, 28), info.GetWorkPeriodEndDate(new DateTime(2026, 2, 17)));
+                Assert.Equal(new DateTime(2026, 2, 15), info.GetWorkPeriodEndDate(new DateTime(2026, 2, 17), -1));
+                // a week period dated after the day asked for
+                info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneWeek;
+                info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate = new DateTime(2026, 3, 4);
+                Assert.Equal(new DateTime(2026, 2, 25), info.GetWorkPeriodStartDate(new DateTime(2026, 3, 2)));
+            }
+        }
+    }
+
+    /// <summary>Job 2: portal settings.</summary>
+    public class PortalInformationTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public PortalInformationTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
+
+        [Fact]
+        public void DefaultOnEmptyDatabase_SaveAndChange()
         {
             int id;
             using (Session s = database.Open())
@@ -128,9 +177,20 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("ACME", portal.CompanyCode);
             }
         }
+    }
+
+    /// <summary>Job 3: configuration and new employee codes.</summary>
+    public class ConfigurationTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public ConfigurationTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
 
         [Fact]
-        public void Configuration_DefaultOnEmptyDatabase_SaveAndNewNumbers()
+        public void DefaultOnEmptyDatabase_SaveAndNewNumbers()
         {
             using (Session s = database.Open())
             {
@@ -178,7 +238,52 @@ namespace Scheduling.SDK.Tests
         }
 
         [Fact]
-        public void AppUser_SaveWithRoleAndTwoLocations_ThenSwapOneLocation()
+        public void NumberRules_CancelKeepsANewerCode()
+        {
+            using (Session first = database.Open())
+            using (Session second = database.Open())
+            {
+                ConfigurationDataManager a = first.ConfigurationDataManager;
+                ConfigurationDataManager b = second.ConfigurationDataManager;
+                Configuration configuration = a.ReadConfiguration();
+                configuration.LastEmployeeCode = "ABC";
+                Assert.True(a.SaveConfiguration(configuration));
+                Assert.Equal("ABC1", a.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                Assert.Equal("ABC2", b.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                // the first reservation was overtaken: cancelling it keeps ABC2
+                a.CancelNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
+                Assert.Equal("ABC2", a.ReadConfiguration().LastEmployeeCode);
+                b.CancelNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
+                Assert.Equal("ABC1", b.ReadConfiguration().LastEmployeeCode);
+                // a cancel with nothing reserved changes nothing
+                b.CancelNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
+                Assert.Equal("ABC1", a.ReadConfiguration().LastEmployeeCode);
+                Assert.Equal("A7B10", NextCode(a, "A7B9"));
+                Assert.Equal("1", NextCode(a, ""));
+            }
+        }
+
+        private static string NextCode(ConfigurationDataManager manager, string last)
+        {
+            Configuration configuration = manager.ReadConfiguration();
+            configuration.LastEmployeeCode = last;
+            Assert.True(manager.SaveConfiguration(configuration));
+            return manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
+        }
+    }
+
+    /// <summary>Job 4: app users with their role and locations.</summary>
+    public class AppUserTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public AppUserTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
+
+        [Fact]
+        public void SaveWithRoleAndTwoLocations_ThenSwapOneLocation()
         {
             int userID, northID, southID, eastID;
             using (Session s = database.Open())
@@ -220,7 +325,7 @@ namespace Scheduling.SDK.Tests
             }
             using (Session s = database.Open())
             {
-                List<AppUser> users = s.AppUserDataManager.ReadAppUserList();
+                List<AppUser> users = s.AppUserDataManager.ReadAppUserList().Where(u => u.Name == "amy" || u.Name == "zed").ToList();
                 Assert.Equal(new[] { "amy", "zed" }, users.Select(u => u.Name));
                 Assert.Empty(users[0].AppUserLocations);
                 AppUser zed = users[1];
@@ -231,7 +336,89 @@ namespace Scheduling.SDK.Tests
         }
 
         [Fact]
-        public void AppUserRole_SaveTwo_ChangeOne_DeleteOne()
+        public void LocationsMatchedByLocation_ForeignIDReinserted_DeleteRemovesLocations()
+        {
+            int annID;
+            using (Session s = database.Open())
+            {
+                List<Location> locations = new List<Location>();
+                for (int i = 0; i < 3; i++)
+                {
+                    Location location = new Location { Code = "L" + i, Description = "Location " + i };
+                    Assert.True(s.LocationDataManager.SaveLocation(location));
+                    locations.Add(location);
+                }
+                AppUser ann = new AppUser { Name = "ann" };
+                ann.AppUserLocations.Add(new AppUserLocation(locations[0]));
+                ann.AppUserLocations.Add(new AppUserLocation(locations[1]));
+                Assert.True(s.AppUserDataManager.SaveAppUser(ann));
+                annID = ann.ID;
+                AppUser bob = new AppUser { Name = "bob" };
+                bob.AppUserLocations.Add(new AppUserLocation(locations[2]));
+                Assert.True(s.AppUserDataManager.SaveAppUser(bob));
+                int annLocation1 = ann.AppUserLocations.Single(l => l.Location.ID == locations[1].ID).ID;
+                int bobLocation2 = bob.AppUserLocations[0].ID;
+
+                // a fresh list: location 1 again (no ID), location 2 under bob's row ID; location 0 dropped
+                AppUser annAgain = s.AppUserDataManager.ReadAppUser(ann.ID);
+                annAgain.AppUserLocations.Clear();
+                annAgain.AppUserLocations.Add(new AppUserLocation(locations[1]));
+                annAgain.AppUserLocations.Add(new AppUserLocation(bobLocation2) { Location = locations[2] });
+                Assert.True(s.AppUserDataManager.SaveAppUser(annAgain));
+
+                AppUser annRead = s.AppUserDataManager.ReadAppUser(ann.ID);
+                Assert.Equal(new[] { locations[1].ID, locations[2].ID }, annRead.GenerateFilteredLocationIDs().OrderBy(i => i));
+                Assert.Equal(annLocation1, annRead.AppUserLocations.Single(l => l.Location.ID == locations[1].ID).ID);
+                Assert.NotEqual(bobLocation2, annRead.AppUserLocations.Single(l => l.Location.ID == locations[2].ID).ID);
+                Assert.Equal(new[] { locations[2].ID }, s.AppUserDataManager.ReadAppUser(bob.ID).GenerateFilteredLocationIDs());
+
+                annRead.MarkedForDeletion = true;
+                Assert.True(s.AppUserDataManager.SaveAppUser(annRead));
+            }
+            using (Session s = database.Open())
+            {
+                AppUser bob = Assert.Single(s.AppUserDataManager.ReadAppUserList().Where(u => u.Name == "ann" || u.Name == "bob"));
+                Assert.Equal("bob", bob.Name);
+                Assert.Single(bob.AppUserLocations);
+                Assert.Equal(0, s.AppUserDataManager.ReadAppUser(annID).ID);
+            }
+        }
+
+        [Fact]
+        public void FiftyNewLocations_GoInOneBulkCopy()
+        {
+            using (Session s = database.Open())
+            {
+                AppUser user = new AppUser { Name = "many" };
+                for (int i = 0; i < 55; i++)
+                {
+                    Location location = new Location { Code = "B" + i, Description = "Bulk " + i };
+                    Assert.True(s.LocationDataManager.SaveLocation(location));
+                    user.AppUserLocations.Add(new AppUserLocation(location));
+                }
+                Assert.True(s.AppUserDataManager.SaveAppUser(user));
+                Assert.Equal(55, user.AppUserLocations.Select(l => l.ID).Distinct().Count());
+                Assert.DoesNotContain(0, user.AppUserLocations.Select(l => l.ID));
+                List<int> ids = user.AppUserLocations.Select(l => l.Location.ID).OrderBy(i => i).ToList();
+                AppUser read = s.AppUserDataManager.ReadAppUser(user.ID);
+                Assert.Equal(ids, read.GenerateFilteredLocationIDs().OrderBy(i => i));
+                Assert.Equal(user.AppUserLocations.Select(l => l.ID).OrderBy(i => i), read.AppUserLocations.Select(l => l.ID).OrderBy(i => i));
+            }
+        }
+    }
+
+    /// <summary>Job 5: app-user roles.</summary>
+    public class AppUserRoleTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public AppUserRoleTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
+
+        [Fact]
+        public void SaveTwo_ChangeOne_DeleteOne()
         {
             int clerkID, adminID;
             using (Session s = database.Open())
@@ -270,9 +457,20 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(0, s.AppUserRoleDataManager.ReadAppUserRole(adminID).ID);
             }
         }
+    }
+
+    /// <summary>Job 6: to-dos.</summary>
+    public class ToDoTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture database;
+
+        public ToDoTests(DatabaseFixture database)
+        {
+            this.database = database;
+        }
 
         [Fact]
-        public void ToDo_SaveTwo_ChangeOne_DeleteOne()
+        public void SaveTwo_ChangeOne_DeleteOne()
         {
             int callID, fileID;
             using (Session s = database.Open())
