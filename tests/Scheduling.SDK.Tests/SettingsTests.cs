@@ -33,6 +33,12 @@ namespace Scheduling.SDK.Tests
                 id = info.ID;
 
                 info.Name = "Acme";
+                info.ContactInfo.BusinessName = "Acme Ltd";
+                info.ContactInfo.City = "Springfield";
+                info.ScheduleValidationOptions.IsScheduleLockOn = true;
+                info.ScheduleValidationOptions.ScheduleLockDayOffset = 3;
+                info.ScheduleValidationOptions.SetIsEnabled(ScheduleValidationOptions.ValidationTest.TaskIsOverlapped, false);
+                info.ScheduleValidationOptions.SetColor(ScheduleValidationOptions.ValidationTest.AssignmentIsDuplicated, System.Drawing.Color.Blue);
                 info.WorkWeekStartDay = (int)DayOfWeek.Monday + 1;
                 info.SetVisibleDay(DayOfWeek.Sunday, false);
                 info.OvertimePayPolicy.Code = "OT2";
@@ -49,6 +55,14 @@ namespace Scheduling.SDK.Tests
                 BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
                 Assert.Equal(id, info.ID);
                 Assert.Equal("Acme", info.Name);
+                Assert.NotEqual(0, info.ContactInfo.ID);
+                Assert.Equal("Acme Ltd", info.ContactInfo.BusinessName);
+                Assert.Equal("Springfield", info.ContactInfo.City);
+                Assert.True(info.ScheduleValidationOptions.IsScheduleLockOn);
+                Assert.Equal(3, info.ScheduleValidationOptions.ScheduleLockDayOffset);
+                Assert.False(info.ScheduleValidationOptions.GetIsEnabled(ScheduleValidationOptions.ValidationTest.TaskIsOverlapped));
+                Assert.True(info.ScheduleValidationOptions.GetIsEnabled(ScheduleValidationOptions.ValidationTest.TaskIsDuplicated));
+                Assert.Equal(System.Drawing.Color.Blue.ToArgb(), info.ScheduleValidationOptions.GetColor(ScheduleValidationOptions.ValidationTest.AssignmentIsDuplicated).ToArgb());
                 Assert.Equal(DayOfWeek.Monday, info.WorkWeekStartDayOfWeek);
                 Assert.False(info.IsVisibleDay(DayOfWeek.Sunday));
                 Assert.True(info.IsVisibleDay(DayOfWeek.Saturday));
@@ -300,6 +314,7 @@ namespace Scheduling.SDK.Tests
                 Assert.True(s.AppUserRoleDataManager.SaveAppUserRole(manager));
 
                 AppUser zed = new AppUser { Name = "zed", Password = "pw", Notes = "second", AppUserRole = manager };
+                zed.ContactInfo.EmailAddress = "zed@example.com";
                 zed.AppUserLocations.Add(new AppUserLocation(north));
                 zed.AppUserLocations.Add(new AppUserLocation(south));
                 Assert.True(s.AppUserDataManager.SaveAppUser(zed));
@@ -313,6 +328,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("zed", zed.Name);
                 Assert.Equal("pw", zed.Password);
                 Assert.Equal("second", zed.Notes);
+                Assert.Equal("zed@example.com", zed.ContactInfo.EmailAddress);
                 Assert.Equal("Manager", zed.AppUserRole.Description);
                 Assert.Equal(7, zed.AppUserRole.Privileges1);
                 Assert.Equal(new[] { northID, southID }, zed.GenerateFilteredLocationIDs().OrderBy(i => i));
@@ -330,6 +346,7 @@ namespace Scheduling.SDK.Tests
                 Assert.Empty(users[0].AppUserLocations);
                 AppUser zed = users[1];
                 Assert.Equal("changed", zed.Notes);
+                Assert.Equal("zed@example.com", zed.ContactInfo.EmailAddress);
                 Assert.Equal(new[] { southID, eastID }, zed.GenerateFilteredLocationIDs().OrderBy(i => i));
                 Assert.Equal(new[] { "East", "South" }, zed.AppUserLocations.Select(l => l.Location.Description).OrderBy(d => d));
             }
@@ -371,6 +388,15 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(annLocation1, annRead.AppUserLocations.Single(l => l.Location.ID == locations[1].ID).ID);
                 Assert.NotEqual(bobLocation2, annRead.AppUserLocations.Single(l => l.Location.ID == locations[2].ID).ID);
                 Assert.Equal(new[] { locations[2].ID }, s.AppUserDataManager.ReadAppUser(bob.ID).GenerateFilteredLocationIDs());
+
+                // a kept row moved to another location is updated in place; a row marked for deletion goes
+                annRead.AppUserLocations.Single(l => l.ID == annLocation1).Location = locations[0];
+                annRead.AppUserLocations.Single(l => l.Location.ID == locations[2].ID).MarkedForDeletion = true;
+                Assert.True(s.AppUserDataManager.SaveAppUser(annRead));
+                annRead = s.AppUserDataManager.ReadAppUser(ann.ID);
+                AppUserLocation kept = Assert.Single(annRead.AppUserLocations);
+                Assert.Equal(annLocation1, kept.ID);
+                Assert.Equal("Location 0", kept.Location.Description);
 
                 annRead.MarkedForDeletion = true;
                 Assert.True(s.AppUserDataManager.SaveAppUser(annRead));
@@ -476,7 +502,11 @@ namespace Scheduling.SDK.Tests
             using (Session s = database.Open())
             {
                 Assert.Empty(s.ToDoDataManager.ReadToDos());
-                ToDo call = new ToDo { Description = "Call supplier", Notes = "before noon", DateDue = new DateTime(2026, 3, 2) };
+                DefinitionCategory statuses = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.ToDoStatus);
+                statuses.Definitions.Add(new Definition { Description = "Open", ShortDescription = "OP" });
+                statuses.Definitions.Add(new Definition { Description = "Completed", ShortDescription = "CP" });
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(statuses));
+                ToDo call = new ToDo { Description = "Call supplier", Notes = "before noon", DateDue = new DateTime(2026, 3, 2), ToDoStatus = statuses.Definitions[0] };
                 ToDo file = new ToDo { Description = "File report", DateDue = new DateTime(2026, 3, 9), IsActive = false, DateCompleted = new DateTime(2026, 3, 8) };
                 Assert.True(s.ToDoDataManager.SaveToDo(call));
                 Assert.True(s.ToDoDataManager.SaveToDo(file));
@@ -489,12 +519,14 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("before noon", call.Notes);
                 Assert.Equal(new DateTime(2026, 3, 2), call.DateDue);
                 Assert.True(call.IsActive);
+                Assert.Equal("OP", call.ToDoStatus.ShortDescription);
                 ToDo file = s.ToDoDataManager.ReadToDo(fileID);
                 Assert.False(file.IsActive);
                 Assert.Equal(new DateTime(2026, 3, 8), file.DateCompleted);
                 Assert.Equal(2, s.ToDoDataManager.ReadToDos().Count);
 
                 call.Notes = "after lunch";
+                call.ToDoStatus = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.ToDoStatus).FindDefinition("CP");
                 call.DateDue = new DateTime(2026, 3, 3);
                 Assert.True(s.ToDoDataManager.SaveToDo(call));
                 file.MarkedForDeletion = true;
@@ -505,6 +537,7 @@ namespace Scheduling.SDK.Tests
                 ToDo call = Assert.Single(s.ToDoDataManager.ReadToDos());
                 Assert.Equal(callID, call.ID);
                 Assert.Equal("after lunch", call.Notes);
+                Assert.Equal("Completed", call.ToDoStatus.Description);
                 Assert.Equal(new DateTime(2026, 3, 3), call.DateDue);
                 Assert.Equal(0, s.ToDoDataManager.ReadToDo(fileID).ID);
             }
