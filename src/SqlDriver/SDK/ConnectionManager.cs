@@ -346,13 +346,21 @@ namespace TORSATRA.SqlDriver.SDK
 
 			try
 			{
-				adapterWrapper.Adapter.Update (adapterWrapper.DataTable);
-				success = true;
-			}
-			catch (DBConcurrencyException)
-			{
-				// the database table has been updated since it was last loaded on this machine
-				fail = false;
+				// AdapterWrapper sends one statement per row, and the adapter stops at the first
+				// concurrency violation; updating row by row still sends the rows after it, as
+				// one batch did.
+				foreach (DataRow row in new System.Collections.ArrayList (adapterWrapper.DataTable.Rows))
+				{
+					try
+					{
+						adapterWrapper.Adapter.Update (new DataRow[] { row });
+					}
+					catch (DBConcurrencyException)
+					{
+						// the database table has been updated since it was last loaded on this machine
+						fail = false;
+					}
+				}
 				success = true;
 			}
 			catch (SqlException e)
