@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using TORSATRA.SnapSchedulePremium.SDK;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base;
@@ -411,7 +412,7 @@ namespace Scheduling.SDK.Tests
         }
 
         [Fact]
-        public void FiftyNewLocations_GoInOneBulkCopy()
+        public void FiftyFiveLocations_BulkCopied_ThenDropTwoAndDeleteUser_SameObject()
         {
             using (Session s = database.Open())
             {
@@ -429,6 +430,36 @@ namespace Scheduling.SDK.Tests
                 AppUser read = s.AppUserDataManager.ReadAppUser(user.ID);
                 Assert.Equal(ids, read.GenerateFilteredLocationIDs().OrderBy(i => i));
                 Assert.Equal(user.AppUserLocations.Select(l => l.ID).OrderBy(i => i), read.AppUserLocations.Select(l => l.ID).OrderBy(i => i));
+
+                // two locations dropped, then the user deleted: each removed row leaves one delete log entry
+                List<int> dropped = read.AppUserLocations.Take(2).Select(l => l.ID).OrderBy(i => i).ToList();
+                List<int> before = DeletedKeys("AppUserLocation");
+                read.AppUserLocations.RemoveRange(0, 2);
+                Assert.True(s.AppUserDataManager.SaveAppUser(read));
+                Assert.Equal(53, s.AppUserDataManager.ReadAppUser(user.ID).AppUserLocations.Count);
+                Assert.Equal(dropped, DeletedKeys("AppUserLocation").Except(before));
+                read.MarkedForDeletion = true;
+                Assert.True(s.AppUserDataManager.SaveAppUser(read));
+                Assert.Equal(0, s.AppUserDataManager.ReadAppUser(user.ID).ID);
+                Assert.Equal(user.AppUserLocations.Select(l => l.ID).OrderBy(i => i), DeletedKeys("AppUserLocation").Except(before));
+                Assert.Contains(user.ID, DeletedKeys("AppUser"));
+            }
+        }
+
+        private List<int> DeletedKeys(string table)
+        {
+            using (SqlConnection connection = new SqlConnection(database.ConnectionString))
+            {
+                connection.Open();
+                SqlCommand command = new SqlCommand("SELECT PrimaryKey FROM DatabaseUpdateLog WHERE IsDeleteAction = 1 AND TableName = @table ORDER BY PrimaryKey", connection);
+                command.Parameters.AddWithValue("@table", table);
+                List<int> keys = new List<int>();
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                        keys.Add(reader.GetInt32(0));
+                }
+                return keys;
             }
         }
     }
