@@ -278,6 +278,27 @@ namespace Scheduling.SDK.Tests
             }
         }
 
+        [Fact]
+        public void SecondRow_LowestIDIsReadAndNumbered()
+        {
+            using (Session s = database.Open())
+            {
+                ConfigurationDataManager manager = s.ConfigurationDataManager;
+                Configuration first = manager.ReadConfiguration();
+                first.LastEmployeeCode = "F1";
+                Assert.True(manager.SaveConfiguration(first));
+                Configuration extra = new Configuration { LastEmployeeCode = "X7", SmtpHost = "extra" };
+                Assert.True(manager.SaveConfiguration(extra));
+                Assert.True(extra.ID > first.ID);
+
+                Assert.Equal(first.ID, manager.ReadConfiguration().ID);
+                Assert.Equal("F2", manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                Assert.Equal("F2", manager.ReadConfiguration().LastEmployeeCode);
+                extra.MarkedForDeletion = true;
+                Assert.True(manager.SaveConfiguration(extra));
+            }
+        }
+
         private static string NextCode(ConfigurationDataManager manager, string last)
         {
             Configuration configuration = manager.ReadConfiguration();
