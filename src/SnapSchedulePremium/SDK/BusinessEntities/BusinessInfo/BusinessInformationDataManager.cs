@@ -117,6 +117,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
                     {
                         // remove components after sub data has been removed
                         success &= BusinessInformationPersistence.Instance.Save(connection, businessInformation);
+                        businessInformation.OvertimePayPolicy.MarkedForDeletion = true;
                         success &= OvertimePayPolicyPersistence.Instance.Save(connection, businessInformation.OvertimePayPolicy);
                     }
                 }
