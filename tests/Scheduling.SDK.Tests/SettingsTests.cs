@@ -120,6 +120,11 @@ namespace Scheduling.SDK.Tests
                 Assert.NotEqual(oldID, info.ID);
                 Assert.NotEqual(oldPolicyID, info.OvertimePayPolicy.ID);
                 Assert.Empty(info.NonWorkingDays);
+                // the old row, its policy and its contact went with it
+                Assert.Equal(new[] { info.ID }, Rows.Ids(database, "BusinessInformation"));
+                Assert.Equal(new[] { info.OvertimePayPolicy.ID }, Rows.Ids(database, "OvertimePayPolicy"));
+                Assert.Equal(new[] { info.ContactInfo.ID }, Rows.Ids(database, "ContactInfo"));
+                Assert.Empty(Rows.Ids(database, "NonWorkingDay"));
 
                 info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneMonth;
                 Assert.Equal(new DateTime(2026, 2, 1), info.GetWorkPeriodStartDate(new DateTime(2026, 2, 17)));
@@ -133,6 +138,25 @@ namespace Scheduling.SDK.Tests
                 info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneWeek;
                 info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate = new DateTime(2026, 3, 4);
                 Assert.Equal(new DateTime(2026, 2, 25), info.GetWorkPeriodStartDate(new DateTime(2026, 3, 2)));
+            }
+        }
+    }
+
+    internal static class Rows
+    {
+        /// <summary>The IDs stored in a table, read past the SDK.</summary>
+        internal static List<int> Ids(DatabaseFixture database, string table)
+        {
+            using (SqlConnection connection = new SqlConnection(database.ConnectionString))
+            {
+                connection.Open();
+                List<int> ids = new List<int>();
+                using (SqlDataReader reader = new SqlCommand("SELECT ID FROM [" + table + "] ORDER BY ID", connection).ExecuteReader())
+                {
+                    while (reader.Read())
+                        ids.Add(reader.GetInt32(0));
+                }
+                return ids;
             }
         }
     }
