@@ -401,7 +401,7 @@ namespace Scheduling.SDK.Tests
         [Fact]
         public void LocationsMatchedByLocation_ForeignIDReinserted_DeleteRemovesLocations()
         {
-            int annID;
+            int annID, annContactID, bobContactID;
             using (Session s = database.Open())
             {
                 List<Location> locations = new List<Location>();
@@ -416,9 +416,12 @@ namespace Scheduling.SDK.Tests
                 ann.AppUserLocations.Add(new AppUserLocation(locations[1]));
                 Assert.True(s.AppUserDataManager.SaveAppUser(ann));
                 annID = ann.ID;
+                annContactID = ann.ContactInfo.ID;
+                Assert.NotEqual(0, annContactID);
                 AppUser bob = new AppUser { Name = "bob" };
                 bob.AppUserLocations.Add(new AppUserLocation(locations[2]));
                 Assert.True(s.AppUserDataManager.SaveAppUser(bob));
+                bobContactID = bob.ContactInfo.ID;
                 int annLocation1 = ann.AppUserLocations.Single(l => l.Location.ID == locations[1].ID).ID;
                 int bobLocation2 = bob.AppUserLocations[0].ID;
 
@@ -453,6 +456,8 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal("bob", bob.Name);
                 Assert.Single(bob.AppUserLocations);
                 Assert.Equal(0, s.AppUserDataManager.ReadAppUser(annID).ID);
+                Assert.DoesNotContain(annContactID, Rows.Ids(database, "ContactInfo"));
+                Assert.Contains(bobContactID, Rows.Ids(database, "ContactInfo"));
             }
         }
 
