@@ -140,6 +140,27 @@ namespace Scheduling.SDK.Tests
                 Assert.Equal(new DateTime(2026, 2, 25), info.GetWorkPeriodStartDate(new DateTime(2026, 3, 2)));
             }
         }
+
+        [Fact]
+        public void NoReferenceDate_WeeksStartOnTheWorkWeekDay()
+        {
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                info.WorkWeekStartDay = (int)DayOfWeek.Wednesday + 1;
+                info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate = DateTime.MinValue;
+                info.OvertimePayPolicy.OvertimeResetFrequencyEnum = OvertimePayPolicy.Frequency.OneWeek;
+                Assert.True(s.BusinessInformationDataManager.SaveBusinessInformation(info));
+            }
+            using (Session s = database.Open())
+            {
+                BusinessInformation info = s.BusinessInformationDataManager.ReadBusinessInformation();
+                Assert.Equal(new DateTime(1752, 12, 31), info.OvertimePayPolicy.ReferenceOvertimePeriodStartDate);
+                Assert.Equal(new DateTime(2026, 3, 4), info.GetWorkPeriodStartDate(new DateTime(2026, 3, 9)));
+                Assert.Equal(new DateTime(2026, 3, 10), info.GetWorkPeriodEndDate(new DateTime(2026, 3, 9)));
+                Assert.Equal(new DateTime(2026, 3, 11), info.GetWorkPeriodStartDate(new DateTime(2026, 3, 11)));
+            }
+        }
     }
 
     internal static class Rows
