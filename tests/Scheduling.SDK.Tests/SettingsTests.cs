@@ -263,6 +263,10 @@ namespace Scheduling.SDK.Tests
                 configuration.SmtpPort = 587;
                 configuration.SmtpUseSsl = true;
                 configuration.FromEmailAddress = "office@example.com";
+                DefinitionCategory templates = s.DefinitionDataManager.ReadDefinitionCategory(DefinitionCategory.CategoryEnum.EmailTemplate);
+                templates.Definitions.Add(new Definition { Description = "Weekly schedule", ShortDescription = "WS" });
+                Assert.True(s.DefinitionDataManager.SaveDefinitionCategory(templates));
+                configuration.EmailScheduleTemplate = templates.Definitions[0];
                 Assert.True(manager.SaveConfiguration(configuration));
             }
             using (Session s = database.Open())
@@ -275,6 +279,7 @@ namespace Scheduling.SDK.Tests
                 Assert.True(configuration.SmtpUseSsl);
                 Assert.False(configuration.SmtpUseCredentials);
                 Assert.Equal("office@example.com", configuration.FromEmailAddress);
+                Assert.Equal("Weekly schedule", configuration.EmailScheduleTemplate.Description);
 
                 // reserve, cancel: the last code goes back
                 Assert.Equal("EMP10", manager.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
