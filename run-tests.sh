@@ -13,7 +13,8 @@ trap 'kill $server 2>/dev/null || true; rm -rf "$data"' EXIT
 for _ in $(seq 1 100); do grep -q listening "$data/server.log" && break; sleep 0.1; done
 export SQL_STANDIN_PORT=$port MONO_IOMAP=all
 status=0
-mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
+mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/Scheduling.SDK.Tests/bin/Release/net48/Scheduling.SDK.Tests.dll -noshadow -xml "$data/results.xml" || status=$?
 python3 - "$data/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
