@@ -3,14 +3,8 @@
 # 127.0.0.1, runs the tests under Mono, and stops the stand-in it started.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build stubs/SqlServer/SqlServer.csproj -c Release -nologo -v q
 dotnet build tests/Scheduling.SDK.Tests/Scheduling.SDK.Tests.csproj -c Release -nologo -v q
-port=$(python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
-data=$(mktemp -d)
-dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll "$port" "$data" > "$data/server.log" 2>&1 &
-server=$!
-trap 'kill $server 2>/dev/null || true; rm -rf "$data"' EXIT
-for _ in $(seq 1 100); do grep -q listening "$data/server.log" && break; sleep 0.1; done
+source stubs/SqlServer/start.sh
 export SQL_STANDIN_PORT=$port MONO_IOMAP=all
 status=0
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
