@@ -8,6 +8,7 @@ using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.EmployeeInfo;
 using TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo;
 using TORSATRA.SnapSchedulePremium.SDK.Exceptions;
 using Xunit;
+using Task = TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.ShiftInfo.Task;
 
 namespace Scheduling.SDK.Tests
 {
@@ -269,6 +270,51 @@ namespace Scheduling.SDK.Tests
             finally
             {
                 TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(null);
+            }
+        }
+
+        // Job 4: closing a session clears the cached child tables, so the next database shows only its own rows.
+        [Fact]
+        public void CloseDatabase_ForgetsCachedPolicyShiftsAndEmployeeTasks_OfTheLastDatabase()
+        {
+            Session session = new Session();
+            session.OpenDatabase(DatabaseFixture.CreateDatabase("A" + Guid.NewGuid().ToString("N")));
+            Shift early = new Shift { Code = "EARLY", IsActive = true, StartTime = new TimeSpan(6, 0, 0), Duration = 480 };
+            Assert.True(session.ShiftDataManager.SaveShift(early));
+            ShiftPremiumPolicy night = new ShiftPremiumPolicy { Code = "NIGHT" };
+            night.ShiftPremiumPolicyShifts.Add(new ShiftPremiumPolicyShift(early));
+            night.ShiftPremiumPolicyDates.Add(new ShiftPremiumPolicyDate { Date = Day });
+            Assert.True(session.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(night));
+            session.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(night.ID);
+            Task t1 = new Task { Code = "T1" }, t2 = new Task { Code = "T2" };
+            Assert.True(session.TaskDataManager.SaveTask(t1) && session.TaskDataManager.SaveTask(t2));
+            Employee ann = new Employee { Code = "ANN", Name = "Ann" };
+            ann.EmployeeTasks.Add(new EmployeeTask(t1));
+            Assert.True(session.EmployeeDataManager.SaveEmployee(ann));
+            ann = session.EmployeeDataManager.ReadEmployee(ann.ID, false);
+            ann.EmployeeTasks.Add(new EmployeeTask(t2));
+            ann.RemoveTask(t1.ID);
+            Assert.True(session.EmployeeDataManager.SaveEmployee(ann));
+            // Past DatabaseUpdatedTimeLog's 3-second poll, so the caches take A's update times.
+            System.Threading.Thread.Sleep(3500);
+            Assert.Single(session.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(night.ID).ShiftPremiumPolicyShifts);
+            Assert.Single(session.EmployeeDataManager.ReadEmployee(ann.ID, false).EmployeeTasks);
+            session.CloseDatabase();
+
+            using (Session other = new Session())
+            {
+                other.OpenDatabase(DatabaseFixture.CreateDatabase("B" + Guid.NewGuid().ToString("N")));
+                // A write before each child table's first read, so its update time is polled from B, not left unknown.
+                Assert.Empty(other.EmployeeDataManager.ReadEmployees());
+                ShiftPremiumPolicy weekend = new ShiftPremiumPolicy { Code = "WKND" };
+                Assert.True(other.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(weekend));
+                ShiftPremiumPolicy read = other.ShiftPremiumPolicyDataManager.ReadShiftPremiumPolicy(weekend.ID);
+                Employee bob = new Employee { Code = "BOB", Name = "Bob" };
+                Assert.True(other.EmployeeDataManager.SaveEmployee(bob));
+                Assert.Equal(new[] { night.ID, ann.ID }, new[] { weekend.ID, bob.ID });
+                Assert.Empty(read.ShiftPremiumPolicyShifts);
+                Assert.Empty(read.ShiftPremiumPolicyDates);
+                Assert.Empty(other.EmployeeDataManager.ReadEmployee(bob.ID, false).EmployeeTasks);
             }
         }
 

@@ -43,6 +43,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base
 			// Employee, availability and time-off handlers.
 			EmployeePersistence.KillInstance();
 			EmployeeSkillPersistence.KillInstance();
+			EmployeeTaskPersistence.KillInstance();
 			EmployeeLocationPersistence.KillInstance();
 			EmployeeAssignmentReasonPersistence.KillInstance();
 			AvailabilitySchedulePersistence.KillInstance();
@@ -52,6 +53,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Base
 			// Shift, task and open-shift handlers.
 			ShiftPersistence.KillInstance();
 			ShiftPremiumPolicyPersistence.KillInstance();
+			ShiftPremiumPolicyShiftPersistence.KillInstance();
+			ShiftPremiumPolicyDatePersistence.KillInstance();
 			ShiftAssignmentPersistence.KillInstance();
 			ShiftRequirementPersistence.KillInstance();
 			TaskPersistence.KillInstance();
