@@ -304,7 +304,7 @@ namespace Scheduling.SDK.Tests
             using (Session other = new Session())
             {
                 other.OpenDatabase(DatabaseFixture.CreateDatabase("B" + Guid.NewGuid().ToString("N")));
-                // A write before each child table's first read, so its update time is polled from B, not left unknown.
+                // This read starts B's update-time poll; a write then comes before each child table's first read, so B's times are polled.
                 Assert.Empty(other.EmployeeDataManager.ReadEmployees());
                 ShiftPremiumPolicy weekend = new ShiftPremiumPolicy { Code = "WKND" };
                 Assert.True(other.ShiftPremiumPolicyDataManager.SaveShiftPremiumPolicy(weekend));
