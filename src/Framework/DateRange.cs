@@ -62,10 +62,10 @@ namespace TORSATRA.Framework
 		/// <returns>True if the dateRange intersects this DateRange, False otherwise.</returns>
 		public Boolean Intersects(DateRange dateRange)
 		{
-			// Strict comparisons mean ranges that only touch at one end date do not count from the
-			// first two tests. They can still count through Contains.
-			return ((StartDate > dateRange.StartDate && StartDate < dateRange.EndDate)
-					|| (EndDate > dateRange.StartDate && EndDate < dateRange.EndDate)
+			// Inclusive comparisons mean ranges that share only one end date still count from the
+			// first two tests. They can also count through Contains.
+			return ((StartDate >= dateRange.StartDate && StartDate <= dateRange.EndDate)
+					|| (EndDate >= dateRange.StartDate && EndDate <= dateRange.EndDate)
 					|| Contains(dateRange) || dateRange.Contains(this));
 		}
 
@@ -76,8 +76,8 @@ namespace TORSATRA.Framework
 		/// <returns>True if the dateRange is contained within this DateRange, False otherwise.</returns>
 		public Boolean Contains(DateRange dateRange)
 		{
-			// A single-day range is never counted as contained, even inside a wider range.
-			return ((StartDate <= dateRange.StartDate) && (endDate >= dateRange.EndDate)) && (dateRange.startDate != dateRange.endDate);
+			// A single-day range counts as contained when its day lies inside this range.
+			return ((StartDate <= dateRange.StartDate) && (endDate >= dateRange.EndDate));
 		}
 
 		public Boolean Contains(DateTime date)

@@ -90,8 +90,8 @@ namespace TORSATRA.Framework.SDK
 
         public bool Contains(DateRange dateRange)
         {
-            // A zero-length argument range (start equals end) is never reported as contained.
-            return (this.StartDate <= dateRange.StartDate) && (this.endDate >= dateRange.EndDate) && (dateRange.startDate != dateRange.endDate);
+            // A single-day range counts as contained when its day lies inside this range.
+            return (this.StartDate <= dateRange.StartDate) && (this.endDate >= dateRange.EndDate);
         }
 
         public bool Contains(DateTime date)
