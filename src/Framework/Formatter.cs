@@ -428,7 +428,7 @@ namespace TORSATRA.Framework
             // The time separator before the milliseconds is a colon, in the style SQL Server
             // accepts. Quotes are included because the result is meant to be placed straight into
             // SQL text.
-            return "'" + dateTime.ToString("yyyyMMdd HH:mm:ss:fff") + "'";
+            return "'" + dateTime.ToString("yyyyMMdd HH:mm:ss:fff", CultureInfo.InvariantCulture) + "'";
         }
 
         /// <summary>
@@ -845,6 +845,11 @@ namespace TORSATRA.Framework
                 }
             }
 
+            if (rangeCount > 1)
+            {
+                formattedNumberRange = formattedNumberRange + "-" + 32.ToString();
+            }
+
             return formattedNumberRange;
         }
 
@@ -859,9 +864,7 @@ namespace TORSATRA.Framework
             value = 0;
             bool result = true;
 
-            // Letters map by offset from 'A' and then take the same minus-one step as numbers. So
-            // 'A' (0) makes the loop start at -1, which SetBit rejects, and only letters from 'B'
-            // onward set bits.
+            // Letters map by offset from 'A', so 'A' (0) sets bit 0, matching FormatLetterRange.
             foreach (string range in text.Split(','))
             {
                 string[] values = range.Split('-');
@@ -878,7 +881,7 @@ namespace TORSATRA.Framework
                     result &= Formatter.CharStringToInteger(values[1], out endValue);
                 }
 
-                for (int item = startValue - 1; item < endValue; item++)
+                for (int item = startValue; item <= endValue; item++)
                 {
                     result &= MathUtility.SetBit(ref value, item);
                 }
@@ -898,8 +901,8 @@ namespace TORSATRA.Framework
             string oddSeparator = string.Empty;
             int letterCount = 0;
 
-            // A run reaching bit 31 has no clear bit after it, so its end is never written. The
-            // same holds in FormatNumberRange.
+            // A run reaching bit 31 has no clear bit after it, so its end is never written.
+            // FormatNumberRange closes such a run after its loop.
             for (int i = 0; i < 32; i++)
             {
                 if (MathUtility.TestBit(bitField, i))
@@ -946,7 +949,8 @@ namespace TORSATRA.Framework
                 if (values.Length == 1)
                 {
                     // A token is tried as a number first and then as a letter. Letter values are
-                    // moved up by 32 so they land in the high half of the 64-bit field.
+                    // moved up by 33 so, after the minus-one step, they land in the high half of
+                    // the 64-bit field.
                     if (Formatter.StringToInteger(values[0], out startValue))
                     {
                         result &= true;
@@ -954,7 +958,7 @@ namespace TORSATRA.Framework
                     else if (Formatter.CharStringToInteger(values[0], out startValue))
                     {
                         // letters are ordinially the high 32 bits.
-                        startValue += 32;
+                        startValue += 33;
                         result &= true;
                     }
                     else
@@ -975,8 +979,8 @@ namespace TORSATRA.Framework
                     else if (Formatter.CharStringToInteger(values[0], out startValue) && Formatter.CharStringToInteger(values[1], out endValue))
                     {
                         // letters are ordinially the high 32 bits.
-                        startValue += 32;
-                        endValue += 32;
+                        startValue += 33;
+                        endValue += 33;
                         result &= true;
                     }
                     else
@@ -1148,10 +1152,11 @@ namespace TORSATRA.Framework
         {
             value = 0;
 
+            text = text.Trim();
             if (text.Length > 0)
             {
-                // Only the first character is read, and it is case sensitive: "a" gives 32 and
-                // "Cat" gives 2.
+                // Only the first non-blank character is read, and it is case sensitive: "a" gives
+                // 32 and "Cat" gives 2.
                 value = text.ToCharArray()[0] - 'A';
                 return true;
             }

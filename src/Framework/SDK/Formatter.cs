@@ -620,8 +620,7 @@ namespace TORSATRA.Framework.SDK
             string separator = string.Empty;
             int series = 0;
 
-            // A run that reaches bit 31 has no clear bit after it, so its closing "-n" is never
-            // written.
+            // A run that reaches bit 31 has no clear bit after it, so it is closed after the loop.
             for (int bitOffset = 0; bitOffset < 32; bitOffset++)
             {
                 if (MathUtility.TestBit(bitField, bitOffset))
@@ -649,6 +648,11 @@ namespace TORSATRA.Framework.SDK
                 }
             }
 
+            if (series > 1)
+            {
+                formatted += "-" + 32.ToString();
+            }
+
             return formatted;
         }
 
@@ -674,9 +678,9 @@ namespace TORSATRA.Framework.SDK
                     valid &= Formatter.CharStringToInteger(items[1], out lastValue);
                 }
 
-                // Letters map A to 0, so letter L sets bit (L-'A')-1; this is one lower than the
-                // bit FormatLetterRange reads back for the same letter.
-                for (int i = firstValue - 1; i < lastValue; i++)
+                // Letters map A to 0, so letter L sets bit L-'A', the bit FormatLetterRange reads
+                // back for the same letter.
+                for (int i = firstValue; i <= lastValue; i++)
                 {
                     valid &= MathUtility.SetBit(ref value, i);
                 }
@@ -740,9 +744,10 @@ namespace TORSATRA.Framework.SDK
                     }
                     else if (CharStringToInteger(items[0], out firstValue))
                     {
-                        // Letters shift by 32 so they land in the upper half of the long, which
-                        // FormatToothRange reads back as the letter range.
-                        firstValue += 32;
+                        // Letters shift by 33 so, after the minus-one step below, they land in the
+                        // upper half of the long, which FormatToothRange reads back as the letter
+                        // range.
+                        firstValue += 33;
                         valid &= true;
                     }
                     else
@@ -762,8 +767,8 @@ namespace TORSATRA.Framework.SDK
                     else if (CharStringToInteger(items[0], out firstValue) &&
                              CharStringToInteger(items[1], out lastValue))
                     {
-                        firstValue += 32;
-                        lastValue += 32;
+                        firstValue += 33;
+                        lastValue += 33;
                         valid &= true;
                     }
                     else
@@ -915,11 +920,12 @@ namespace TORSATRA.Framework.SDK
         {
             value = 0;
 
+            text = text.Trim();
             if (text.Length > 0)
             {
-                // The first character is measured from 'A' (65), so "A" gives 0 and "C" gives 2;
-                // further characters are ignored, and lowercase or digits give out-of-range values
-                // that are still reported as success.
+                // The first non-blank character is measured from 'A' (65), so "A" gives 0 and "C"
+                // gives 2; further characters are ignored, and lowercase or digits give
+                // out-of-range values that are still reported as success.
                 value = text.ToCharArray()[0] - 65;
                 return true;
             }
