@@ -58,6 +58,8 @@ namespace TORSATRA.Framework.SDK
             // Void test
             if (this.Contains(dateRange)) return true;
             if (dateRange.Contains(this)) return true;
+            if ((dateRange.StartDate == dateRange.EndDate) && this.Contains(dateRange.StartDate)) return true;
+            if ((this.StartDate == this.EndDate) && dateRange.Contains(this.StartDate)) return true;
 
             // Return
             return false;
