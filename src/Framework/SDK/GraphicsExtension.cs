@@ -255,8 +255,8 @@ namespace TORSATRA.Framework.SDK
 					gr.DrawImage(image, 0, 0, widthMaxSize, heightTrueSize);
 				}
 
-				// The original is disposed only after a successful resize; Image.FromFile keeps
-				// the file locked until then.
+				// The original is disposed here after a successful resize, or in the catch on
+				// failure; Image.FromFile keeps the file locked until then.
 				image.Dispose();
 				image = scaledImage;
 			}
@@ -264,6 +264,11 @@ namespace TORSATRA.Framework.SDK
 			{
 				EventManager.LogException(ex);
 				errorMessage = ex.Message;
+				if (image != null)
+				{
+					image.Dispose();
+					image = null;
+				}
 			}
 
 			return image;
