@@ -94,7 +94,7 @@ namespace TORSATRA.Framework.SDK
 			/// The fixed sizes are inline character arrays in the native struct. Changing them
 			/// shifts szTypeName and breaks the layout.
 			/// </summary>
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=256)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=260)]
 			internal string szDisplayName;
 			[MarshalAs(UnmanagedType.ByValTStr, SizeConst=80)]
 			internal string szTypeName;
