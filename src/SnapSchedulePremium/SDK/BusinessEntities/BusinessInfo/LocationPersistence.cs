@@ -316,6 +316,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 		internal bool BulkSave(ConnectionWrapper connection, List<Location> entities)
 		{
 			bool success = true;
+			List<int> deletedIDList = new List<int>();
 
 			// *** childrens saved first ***
 			if (success)
@@ -360,7 +361,6 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 				else
 				{
 					Dictionary<int, Location> updateDictionary = new Dictionary<int, Location>();
-					List<int> deletedIDList = new List<int>();
 
 					DataTable batchDataTable = this.CreateBatchDataTable();
 					foreach (Location entity in entities)
@@ -492,7 +492,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 				List<ContactInfo> children = new List<ContactInfo>();
 				foreach (Location entity in entities)
 				{
-					if (entity.MarkedForDeletion)
+					if (entity.MarkedForDeletion && (entity.ID == 0 || deletedIDList.Contains(entity.ID)))
 					{
 						entity.ContactInfo.MarkedForDeletion = true;
 						children.Add(entity.ContactInfo);
@@ -507,7 +507,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 				List<CustomInfo> children = new List<CustomInfo>();
 				foreach (Location entity in entities)
 				{
-					if (entity.MarkedForDeletion)
+					if (entity.MarkedForDeletion && (entity.ID == 0 || deletedIDList.Contains(entity.ID)))
 					{
 						entity.CustomInfo.MarkedForDeletion = true;
 						children.Add(entity.CustomInfo);
