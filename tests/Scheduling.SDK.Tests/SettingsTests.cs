@@ -323,6 +323,11 @@ namespace Scheduling.SDK.Tests
                 // a cancel with nothing reserved changes nothing
                 b.CancelNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode);
                 Assert.Equal("ABC1", a.ReadConfiguration().LastEmployeeCode);
+                // an overtaken reservation committed late does not move the counter back
+                Assert.Equal("ABC2", a.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                Assert.Equal("ABC3", b.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
+                a.CommitNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode, "ABC2");
+                Assert.Equal("ABC4", a.GenerateNewNumber(ConfigurationDataManager.NewNumberStyle.EmployeeCode));
                 Assert.Equal("A7B10", NextCode(a, "A7B9"));
                 Assert.Equal("1", NextCode(a, ""));
             }

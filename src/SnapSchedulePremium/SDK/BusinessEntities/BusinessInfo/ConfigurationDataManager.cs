@@ -69,6 +69,41 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 		}
 
 		/// <summary>
+		/// True when candidate has the same prefix as stored and a smaller trailing number.
+		/// </summary>
+		private bool PrecedesStoredNumber(string candidate, string stored)
+		{
+			if (candidate == null || stored == null)
+			{
+				return false;
+			}
+
+			int		candidateStart = candidate.Length;
+			while (candidateStart > 0 && Char.IsDigit(candidate, candidateStart - 1))
+			{
+				candidateStart--;
+			}
+
+			int		storedStart = stored.Length;
+			while (storedStart > 0 && Char.IsDigit(stored, storedStart - 1))
+			{
+				storedStart--;
+			}
+
+			if (candidate.Substring(0, candidateStart) != stored.Substring(0, storedStart))
+			{
+				return false;
+			}
+
+			int		candidateNumber = 0;
+			int		storedNumber = 0;
+			Formatter.StringToInteger(candidate.Substring(candidateStart), out candidateNumber);
+			Formatter.StringToInteger(stored.Substring(storedStart), out storedNumber);
+
+			return candidateNumber < storedNumber;
+		}
+
+		/// <summary>
 		/// Reserves the next code by saving it at once, and remembers the old value so
 		/// CancelNewNumber can roll it back.
 		/// </summary>
@@ -100,8 +135,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 		}
 
 		/// <summary>
-		/// Stores the caller's number as the last code, which may differ from the reserved one, and
-		/// forgets the reservation.
+		/// Stores the caller's number as the last code, which may differ from the reserved one,
+		/// unless it falls behind the stored code, and forgets the reservation.
 		/// </summary>
 		public void CommitNewNumber(NewNumberStyle style, string newNumber)
 		{
@@ -110,7 +145,10 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 			switch (style)
 			{
 				case NewNumberStyle.EmployeeCode:
-					configuration.LastEmployeeCode = newNumber;
+					if (!PrecedesStoredNumber(newNumber, configuration.LastEmployeeCode))
+					{
+						configuration.LastEmployeeCode = newNumber;
+					}
 					this.reservedEmployeeCode = String.Empty;
 					this.previousEmployeeCode = String.Empty;
 					break;

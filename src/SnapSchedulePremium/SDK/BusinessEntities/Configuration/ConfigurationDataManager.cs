@@ -73,6 +73,41 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Configuration
 			return newNumber;
 		}
 
+		/// <summary>
+		/// True when candidate has the same prefix as stored and a smaller trailing number.
+		/// </summary>
+		private bool PrecedesStoredNumber(string candidate, string stored)
+		{
+			if (candidate == null || stored == null)
+			{
+				return false;
+			}
+
+			int candidateStart = candidate.Length;
+			while (candidateStart > 0 && char.IsDigit(candidate, candidateStart - 1))
+			{
+				candidateStart--;
+			}
+
+			int storedStart = stored.Length;
+			while (storedStart > 0 && char.IsDigit(stored, storedStart - 1))
+			{
+				storedStart--;
+			}
+
+			if (candidate.Substring(0, candidateStart) != stored.Substring(0, storedStart))
+			{
+				return false;
+			}
+
+			int candidateNumber = 0;
+			int storedNumber = 0;
+			Formatter.StringToInteger(candidate.Substring(candidateStart), out candidateNumber);
+			Formatter.StringToInteger(stored.Substring(storedStart), out storedNumber);
+
+			return candidateNumber < storedNumber;
+		}
+
 		#endregion
 
 		#region Public Methods
@@ -129,7 +164,10 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.Configuration
 			{
 				case NewNumberStyle.EmployeeCode:
 
-					configuration.LastEmployeeCode = newNumber;
+					if (!PrecedesStoredNumber(newNumber, configuration.LastEmployeeCode))
+					{
+						configuration.LastEmployeeCode = newNumber;
+					}
 
 					reservedEmployeeCode = string.Empty;
 					previousEmployeeCode = string.Empty;
