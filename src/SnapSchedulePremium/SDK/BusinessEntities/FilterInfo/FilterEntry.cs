@@ -166,7 +166,7 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.FilterInfo
 		{
 			// The constructor arguments are the original shared references; the initializer then
 			// replaces each one with its own clone, so the result owns separate nested objects.
-			// Any of these members being null makes the Clone calls throw.
+			// A null member stays null in the copy.
 			return new FilterEntry(
 				shift,
 				shiftLocation,
@@ -182,21 +182,21 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.FilterInfo
 			{
 				ID = this.id,
 				FilterID = this.filterID,
-				Shift = this.shift.Clone(),
-				ShiftLocation = this.shiftLocation.Clone(),
-				ShiftCategory = this.shiftCategory.Clone(),
+				Shift = this.shift == null ? null : this.shift.Clone(),
+				ShiftLocation = this.shiftLocation == null ? null : this.shiftLocation.Clone(),
+				ShiftCategory = this.shiftCategory == null ? null : this.shiftCategory.Clone(),
 				ApplyShiftIsActive = this.applyShiftIsActive,
 				ShiftIsActive = this.shiftIsActive,
-				Employee = this.employee.Clone(),
-				Position = this.position.Clone(),
-				Team = this.team.Clone(),
-				EmployeeLocation = this.employeeLocation.Clone(),
-				EmployeeHomeLocation = this.employeeHomeLocation.Clone(),
-				Skill = this.skill.Clone(),
+				Employee = this.employee == null ? null : this.employee.Clone(),
+				Position = this.position == null ? null : this.position.Clone(),
+				Team = this.team == null ? null : this.team.Clone(),
+				EmployeeLocation = this.employeeLocation == null ? null : this.employeeLocation.Clone(),
+				EmployeeHomeLocation = this.employeeHomeLocation == null ? null : this.employeeHomeLocation.Clone(),
+				Skill = this.skill == null ? null : this.skill.Clone(),
 				ApplyEmployeeIsActive = this.applyEmployeeIsActive,
 				EmployeeIsActive = this.employeeIsActive,
-				Task = this.task.Clone(),
-				TaskCategory = this.taskCategory.Clone(),
+				Task = this.task == null ? null : this.task.Clone(),
+				TaskCategory = this.taskCategory == null ? null : this.taskCategory.Clone(),
 				ApplyTaskIsActive = this.applyTaskIsActive,
 				TaskIsActive = this.taskIsActive,
 				DateCreated = this.dateCreated,
