@@ -113,11 +113,11 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
             {
                 return this.punchOutPending;
             }
-            // Assigning any value, false included, sets the flag to true, so once it is set it
-            // cannot be cleared through this setter.
+            // Assigning a value stores it as given, so the flag can be cleared through this
+            // setter.
             internal set
             {
-                this.punchOutPending = true;
+                this.punchOutPending = value;
             }
         }
 
