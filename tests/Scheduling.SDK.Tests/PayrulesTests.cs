@@ -246,6 +246,9 @@ namespace Scheduling.SDK.Tests
                 ShiftAssignment bobs = new ShiftAssignment(saturday.Shift, bob, new Definition(), new Definition()) { Date = PayrulesScenario.Monday };
                 pay.AddShiftAssignment(bobs);
                 Assert.Equal(new List<V> { V.EmployeeNotAuthorizedForLocation }, rule.Validate(bobs));
+                // On a day he has no work yet, the flag still stands alone, without OK.
+                ShiftAssignment tuesday = new ShiftAssignment(saturday.Shift, bob, new Definition(), new Definition()) { Date = PayrulesScenario.Monday.AddDays(1) };
+                Assert.Equal(new List<V> { V.EmployeeNotAuthorizedForLocation }, rule.Validate(tuesday));
 
                 using (Image flag = rule.CreateFlagImage(V.AssignmentIsDuplicated, new Size(12, 9)))
                 {

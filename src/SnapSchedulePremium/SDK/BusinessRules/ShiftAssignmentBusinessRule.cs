@@ -197,8 +197,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
                     }
                 }
 
-                // When the day has no work shift assignments, OK is added at this point. Any flags
-                // found later are appended after it, so OK is not always alone in the list.
+                // When the day has no work shift assignments, OK is added at this point. It is taken
+                // out again at the end when any flag was found, so OK is always alone in the list.
                 if (employeePayDataDaily.Planned.WorkShiftAssignments.Count == 0)
                 {
                     validations.Add(ShiftAssignmentBusinessRule.Validation.OK);
@@ -330,6 +330,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
                     }
                 }
             }
+
+            validations.Remove(ShiftAssignmentBusinessRule.Validation.OK);
 
             if (validations.Count == 0)
             {
