@@ -410,6 +410,9 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessRules
                 case Validation.EmployeeNotAuthorizedForTask:
                     validationTest = ScheduleValidationOptions.ValidationTest.EmployeeNotAuthorizedForTask;
                     break;
+                case Validation.OK:
+                    validationTest = ScheduleValidationOptions.ValidationTest.None;
+                    break;
                 default:
                     ArgumentValidation.UnexpectedEnum(typeof(Validation), validation);
                     break;
