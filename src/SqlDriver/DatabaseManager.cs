@@ -233,10 +233,12 @@ namespace TORSATRA.SqlDriver
 
 			EventManager.TraceInformation("Attempting to backup a database via SMO objects...");
 			MaintenanceManager	maintainenceManager = MaintenanceManager.CreateIfSQLInstalled(out errorMessage);
-			// If no maintenance manager could be created, this method returns true. The caller
-			// must check errorMessage in that case.
+			// If no maintenance manager could be created, this method returns false and the
+			// reason is in errorMessage.
 			if (maintainenceManager != null)
 				result = maintainenceManager.BackupDatabase(connectionString, backupFilename, backupPassword, out errorMessage);
+			else
+				result = false;
 
 			return result;
 		}
@@ -248,10 +250,12 @@ namespace TORSATRA.SqlDriver
 
 			EventManager.TraceInformation("Attempting to restore a database via SMO objects...");
 			MaintenanceManager	maintainenceManager = MaintenanceManager.CreateIfSQLInstalled(out errorMessage);
-			// As with backup, a missing maintenance manager leaves the result true and the reason
-			// in errorMessage.
+			// As with backup, a missing maintenance manager makes the result false and leaves the
+			// reason in errorMessage.
 			if (maintainenceManager != null)
 				result = maintainenceManager.RestoreDatabase(connectionString, backupFilename, backupPassword, out errorMessage);
+			else
+				result = false;
 
 			return result;
 		}
@@ -263,10 +267,12 @@ namespace TORSATRA.SqlDriver
 
 			EventManager.TraceInformation("Attempting to delete a database via SMO objects...");
 			MaintenanceManager	maintainenceManager = MaintenanceManager.CreateIfSQLInstalled(out errorMessage);
-			// As with backup, a missing maintenance manager leaves the result true and the reason
-			// in errorMessage.
+			// As with backup, a missing maintenance manager makes the result false and leaves the
+			// reason in errorMessage.
 			if (maintainenceManager != null)
 				result = maintainenceManager.DeleteDatabase(connectionString, out errorMessage);
+			else
+				result = false;
 			
 			return result;
 		}
