@@ -59,15 +59,15 @@ namespace TORSATRA.SqlDriver
                 for (int index = 0; index < dataTable.Rows.Count; index++)
                 {
                     // An empty InstanceName marks a default instance, which is addressed by the
-                    // server name alone. Named instances are joined with a forward slash, for
-                    // example "HOST/SQLEXPRESS".
+                    // server name alone. Named instances are joined with a backslash, for
+                    // example "HOST\SQLEXPRESS".
                     if (Sql.ReadString(dataTable.Rows[index], "InstanceName") == String.Empty)
                     {
                         sqlServerList.Add(Sql.ReadString(dataTable.Rows[index], "ServerName"));
                     }
                     else
                     {
-                        sqlServerList.Add(Sql.ReadString(dataTable.Rows[index], "ServerName") + @"/" + Sql.ReadString(dataTable.Rows[index], "InstanceName"));
+                        sqlServerList.Add(Sql.ReadString(dataTable.Rows[index], "ServerName") + @"\" + Sql.ReadString(dataTable.Rows[index], "InstanceName"));
                     }
                 }
             }
