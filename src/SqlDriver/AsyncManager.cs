@@ -48,8 +48,8 @@ namespace TORSATRA.SqlDriver
 		public Boolean IsTimeOutError
 		{
 			// The timeout is measured from construction, not from when the query began. A
-			// CommandTimeout of 0 makes this true as soon as any time has passed.
-			get { return DateTime.Now > executionStartTime.AddSeconds(command.CommandTimeout); }
+			// CommandTimeout of 0 means no limit, so it never times out.
+			get { return command.CommandTimeout > 0 && DateTime.Now > executionStartTime.AddSeconds(command.CommandTimeout); }
 		}
 
 		/// <summary>
@@ -64,15 +64,21 @@ namespace TORSATRA.SqlDriver
                 ArgumentValidation.CheckNull(command, "this.command") &&
                 ArgumentValidation.CheckValue(true, result.IsCompleted, "this.result.IsCompleted"))
             {
-                using (var reader = command.EndExecuteReader(result))
+                try
                 {
-                    var table = new DataTable();
-                    table.Load(reader);
-                    results.Tables.Add(table);
+                    using (var reader = command.EndExecuteReader(result))
+                    {
+                        var table = new DataTable();
+                        table.Load(reader);
+                        results.Tables.Add(table);
+                    }
                 }
-                // The connection is disposed here after the read, so the manager cannot be used
-                // for a second read.
-                command.Connection.Dispose();
+                finally
+                {
+                    // The connection is disposed here after the read, so the manager cannot be
+                    // used for a second read.
+                    command.Connection.Dispose();
+                }
             }
             return results;
 		}

@@ -65,7 +65,8 @@ namespace TORSATRA.SqlDriver.SDK
             {
                 // Compares wall-clock time against the command's CommandTimeout, which is in
                 // seconds.
-                return (DateTime.Now > executionStartTime.AddSeconds(this.command.CommandTimeout));
+                return (this.command.CommandTimeout > 0 &&
+                    DateTime.Now > executionStartTime.AddSeconds(this.command.CommandTimeout));
             }
         }
         /// <summary>
@@ -81,19 +82,24 @@ namespace TORSATRA.SqlDriver.SDK
                 ArgumentValidation.CheckNull(this.command, "this.command") &&
                 ArgumentValidation.CheckValue(true, this.result.IsCompleted, "this.result.IsCompleted"))
             {
-                // EndExecuteReader is called at most once per async result, here.
-                using (SqlDataReader reader = this.command.EndExecuteReader(this.result))
+                try
                 {
-                    DataTable dataTable = new DataTable();
-                    // DataTable.Load reads only the first result set into the single table.
-                    dataTable.Load(reader);
+                    // EndExecuteReader is called at most once per async result, here.
+                    using (SqlDataReader reader = this.command.EndExecuteReader(this.result))
+                    {
+                        DataTable dataTable = new DataTable();
+                        // DataTable.Load reads only the first result set into the single table.
+                        dataTable.Load(reader);
 
-                    dataSet.Tables.Add(dataTable);
+                        dataSet.Tables.Add(dataTable);
+                    }
                 }
-
-                // This manager owns the connection and closes it after reading. Dispose releases
-                // only the command.
-                this.command.Connection.Dispose();
+                finally
+                {
+                    // This manager owns the connection and closes it after reading. Dispose releases
+                    // only the command.
+                    this.command.Connection.Dispose();
+                }
             }
 
             return dataSet;
