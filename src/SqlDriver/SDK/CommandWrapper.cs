@@ -84,7 +84,7 @@ namespace TORSATRA.SqlDriver.SDK
             filteredSQL =
                 Regex.Replace(
                     filteredSQL,
-                    string.Format(@"(?i)(?s)(\s)({0})(\s|;)", tableNameOptionalBrackets),
+                    string.Format(@"(?i)(?s)(\s)({0})(\s|;|\))", tableNameOptionalBrackets),
                     string.Format("$1{0} $3", tableName));
 
             // For example, "SELECT * FROM [Shift] AS s" becomes "SELECT * FROM (SELECT DISTINCT
