@@ -316,7 +316,7 @@ namespace TORSATRA.SqlDriver.SDK
         internal bool BackupDatabase(string connectionString, string backupFilename, string backupPassword, out string errorMessage)
         {
             errorMessage = string.Empty;
-            bool success = true;
+            bool success = false;
 
             EventManager.TraceInformation("Attempting to backup a database via SMO objects...");
             // The result and errorMessage come from MaintenanceManager when it can be created.
@@ -332,7 +332,7 @@ namespace TORSATRA.SqlDriver.SDK
         internal bool RestoreDatabase(string connectionString, string backupFilename, string backupPassword, out string errorMessage)
         {
             errorMessage = string.Empty;
-            bool success = true;
+            bool success = false;
 
             EventManager.TraceInformation("Attempting to restore a database via SMO objects...");
             MaintenanceManager maintenanceManager = MaintenanceManager.CreateIfSQLInstalled(out errorMessage);
@@ -347,7 +347,7 @@ namespace TORSATRA.SqlDriver.SDK
         internal bool DeleteDatabase(string connectionString, out string errorMessage)
         {
             errorMessage = string.Empty;
-            bool success = true;
+            bool success = false;
 
             EventManager.TraceInformation("Attempting to delete a database via SMO objects...");
             MaintenanceManager maintenanceManager = MaintenanceManager.CreateIfSQLInstalled(out errorMessage);
