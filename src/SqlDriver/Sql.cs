@@ -153,9 +153,8 @@ namespace TORSATRA.SqlDriver {
 
         #region SetParameter family
         /// <summary>
-        /// Dispatch is on the exact runtime type, so derived types such as Bitmap do not match
-        /// typeof(Image) and reach the failure branch; a null value throws on GetType before any
-        /// branch runs.
+        /// Dispatch is on the exact runtime type, except that any Image subclass such as Bitmap
+        /// matches the Image branch; a null value throws on GetType before any branch runs.
         /// </summary>
         internal static void SetObjectParameter(CommandWrapper commandWrapper, string parameterName, Field field,
             object value) {
@@ -175,7 +174,7 @@ namespace TORSATRA.SqlDriver {
                 SetParameter( commandWrapper, parameterName, field, (byte[])value);
             else if ( value.GetType() == typeof(decimal) ) 
                 SetParameter( commandWrapper, parameterName, field, (decimal)value);
-            else if ( value.GetType() == typeof(Image) )
+            else if ( value is Image )
                 SetParameter( commandWrapper, parameterName, field, (Image)value);
             else if ( value.GetType() == typeof(Color) )
                 SetParameter(commandWrapper, parameterName, field, (Color)value);
@@ -320,9 +319,8 @@ namespace TORSATRA.SqlDriver {
                         value.Save( stream, ImageFormat.Bmp );
                     else
                         value.Save( stream, value.RawFormat );
-                    // GetBuffer returns the stream's whole internal buffer, which can be longer
-                    // than the written data.
-                    byte[] bitMapArray = stream.GetBuffer();
+                    // ToArray returns only the bytes written to the stream.
+                    byte[] bitMapArray = stream.ToArray();
                     stream.Close();
                     commandWrapper.AddParameter( parameterName, field.SqlDbType ).Value
                         = bitMapArray;
@@ -663,8 +661,8 @@ namespace TORSATRA.SqlDriver {
                             value.Save( stream, ImageFormat.Bmp );
                         else
                             value.Save( stream, value.RawFormat );
-                        // GetBuffer can include unused trailing bytes beyond the saved image data.
-                        byte[] bitMapArray = stream.GetBuffer();
+                        // ToArray holds only the saved image data.
+                        byte[] bitMapArray = stream.ToArray();
                         stream.Close();
                         row[field.Name] = bitMapArray;
                     }
@@ -798,13 +796,13 @@ namespace TORSATRA.SqlDriver {
         }
 
         /// <summary>
-        /// The default is offset from DateTime's zero date (year 1), not from BaseDate, so it
-        /// differs from the values that Write stores.
+        /// The default is offset from BaseDate, the same base used for the values that Write
+        /// stores.
         /// </summary>
         internal static void AddColumn(DataTable table, Field field, TimeSpan defaultValue) {
             DataColumn column = 
                 table.Columns.Add(field.Name, typeof(DateTime));
-            column.DefaultValue = new DateTime().Add(defaultValue);
+            column.DefaultValue = BaseDate.Add(defaultValue);
         }
 
         internal static void AddColumn(DataTable table, Field field, decimal defaultValue) {
@@ -818,11 +816,10 @@ namespace TORSATRA.SqlDriver {
         }
 
         /// <summary>
-        /// The column uses field.Type while the default is an int, so the column type must be able
-        /// to take that int.
+        /// The column is held as int, matching the ARGB default and the values Write stores.
         /// </summary>
         internal static void AddColumn(DataTable table, Field field, Color defaultValue) {
-            DataColumn column = table.Columns.Add(field.Name, field.Type);
+            DataColumn column = table.Columns.Add(field.Name, typeof(int));
             column.DefaultValue = defaultValue.ToArgb();
         }
         #endregion
@@ -872,7 +869,8 @@ namespace TORSATRA.SqlDriver {
             parentTable.DataSet.Tables.Clear();
             parentTable.TableName = "Table";
             
-            childTable.DataSet.Tables.Clear();
+            if ( childTable.DataSet != null )
+                childTable.DataSet.Tables.Clear();
             childTable.TableName = "Table1";
 
             DataSet dataSet = new DataSet();
@@ -955,9 +953,9 @@ namespace TORSATRA.SqlDriver {
 
             // prune the top join
             if ( joinType == TableJoinType.Join ) {
-                // Deleting while iterating is allowed here because Delete only marks added rows as
-                // deleted; they are removed from the collection later.
-                foreach ( DataRow parentRow in parentTable.Rows ) {
+                // Rows are iterated from a snapshot, because Delete removes added rows from the
+                // collection at once.
+                foreach ( DataRow parentRow in parentTable.Select() ) {
                     if ( parentRow.GetParentRow(parentTable.ParentRelations[0]) == null ) {
                         parentRow.Delete();
                     }

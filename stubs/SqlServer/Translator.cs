@@ -180,7 +180,7 @@ static class Translator {
                         sb.Append(u.Contains("UTC") ? Now.Replace(",'localtime'", "") : Now).Append(' '); i = Match(t, i + 1, to); continue;
                     case "SCOPE_IDENTITY": sb.Append("last_insert_rowid() "); i = Match(t, i + 1, to); continue;
                     case "ISNULL": sb.Append("IFNULL"); continue;
-                    case "LEN": sb.Append("LENGTH"); continue;
+                    case "LEN": case "DATALENGTH": sb.Append("LENGTH"); continue;
                     case "SUBSTRING": sb.Append("SUBSTR"); continue;
                     case "IDENT_CURRENT": case "OBJECT_ID": {
                         int m = Match(t, i + 1, to); string name = Unquote(t[i + 2].S);

@@ -249,6 +249,12 @@ namespace Scheduling.SDK.Tests
                 pictureID = cy.PictureInfo.ID;
                 Assert.NotEqual(0, pictureID);
             }
+            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                // only the image's own bytes are stored
+                new Bitmap(4, 3).Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+                Assert.Equal(stream.Length, Count("SELECT DATALENGTH(Picture) FROM PictureInfo WHERE ID = " + pictureID));
+            }
             using (Session s = database.Open())
             {
                 Employee plain = s.EmployeeDataManager.ReadEmployees().Single(e => e.ID == id);

@@ -188,9 +188,8 @@ namespace TORSATRA.SqlDriver.SDK
 
 		internal  static void SetObjectParameter(CommandWrapper commandWrapper, string parameterName, Field field, object value)
 		{
-			// Types are compared exactly, so subclasses of Image such as Bitmap do not match the
-			// Image branch and go to Fail. A null value throws on GetType. Guid values also have
-			// no branch here.
+			// Types are compared exactly, except that any Image subclass such as Bitmap matches the
+			// Image branch. A null value throws on GetType. Guid values also have no branch here.
 			if(value.GetType() == typeof(int))
 			{
 				SetParameter(commandWrapper, parameterName, field, (int)value);
@@ -223,7 +222,7 @@ namespace TORSATRA.SqlDriver.SDK
 			{
 				SetParameter(commandWrapper, parameterName, field, (decimal)value);
 			}
-			else if(value.GetType() == typeof(Image))
+			else if(value is Image)
 			{
 				SetParameter(commandWrapper, parameterName, field, (Image)value);
 			}
@@ -379,9 +378,9 @@ namespace TORSATRA.SqlDriver.SDK
 				{
 					value.Save(stream,value.RawFormat);
 				}
-				// GetBuffer returns the whole internal buffer, which can be longer than the bytes
-				// actually written. Reading it after Close still works.
-				byte[] buffer = stream.GetBuffer();
+				// ToArray returns only the bytes written to the stream. Reading it after Close
+				// still works.
+				byte[] buffer = stream.ToArray();
                 stream.Close();
 
 				commandWrapper.AddParameter(parameterName, field.SqlDbType).Value = (object)buffer;
@@ -798,7 +797,7 @@ namespace TORSATRA.SqlDriver.SDK
 					{
 						value.Save(stream,value.RawFormat);
 					}
-					byte[] buffer = stream.GetBuffer();
+					byte[] buffer = stream.ToArray();
                     stream.Close();
 					row[field.Name] = buffer;
 				}
@@ -962,9 +961,9 @@ namespace TORSATRA.SqlDriver.SDK
 		internal  static void AddColumn(DataTable table, Field field, TimeSpan defaultValue)
 		{
 			DataColumn column = table.Columns.Add(field.Name,typeof(DateTime));
-			// Unlike the writers, this default is offset from DateTime.MinValue (year 1), not from
-			// BaseDate, so ReadTime returns a very large span for it.
-			column.DefaultValue = new DateTime().Add(defaultValue);
+			// Like the writers, this default is offset from BaseDate, so ReadTime returns it as
+			// given.
+			column.DefaultValue = BaseDate.Add(defaultValue);
 		}
 		internal  static void AddColumn(DataTable table, Field field, decimal defaultValue)
 		{
@@ -979,9 +978,9 @@ namespace TORSATRA.SqlDriver.SDK
 
 		internal  static void AddColumn(DataTable table, Field field, Color defaultValue)
 		{
-			// This assumes field.Type is already an integer column type, since a Color field would
-			// otherwise need typeof(int) as in the AddColumn above.
-			DataColumn column = table.Columns.Add(field.Name,field.Type);
+			// The column is held as int, as in the AddColumn above, matching the ARGB default and
+			// the values Write stores.
+			DataColumn column = table.Columns.Add(field.Name,typeof(int));
 			column.DefaultValue = defaultValue.ToArgb();
 		}
 
@@ -1042,14 +1041,18 @@ namespace TORSATRA.SqlDriver.SDK
 		internal  static DataSet MergeTables(DataTable parentTable, DataTable childTable, Field parentField, Field childField)
 		{
 			// Both tables are removed from their current DataSets because a DataTable can belong
-			// to only one DataSet at a time. Each table must already belong to one, or DataSet is
-			// null and this throws.
+			// to only one DataSet at a time. The parent must already belong to one, or DataSet is
+			// null and this throws; a child in the same DataSet is already out after the first
+			// Clear.
 			parentTable.DataSet.Tables.Clear();
 			// The tables are renamed "Table" and "Table1", the names a DataSet gives to its first
 			// two result sets, so callers can look them up as they would for a query result.
 			parentTable.TableName = "Table";
 			
-			childTable.DataSet.Tables.Clear();
+			if(childTable.DataSet != null)
+			{
+				childTable.DataSet.Tables.Clear();
+			}
 			childTable.TableName = "Table1";
 
 			DataSet returnDS = new DataSet()
@@ -1144,9 +1147,9 @@ namespace TORSATRA.SqlDriver.SDK
 			//Handle for joins
 			if(joinType == TableJoinType.Join)//if It's just a join
 			{
-				// Delete only marks rows, so enumerating Rows while deleting does not change the
-				// collection. The AcceptChanges call below removes them for good.
-				foreach(DataRow row in dtLeft.Rows)
+				// Rows are iterated from a snapshot, because Delete removes added rows from the
+				// collection at once. The AcceptChanges call below removes the others for good.
+				foreach(DataRow row in dtLeft.Select())
 				{
 					//if it doesn't have a right table row then delete it
 					if(row.GetParentRow(dtLeft.ParentRelations[0]) == null)
