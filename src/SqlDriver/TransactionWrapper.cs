@@ -42,7 +42,24 @@ namespace TORSATRA.SqlDriver
             counter++;
             // The connection is taken after the scope exists, so when it opens it can enlist in
             // the ambient transaction.
-            this.connectionWrapper = connectionManager.GetConnection();
+            try
+            {
+                this.connectionWrapper = connectionManager.GetConnection();
+            }
+            catch
+            {
+                counter--;
+                if (counter <= 0)
+                {
+                    if (scope != null)
+                    {
+                        scope.Dispose();
+                        scope = null;
+                    }
+                    counter = 0;
+                }
+                throw;
+            }
         }
 
         public void Complete()
