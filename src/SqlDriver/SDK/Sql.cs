@@ -383,7 +383,7 @@ namespace TORSATRA.SqlDriver.SDK
 				byte[] buffer = stream.ToArray();
                 stream.Close();
 
-				commandWrapper.AddParameter(parameterName, field.SqlDbType).Value = (object)buffer;
+				commandWrapper.AddParameter(parameterName, field.SqlDbType).Value = buffer;
 			}
 		}
 		internal  static void SetParameter(CommandWrapper commandWrapper, string parameterName, Field field, Color value)
