@@ -78,17 +78,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 				return false;
 			}
 
-			int		candidateStart = candidate.Length;
-			while (candidateStart > 0 && Char.IsDigit(candidate, candidateStart - 1))
-			{
-				candidateStart--;
-			}
-
-			int		storedStart = stored.Length;
-			while (storedStart > 0 && Char.IsDigit(stored, storedStart - 1))
-			{
-				storedStart--;
-			}
+			int		candidateStart = TrailingDigitsStart(candidate);
+			int		storedStart = TrailingDigitsStart(stored);
 
 			if (candidate.Substring(0, candidateStart) != stored.Substring(0, storedStart))
 			{
@@ -101,6 +92,20 @@ namespace TORSATRA.SnapSchedulePremium.SDK.BusinessEntities.BusinessInfo
 			Formatter.StringToInteger(stored.Substring(storedStart), out storedNumber);
 
 			return candidateNumber < storedNumber;
+		}
+
+		/// <summary>
+		/// Index of the first digit of the trailing run of digits, or Length when there is none.
+		/// </summary>
+		private static int TrailingDigitsStart(string text)
+		{
+			int		start = text.Length;
+			while (start > 0 && Char.IsDigit(text, start - 1))
+			{
+				start--;
+			}
+
+			return start;
 		}
 
 		/// <summary>
