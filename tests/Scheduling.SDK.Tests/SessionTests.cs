@@ -266,6 +266,9 @@ namespace Scheduling.SDK.Tests
                     Assert.Equal(new[] { shiftIDs[0] }, session.PunchDataManager.ReadPunches(Day, Day).Select(p => p.Shift.ID).ToArray());
                     Assert.Equal(new[] { eastEmployee.ID }, session.TimeOffScheduleDataManager.ReadTimeOffSchedules(Day, Day.AddDays(1)).Select(t => t.Employee.ID).ToArray());
                 }
+                // A later session without an app user sees every location again.
+                using (Session session = database.Open())
+                    Assert.Contains(session.LocationDataManager.ReadLocations(), l => l.Code == "AU-W");
             }
             finally
             {

@@ -91,8 +91,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK
         /// <param name="appUserID">A specific appuser or 0 to reveal all data</param>
         private void SetAppUserID(int appUserID)
         {
-            // Zero means no user filter, so no location filter is set and all data stays visible.
-            // Any filter set earlier is left in place.
+            // Zero means no user filter, so any filter set earlier is cleared and all data is
+            // visible.
             if (appUserID != 0)
             {
                 // Reads the user through the session's own data manager, so it must run after the
@@ -105,6 +105,8 @@ namespace TORSATRA.SnapSchedulePremium.SDK
                 // so later location reads run under the filter.
                 BusinessEntities.BusinessInfo.LocationPersistence.KillInstance();
             }
+            else
+                TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(null);
         }        
 
         /// <summary>
