@@ -565,8 +565,8 @@ namespace TORSATRA.SqlDriver {
         internal static void Write(DataRow row, Field field, string value) {
             if ( ArgumentValidation.CheckType( typeof( string ), field.Type, "Field" ) ) {
                 // Trimmed to the field length like the string parameter; unlike SetParameter a
-                // null value is not replaced and throws on Length.
-                if ( field.Length > 0 && value.Length > field.Length )
+                // null value is not replaced and is stored as DBNull.
+                if ( field.Length > 0 && value != null && value.Length > field.Length )
                     value = value.Substring( 0, field.Length );
                 row[field.Name] = value;
             }

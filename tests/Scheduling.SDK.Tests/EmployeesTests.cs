@@ -397,8 +397,8 @@ namespace Scheduling.SDK.Tests
                 long contacts = Count("SELECT COUNT(*) FROM ContactInfo"), customs = Count("SELECT COUNT(*) FROM CustomInfo"), employees = Count("SELECT COUNT(*) FROM Employee");
                 Employee bad = new Employee { Code = "BAD", Name = null };
                 bad.ContactInfo.LastName = "Ghost";
-                // The contact and custom rows are written before the employee row fails to build.
-                Assert.Throws<NullReferenceException>(() => s.EmployeeDataManager.SaveEmployee(bad));
+                // The contact and custom rows are written before the database refuses the employee row without a name.
+                Assert.False(s.EmployeeDataManager.SaveEmployee(bad));
                 Assert.Equal(new[] { contacts, customs, employees },
                     new[] { Count("SELECT COUNT(*) FROM ContactInfo"), Count("SELECT COUNT(*) FROM CustomInfo"), Count("SELECT COUNT(*) FROM Employee") });
 

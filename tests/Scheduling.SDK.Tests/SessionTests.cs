@@ -76,6 +76,7 @@ namespace Scheduling.SDK.Tests
                 Location north = NewLocation("OPN-N");
                 Location south = NewLocation("OPN-S");
                 north.GeoFenceRadius = 12.5;
+                south.Notes = null;
                 Assert.True(session.LocationDataManager.SaveLocation(north));
                 Assert.True(session.LocationDataManager.SaveLocation(south));
                 northID = north.ID;

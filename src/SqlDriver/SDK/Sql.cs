@@ -652,10 +652,10 @@ namespace TORSATRA.SqlDriver.SDK
 			if(ArgumentValidation.CheckType(typeof(string),field.Type,"Field"))
 			{
 				//truncate string if max length was reached
-				if(field.Length > 0 && value.Length > field.Length)
+				// A null value is stored as DBNull, unlike SetParameter, which maps null to an
+				// empty string.
+				if(field.Length > 0 && value != null && value.Length > field.Length)
 				{
-					// Writing a null value throws here, unlike SetParameter, which maps null to an
-					// empty string.
 					value = value.Substring(0,field.Length);
 				}
 				row[field.Name]=value;
