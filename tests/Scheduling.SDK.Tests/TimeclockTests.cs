@@ -433,6 +433,14 @@ namespace Scheduling.SDK.Tests
                     Assert.Equal(new[] { punches[0].ID, punches[2].ID }, read.Select(p => p.ID));
                     Assert.Equal(new[] { "e501", "e503" }, read.Select(p => p.PunchEntries.Single().Notes));
                     Assert.Equal(new[] { 501, 503 }, s.TimeOffScheduleDataManager.ReadTimeOffSchedules(d, d.AddDays(1)).Select(t => t.Employee.ID).OrderBy(x => x));
+                    // a table alias written without AS replaces the subquery's own alias
+                    using (SqlConnection c = new SqlConnection(database.ConnectionString))
+                    {
+                        c.Open();
+                        System.Data.DataTable aliased = TORSATRA.SqlDriver.SDK.Sql.GetSingleTable(TORSATRA.SqlDriver.SDK.Sql.ExecuteDataSetWithException(
+                            TORSATRA.SqlDriver.SDK.Sql.CreateCommand("SELECT p.ID FROM Punch p WHERE p.ID >= " + punches[0].ID + " ORDER BY p.ID", c)));
+                        Assert.Equal(new[] { punches[0].ID, punches[2].ID }, aliased.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r[0])));
+                    }
 
                     TORSATRA.SqlDriver.SDK.Sql.SetFilteredLocationIDs(new List<int> { 1, 2 });
                     Assert.Equal(new[] { 501, 502, 503, 502, 503 }, s.PunchDataManager.ReadPunches(d, d).OrderBy(p => p.ID).Select(p => p.Employee.ID));

@@ -106,11 +106,12 @@ namespace TORSATRA.SqlDriver.SDK
                     string.Format(@"(?i)(?s)(\sJOIN\s+)({0})(\s)", tableName),
                     string.Format("$1{0}$3", selectSQL));
 
-                // Remove the duplicate alias left behind when the table already had one.
+                // Remove the duplicate alias left behind when the table already had one, with or
+                // without AS; a keyword after the table is no alias.
                 filteredSQL =
                 Regex.Replace(
                 filteredSQL,
-                string.Format(@"(?i)(?s)(\s+AS\s+{0})(\s+AS\s+)", tableName),
+                string.Format(@"(?i)(?s)(\s+AS\s+{0})(\s+AS\s+|\s+(?!(?:WHERE|INNER|LEFT|RIGHT|FULL|CROSS|OUTER|JOIN|ON|ORDER|GROUP|HAVING|UNION|EXCEPT|INTERSECT|OPTION|FOR|WITH|FROM|SELECT|INSERT|UPDATE|DELETE|SET|IF|ELSE|BEGIN|END|DECLARE|EXEC|RETURN)\b)(?=[\w\[]))", tableName),
                 "$2");
 
                 return filteredSQL;
