@@ -437,8 +437,9 @@ namespace Scheduling.SDK.Tests
                     using (SqlConnection c = new SqlConnection(database.ConnectionString))
                     {
                         c.Open();
-                        System.Data.DataTable aliased = TORSATRA.SqlDriver.SDK.Sql.GetSingleTable(TORSATRA.SqlDriver.SDK.Sql.ExecuteDataSetWithException(
-                            TORSATRA.SqlDriver.SDK.Sql.CreateCommand("SELECT p.ID FROM Punch p WHERE p.ID >= " + punches[0].ID + " ORDER BY p.ID", c)));
+                        TORSATRA.SqlDriver.SDK.CommandWrapper command = TORSATRA.SqlDriver.SDK.Sql.CreateCommand("SELECT p.ID FROM Punch p WHERE p.ID >= @ID ORDER BY p.ID", c);
+                        command.AddParameter("@ID", System.Data.SqlDbType.Int).Value = punches[0].ID;
+                        System.Data.DataTable aliased = TORSATRA.SqlDriver.SDK.Sql.GetSingleTable(TORSATRA.SqlDriver.SDK.Sql.ExecuteDataSetWithException(command));
                         Assert.Equal(new[] { punches[0].ID, punches[2].ID }, aliased.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r[0])));
                     }
 
